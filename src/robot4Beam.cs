@@ -1,0 +1,92 @@
+using UnityEngine;
+using System.Collections;
+
+/// <summary>
+/// Beam hitbox that damages every "robot" collider inside it, tracking up to 10 at once.
+/// </summary>
+public class robot4Beam : enemyClass {
+
+	public GameObject me;
+	private GameObject[] targets = new GameObject[10];
+
+	void Start () {
+
+		damageValue = 3;
+	}
+
+	void OnTriggerEnter2D (Collider2D col) {
+		
+		if (col.gameObject != me && col.tag == "robot") {
+			
+			// Returns -1 when all 10 slots are full. An eleventh robot takes no damage.
+			int count = targetRegister (col.gameObject);
+			if (count != -1) {
+				
+				StartCoroutine (attack (count));
+			}
+		}
+	}
+
+	void OnTriggerExit2D (Collider2D col) {
+		
+		if (col.gameObject != me && col.tag == "robot") {
+			
+			targetDelete (col.gameObject);
+		}
+	}
+
+	/// <summary>
+	/// Deals damageValue every 0.1 s until the slot is cleared on exit or the object is destroyed.
+	/// </summary>
+	IEnumerator attack (int index) {
+
+		enemyClass target = targets [index].GetComponentInParent <enemyClass> ();
+		
+		while (targets [index] != null) {
+			
+			target.life -= damageValue;
+			yield return new WaitForSeconds (0.1f);
+		}
+	}
+
+	/// <summary>
+	/// Places obj in the first empty slot. The same object entering twice fills two slots and is
+	/// hit twice.
+	/// </summary>
+	int targetRegister (GameObject obj) {
+
+		int count = 0;
+		
+		while (count < 10) {
+
+			if (targets [count] == null) {
+			
+				targets [count] = obj;
+				break;
+			}
+
+			count++;
+		}
+		
+		if (count < 10)
+			return count;
+		
+		return -1;
+	}
+	
+	void targetDelete (GameObject obj) {
+
+		int count = 0;
+		
+		while (count < 10) {
+			
+			if (targets [count] == obj) {
+				
+				targets [count] = null;
+				break;
+			}
+			
+			count++;
+		}
+	}
+}
