@@ -248,6 +248,7 @@ public class scenarioScript : MonoBehaviour
         MainText = textSpace;
         mainCount = 0;
         textStopCount = 0;
+        configValueSetup();
 
         loadNovel(text);
 
