@@ -171,6 +171,14 @@ public static class PlanetScene
 		s.titleKakunin = panel("titleKakunin", ui, 0, 2000);
 		s.transitBlack = panel("transitBlack", ui, 0, 1080);
 		s.transitBlackImage = add<Image>(s.transitBlack);
+		s.SkipDuration = 0.1f;
+		// The choice panel of the novel format (nothing here fills it); its buttons pick choice 1..4.
+		s.select = panel("select", ui, 0, 2000);
+		Button[] choices = Enumerable.Range(1, 4).Select(i => button("selectButton" + i, s.select.transform)).ToArray();
+		for (int i = 0; i < 4; i++) choices[i].onClick.AddPersistentListener(s, "selectButton", i + 1);
+		s.selectButton1 = choices[0]; s.selectButton2 = choices[1]; s.selectButton3 = choices[2]; s.selectButton4 = choices[3];
+		Text[] labels = choices.Select((b, i) => text("selectText" + (i + 1), b.transform, 0, 0)).ToArray();
+		s.selectText1 = labels[0]; s.selectText2 = labels[1]; s.selectText3 = labels[2]; s.selectText4 = labels[3];
 	}
 
 	static void registerAssets()
