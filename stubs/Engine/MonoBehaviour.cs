@@ -26,6 +26,8 @@ namespace UnityEngine
 		internal bool done;
 		internal int readyFrame;
 		internal float resumeAt;
+		/// <summary>When it fell due (the yield's time, plus the wait); due coroutines resume in this order, as Unity's delayed calls do.</summary>
+		internal float dueAt;
 		internal bool endOfFrame;
 		internal Coroutine waitFor;
 
@@ -56,6 +58,7 @@ namespace UnityEngine
 					waitFor = y as Coroutine;
 					readyFrame = endOfFrame ? Time.frameCount : Time.frameCount + 1;
 					resumeAt = y is WaitForSeconds w ? Time.time + w.seconds : 0f;
+					dueAt = y is WaitForSeconds ? resumeAt : Time.time;
 					break;
 				}
 			}

@@ -127,7 +127,7 @@ namespace UnityEngine
 
 		static void runCoroutines(bool endOfFramePhase)
 		{
-			foreach (Coroutine c in coroutines.ToList())
+			foreach (Coroutine c in coroutines.OrderBy(c => c.dueAt).ToList())
 			{
 				if (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy) c.done = true;
 				if (c.ready(endOfFramePhase)) c.step();
