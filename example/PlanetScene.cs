@@ -89,11 +89,16 @@ public static class PlanetScene
 		p.wavePlayer = audio("wavePlayer", null);
 		p.seArray = new[] { clip("se0"), clip("se1") };
 		p.getSePlayers = Enumerable.Range(0, 6).Select(i => audio("getSePlayers" + i, null)).ToArray();
-		p.sendAntenna = sprite("sendAntenna", planet.transform, 0, -12).gameObject;
-		sprite("sendAntennaLight", p.sendAntenna.transform, 0, 0);
+		// The send antenna, its light and the sent-list buttons stay hidden until the send antenna is unlocked.
+		SpriteRenderer sendAntenna = sprite("sendAntenna", planet.transform, 0, -12);
+		sendAntenna.color = new Color(1, 1, 1, 0);
+		sprite("sendAntennaLight", sendAntenna.transform, 0, 0).color = new Color(1, 1, 1, 0);
+		p.sendAntenna = sendAntenna.gameObject;
 		p.writingGroupPrefab = writingGroupPrefab();
-		p.sendVoiceButton = obj("sendVoiceButton", pu, 0, 300);
-		p.sendVoiceBackButton = obj("sendVoiceBackButton", ui, 0, 500);
+		p.sendVoiceButton = panel("sendVoiceButton", pu, 0, 300);
+		p.sendVoiceButton.GetComponent<CanvasGroup>().alpha = 0;
+		p.sendVoiceBackButton = panel("sendVoiceBackButton", ui, 0, 500);
+		p.sendVoiceBackButton.GetComponent<CanvasGroup>().alpha = 0;
 		p.itemPriceText = Enumerable.Range(0, 3).Select(i => text("itemPriceText" + i, pu, -200 + 200 * i, 200)).ToArray();
 		p.itemButtonObject = Enumerable.Range(0, 3).Select(i => obj("itemButtonObject" + i, pu, -200 + 200 * i, 250)).ToArray();
 		p.noise = audio("noise", null);
