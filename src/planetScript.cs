@@ -1165,7 +1165,7 @@ public class planetScript : publicAction {
 		    query.Limit = 1;
 		    query.OrderByDescending("number");
 		    query.FindAsync ((List<NCMBObject> objList ,NCMBException e) => {
-		        if (e != null) StartCoroutine(receptionError());
+		        if (e != null) StartCoroutine(sendError());
 		        else {
 		            foreach (NCMBObject obj in objList) {
 						// 取得成功時の処理
