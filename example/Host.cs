@@ -34,6 +34,7 @@ public class Host
 			case "pause": PlayerLoop.Pause(true); break;
 			case "resume": PlayerLoop.Pause(false); PlayerLoop.Frame(); break;
 			case "quit": PlayerLoop.Quit(); break;
+			case "permission": UniAndroidPermission.granted = w[1] == "on"; break;
 			default: Console.WriteLine("unknown command: " + w[0]); break;
 		}
 		return changedTexts();
