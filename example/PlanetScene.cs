@@ -95,6 +95,7 @@ public static class PlanetScene
 		p.sendVoiceButton = obj("sendVoiceButton", pu, 0, 300);
 		p.sendVoiceBackButton = obj("sendVoiceBackButton", ui, 0, 500);
 		p.itemPriceText = Enumerable.Range(0, 3).Select(i => text("itemPriceText" + i, pu, -200 + 200 * i, 200)).ToArray();
+		p.itemPriceText[2].text = "￥240";
 		p.itemButtonObject = Enumerable.Range(0, 3).Select(i => obj("itemButtonObject" + i, pu, -200 + 200 * i, 250)).ToArray();
 		p.noise = audio("noise", null);
 		audio("noiseSe", p.noise.transform);
