@@ -83,7 +83,7 @@ public class clickCircleScript : MonoBehaviour {
 			if (Mathf.Abs (radio - 90) <= 30) {
 				planet.transform.localRotation = Quaternion.Euler (0, 0, radio);
 			} else {
-				int rd = (0 > (radio - 90)) ? 30 : -30 ;
+				int rd = (0 > (radio - 90)) ? -30 : 30 ;
 				planet.rotateTo (planet.gameObject, rd + 90 , 0.1f,null);
 				this.inertia = false;
 			}
