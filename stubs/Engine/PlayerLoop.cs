@@ -184,9 +184,9 @@ namespace UnityEngine
 			if (obj is GameObject go)
 			{
 				foreach (Transform child in go.transform.children.ToList()) destroyNow(child.gameObject);
+				go.destroyed = true;
 				foreach (Component c in go.components.ToList()) destroyNow(c);
 				go.transform.detach();
-				go.destroyed = true;
 				objects.Remove(go);
 			}
 			else if (obj is Component c)
@@ -210,12 +210,11 @@ namespace UnityEngine
 		public static void Run(float seconds)
 		{
 			if (Time.timeScale == 0) { AdvanceClock(seconds); return; }
-			float end = Time.realtimeSinceStartup + seconds;
-			while (Time.realtimeSinceStartup + frameTime / 2 < end && !quitRequested) Frame();
+			for (int n = (int)Math.Round(seconds / frameTime); n > 0 && !quitRequested; n--) Frame();
 		}
 
 		/// <summary>Moves real time on without running frames, as the phone's clock runs while the app sleeps.</summary>
-		public static void AdvanceClock(float seconds) { Time.realtimeSinceStartup += seconds; }
+		public static void AdvanceClock(float seconds) { Time.realtime += seconds; }
 
 		public static void Pause(bool paused) { broadcast("OnApplicationPause", paused); }
 

@@ -14,7 +14,9 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
-		public static float realtimeSinceStartup { get; internal set; }
+		public static float realtimeSinceStartup { get { return (float)realtime; } }
+		/// <summary>Kept in double: the clock runs on across restarts and fast-forwards, where a float would lose the frame step.</summary>
+		internal static double realtime;
 		public static float timeScale = 1f;
 		public static float fixedDeltaTime = 0.02f;
 		public static int frameCount { get; private set; }
@@ -27,7 +29,7 @@ namespace UnityEngine
 			unscaledDeltaTime = dt;
 			deltaTime = dt * timeScale;
 			time += deltaTime;
-			realtimeSinceStartup += dt;
+			realtime += dt;
 		}
 	}
 
