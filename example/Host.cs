@@ -34,6 +34,8 @@ public class Host
 			case "pause": PlayerLoop.Pause(true); break;
 			case "resume": PlayerLoop.Pause(false); PlayerLoop.Frame(); break;
 			case "quit": PlayerLoop.Quit(); break;
+			case "offline": Application.internetReachability = NetworkReachability.NotReachable; break;
+			case "online": Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; break;
 			default: Console.WriteLine("unknown command: " + w[0]); break;
 		}
 		return changedTexts();
