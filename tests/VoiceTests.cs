@@ -1,0 +1,175 @@
+using System.Linq;
+using GoogleMobileAds.Api;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Jobs 8 and 9: the list of received voices and the viewer that types a voice out.</summary>
+public class VoiceTests
+{
+	static Host withVoices(string voices, int level = 1)
+	{
+		return Scene.start(Scene.savedFolder(() =>
+		{
+			PlayerPrefs.SetInt("ID", 7);
+			PlayerPrefs.SetInt("LEVEL", level);
+			PlayerPrefs.SetString("VOICE", voices);
+		}));
+	}
+
+	static string numbered(int n) { return string.Concat(Enumerable.Range(0, n).Select(i => "v" + i + "@p#")); }
+
+	static string[] shownVoices()
+	{
+		return Object.FindObjectsOfType<Text>().Where(t => t.gameObject.name == "voiceText" && t.text != string.Empty).Select(t => t.text).ToArray();
+	}
+
+	static int buttons() { return Object.FindObjectsOfType<Button>().Count(b => b.gameObject.name == "voiceButton(Clone)"); }
+
+	static float angle(Host host) { return host.planet.GetComponent<planetScript>().receptionVoiceGroup.transform.localEulerAngles.z; }
+
+	static void fling(float x1, float x2, float x3)
+	{
+		Input.QueuePointer(new Vector2(x1, 400), 0);
+		Input.QueuePointer(new Vector2(x2, 400), 1);
+		Input.QueuePointer(new Vector2(x3, 400), 2);
+		PlayerLoop.Run(0.05f);
+	}
+
+	[Fact]
+	public void theListShowsTheVoicesScrollsByDragAndGoesBack()
+	{
+		string first = "ab@cd|kogura|ef\u3000gh\nij" + new string('k', 40) + "TAIL@x";
+		Host host = withVoices(first + "#" + numbered(9));
+		host.Run("call planet startButton");
+		host.Run("wait 1");
+		host.Run("call planet voiceTransit");
+		host.Run("wait 1.2");
+		Assert.Equal(7, buttons());
+		Assert.Equal("abcdkoguraefghij" + new string('k', 29), shownVoices()[0]);
+		Assert.DoesNotContain("v6p", shownVoices());
+		host.Run("drag 800 400 500 400");
+		Assert.InRange(angle(host), 25f, 40f);
+		Assert.Contains("v6p", shownVoices());
+		Assert.Equal(8, buttons());
+		host.Run("call planet voiceBack");
+		host.Run("wait 0.6");
+		Assert.Equal(-19.3f, host.planet.transform.localPosition.y, 2);
+		Assert.True(BannerView.last.isShown);
+		Assert.Empty(GameObject.FindGameObjectsWithTag("voice"));
+	}
+
+	[Fact]
+	public void theListKeepsSixSlotsScrollsWithinItsEndsWithInertiaAndSwapsButtons()
+	{
+		// two voices: six slots, buttons only on the two; the drag stops at 20 * 6
+		Host host = withVoices("one#two#");
+		host.Run("call planet voiceTransit");
+		host.Run("wait 1.2");
+		Assert.Equal(6, GameObject.FindGameObjectsWithTag("voice").Length);
+		Assert.Equal(2, buttons());
+		host.Run("drag 300 400 1000 400");
+		Assert.Equal(0f, angle(host), 1);
+		for (int i = 0; i < 6; i++) host.Run("drag 1000 400 300 400");
+		Assert.InRange(angle(host), 100f, 120f);
+
+		// ten voices: a fling runs on after release and ends exactly at 20 * 9
+		host = withVoices(numbered(10));
+		host.Run("call planet voiceTransit");
+		host.Run("wait 1.2");
+		fling(800, 780, 700);
+		float released = angle(host);
+		PlayerLoop.Run(0.5f);
+		Assert.True(angle(host) > released + 20, "inertia carries the list on");
+		for (int i = 0; i < 3; i++) fling(800, 780, 600);
+		PlayerLoop.Run(1f);
+		Assert.Equal(180f, angle(host), 1);
+		string[] shown = shownVoices();
+		Assert.Equal(7, shown.Length);
+		Assert.Contains("v9p", shown);
+		Assert.DoesNotContain("v2p", shown);
+		Assert.Contains("v3p", shown);
+	}
+
+	[Fact]
+	public void tappingAVoiceDimsTheHighPartsAndTypesItOutPageByPage()
+	{
+		Host host = withVoices("abcdefghij@klm#", level: 6);
+		planetScript p = host.planet.GetComponent<planetScript>();
+		scenarioScript s = GameObject.FindWithTag("Canvas").GetComponent<scenarioScript>();
+		Text main = p.mainText[0];
+		host.Run("call planet voiceTransit");
+		host.Run("wait 1.2");
+		host.Run("click voiceButton(Clone) 0");
+		host.Run("wait 1.2");
+		Assert.Equal(0.27f, p.antennaParts[5].GetComponent<SpriteRenderer>().color.a, 2);
+		Assert.Equal(1f, p.antennaParts[3].GetComponent<SpriteRenderer>().color.a);
+		Assert.Empty(GameObject.FindGameObjectsWithTag("voice"));
+		Assert.Equal(string.Empty, main.text);
+		int clicks = s.sePlayerArray.Sum(a => a.playCount);
+		host.Run("wait 0.5");
+		Assert.InRange(main.text.Length, 3, 9);
+		Assert.Equal("abcdefghij".Substring(0, main.text.Length), main.text);
+		Assert.True(s.sePlayerArray.Sum(a => a.playCount) >= clicks + 3, "a key click a character");
+		host.Run("key Space");
+		Assert.Equal("abcdefghij", main.text);
+		host.Run("call Canvas mainButton");
+		host.Run("wait 0.5");
+		Assert.Equal("klm", main.text);
+		host.Run("call Canvas mainButton");
+		Assert.Equal(string.Empty, main.text);
+		host.Run("wait 1.2");
+		Assert.Single(shownVoices());
+		Assert.Equal(1f, p.antennaParts[5].GetComponent<SpriteRenderer>().color.a, 2);
+	}
+
+	[Fact]
+	public void actionSegmentsRunWhenTheirPartStarts()
+	{
+		Host host = withVoices("a|kogura|b|rainS|c|rainS|d@e|slide:2|f|letterbox|g|wait:1|h|wait:1:true>next|i@j#");
+		scenarioScript s = GameObject.FindWithTag("Canvas").GetComponent<scenarioScript>();
+		Text main = host.planet.GetComponent<planetScript>().mainText[0];
+		host.Run("call planet voiceTransit");
+		host.Run("wait 1.2");
+		host.Run("click voiceButton(Clone) 0");
+		host.Run("wait 2");
+		Assert.Equal("a", main.text);
+		host.Run("call Canvas mainButton");
+		host.Run("wait 0.5");
+		Assert.InRange(s.Back.transform.localPosition.x, -5f, -0.5f);
+		host.Run("call Canvas mainButton");
+		Assert.Equal("ab", main.text);
+		host.Run("wait 0.6");
+		Assert.Equal(0f, s.Back.transform.localPosition.x);
+		host.Run("call Canvas mainButton");
+		Assert.NotNull(GameObject.Find("rainS(Clone)"));
+		host.Run("wait 0.5");
+		host.Run("call Canvas mainButton");
+		host.Run("wait 0.5");
+		Assert.Null(GameObject.Find("rainS(Clone)"));
+		Assert.Equal("abcd", main.text);
+
+		host.Run("call Canvas mainButton");
+		host.Run("wait 0.5");
+		host.Run("call Canvas mainButton");
+		host.Run("wait 1.5");
+		Assert.Equal(1.5f, s.Back.transform.localScale.x, 2);
+		Assert.InRange(s.Back.transform.localPosition.x, -400f, 0f);
+		host.Run("call Canvas mainButton");
+		host.Run("wait 1.1");
+		Assert.Equal(1f, GameObject.Find("ConditionLetterBox(Clone)").GetComponent<CanvasGroup>().alpha);
+		host.Run("call Canvas mainButton");
+		Assert.Equal("efgh", main.text);
+		host.Run("wait 0.5");
+		host.Run("call Canvas mainButton");
+		Assert.Equal("efgh", main.text);
+		host.Run("wait 0.6");
+		host.Run("call Canvas mainButton");
+		Assert.Equal("efghi", main.text);
+		host.Run("wait 1.2");
+		Assert.Equal("j", main.text);
+		host.Run("call Canvas mainButton");
+		host.Run("wait 1.2");
+		Assert.Single(shownVoices());
+	}
+}
