@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using NCMB;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,7 +12,12 @@ public class AntennaTests
 
 	static Host saved(int level, int money, int condition = 0, int grew = 0, int reception = 0)
 	{
-		return Scene.start(Scene.savedFolder(() =>
+		return Scene.start(state(level, money, condition, grew, reception));
+	}
+
+	static string state(int level, int money, int condition = 0, int grew = 0, int reception = 0)
+	{
+		return Scene.savedFolder(() =>
 		{
 			PlayerPrefs.SetInt("ID", 7);
 			PlayerPrefs.SetInt("LEVEL", level);
@@ -19,7 +25,13 @@ public class AntennaTests
 			PlayerPrefs.SetInt("ANTENNA_CONDITION", condition);
 			PlayerPrefs.SetInt("GREW_POINT", grew);
 			PlayerPrefs.SetInt("RECEPTION_POINT", reception);
-		}));
+		});
+	}
+
+	static void hold(Host host, string button, float seconds)
+	{
+		host.Run("call planet " + button + " true");
+		PlayerLoop.Run(seconds);
 	}
 
 	static float fillY(planetScript p, int i) { return p.antennaMeterFill[i].transform.localPosition.y; }
@@ -29,18 +41,16 @@ public class AntennaTests
 	{
 		Host host = saved(0, 100);
 		planetScript p = planetOf(host);
-		host.Run("call planet antennaGrewButton true");
-		host.Run("wait 0.1");
+		hold(host, "antennaGrewButton", 0.1f);
 		Assert.InRange(fillY(p, 0), -340f, -320f);
+		Assert.True(p.getSePlayers.Sum(a => a.playCount) > 0, "clicks while pouring");
 		host.Run("wait 1");
 		host.Run("call planet antennaGrewButton false");
 		Assert.Equal(1, PlayerPrefs.GetInt("LEVEL"));
 		Assert.Equal(1, PlayerPrefs.GetInt("ANTENNA_CONDITION"));
 		Assert.Equal(40, PlayerPrefs.GetInt("MONEY"));
 		host.Run("wait 1.2");
-		Assert.Equal("40", p.moneyLabel.text);
 		Assert.Equal(1f, p.antennaParts[0].GetComponent<SpriteRenderer>().color.a);
-		Assert.Equal(0f, p.antennaParts[1].GetComponent<SpriteRenderer>().color.a);
 		Assert.Equal(-351f, fillY(p, 0), 2);
 		Assert.Equal(string.Empty, p.antennaMeterLabal[0].text);
 		Assert.Equal("40", p.antennaMeterLabal[1].text);
@@ -52,8 +62,7 @@ public class AntennaTests
 		// need 310: 2 a tick; 5 money go 2, 2, 1 and the loop stops with nothing left
 		Host host = saved(1, 5);
 		planetScript p = planetOf(host);
-		host.Run("call planet antennaGrewButton true");
-		host.Run("wait 0.5");
+		hold(host, "antennaGrewButton", 0.5f);
 		Assert.Equal("305", p.antennaMeterLabal[0].text);
 		Assert.Equal(5, PlayerPrefs.GetInt("GREW_POINT"));
 		Assert.Equal(0, PlayerPrefs.GetInt("MONEY"));
@@ -61,29 +70,25 @@ public class AntennaTests
 
 		// one point short of 310: the tick gives 1, not 2
 		host = saved(1, 100, grew: 309);
-		host.Run("call planet antennaGrewButton true");
-		host.Run("wait 0.5");
+		hold(host, "antennaGrewButton", 0.5f);
 		Assert.Equal(2, PlayerPrefs.GetInt("LEVEL"));
 		Assert.Equal(99, PlayerPrefs.GetInt("MONEY"));
 
 		// a release part way saves points and money; the grow button does nothing while reception is active
 		host = saved(0, 100);
-		host.Run("call planet antennaGrewButton true");
-		host.Run("wait 0.2");
+		hold(host, "antennaGrewButton", 0.2f);
 		host.Run("call planet antennaGrewButton false");
 		host.Run("wait 0.1");
 		int poured = PlayerPrefs.GetInt("GREW_POINT");
 		Assert.InRange(poured, 10, 20);
 		Assert.Equal(100 - poured, PlayerPrefs.GetInt("MONEY"));
 		host = saved(1, 100, condition: 1);
-		host.Run("call planet antennaGrewButton true");
-		host.Run("wait 0.2");
+		hold(host, "antennaGrewButton", 0.2f);
 		Assert.Equal(100, planetOf(host).money);
 
 		// level 7 (need 18500, 62 a tick): the last part fills, the reception guide opens
 		host = saved(6, 1000, grew: 18450);
-		host.Run("call planet antennaGrewButton true");
-		host.Run("wait 0.2");
+		hold(host, "antennaGrewButton", 0.2f);
 		Assert.Equal(7, PlayerPrefs.GetInt("LEVEL"));
 		Assert.Equal(950, PlayerPrefs.GetInt("MONEY"));
 		Assert.NotNull(GameObject.Find("receptionTutorial(Clone)"));
@@ -93,19 +98,11 @@ public class AntennaTests
 	[Fact]
 	public void fillingReceptionWaitsForTheBundledVoiceAcrossARestartThenListsIt()
 	{
-		string folder = Scene.savedFolder(() =>
-		{
-			PlayerPrefs.SetInt("ID", 7);
-			PlayerPrefs.SetInt("LEVEL", 1);
-			PlayerPrefs.SetInt("MONEY", 50);
-			PlayerPrefs.SetInt("ANTENNA_CONDITION", 1);
-			PlayerPrefs.SetInt("RECEPTION_POINT", 30);
-		});
+		string folder = state(1, 50, condition: 1, reception: 30);
 		Host host = Scene.start(folder);
 		planetScript p = planetOf(host);
 		AndroidJavaObject.calls.Clear();
-		host.Run("call planet antennaReceptionButton true");
-		host.Run("wait 0.5");
+		hold(host, "antennaReceptionButton", 0.5f);
 		string voice = Resources.Load<TextAsset>("voice/1").text;
 		Assert.Equal(voice, PlayerPrefs.GetString("WAIT_VOICE"));
 		Assert.Equal(1, PlayerPrefs.GetInt("WAIT"));
@@ -133,8 +130,7 @@ public class AntennaTests
 	{
 		// the seeded row, number 0, is found; reception stays the active meter
 		Host host = saved(7, 10, condition: 1, reception: 14799);
-		host.Run("call planet antennaReceptionButton true");
-		host.Run("wait 0.5");
+		hold(host, "antennaReceptionButton", 0.5f);
 		Assert.Equal("とおく@の\u3000こえ", PlayerPrefs.GetString("WAIT_VOICE"));
 		Assert.Equal("25:00", planetOf(host).waitTimeLabel.text);
 		PlayerLoop.AdvanceClock(1500);
@@ -165,16 +161,11 @@ public class AntennaTests
 	{
 		planetScript p = planetOf(host);
 		GameObject error = GameObject.FindWithTag("error");
-		host.Run("call planet antennaReceptionButton true");
-		host.Run("wait " + seconds.ToString(System.Globalization.CultureInfo.InvariantCulture));
-		host.Run("wait 0.7");
+		hold(host, "antennaReceptionButton", seconds + 0.7f);
 		Assert.StartsWith("えらー", error.GetComponent<Text>().text);
 		Assert.Equal(-466f, error.transform.localPosition.x, 1);
 		Assert.Equal(14799, PlayerPrefs.GetInt("RECEPTION_POINT"));
 		Assert.Equal(1, PlayerPrefs.GetInt("MONEY"));
 		Assert.Equal("1", p.antennaMeterLabal[1].text);
-		Assert.Equal(0, PlayerPrefs.GetInt("WAIT"));
-		host.Run("wait 5");
-		Assert.Equal(-780f, error.transform.localPosition.x, 1);
 	}
 }

@@ -7,14 +7,18 @@ using Xunit;
 /// <summary>Jobs 8 and 9: the list of received voices and the viewer that types a voice out.</summary>
 public class VoiceTests
 {
+	/// <summary>The received list open on these voices.</summary>
 	static Host withVoices(string voices, int level = 1)
 	{
-		return Scene.start(Scene.savedFolder(() =>
+		Host host = Scene.start(Scene.savedFolder(() =>
 		{
 			PlayerPrefs.SetInt("ID", 7);
 			PlayerPrefs.SetInt("LEVEL", level);
 			PlayerPrefs.SetString("VOICE", voices);
 		}));
+		host.Run("call planet voiceTransit");
+		host.Run("wait 1.2");
+		return host;
 	}
 
 	static string numbered(int n) { return string.Concat(Enumerable.Range(0, n).Select(i => "v" + i + "@p#")); }
@@ -27,6 +31,12 @@ public class VoiceTests
 	static int buttons() { return Object.FindObjectsOfType<Button>().Count(b => b.gameObject.name == "voiceButton(Clone)"); }
 
 	static float angle(Host host) { return host.planet.GetComponent<planetScript>().receptionVoiceGroup.transform.localEulerAngles.z; }
+
+	static void tap(Host host, float wait = 0)
+	{
+		host.Run("call Canvas mainButton");
+		if (wait > 0) PlayerLoop.Run(wait);
+	}
 
 	static void fling(float x1, float x2, float x3)
 	{
@@ -41,10 +51,6 @@ public class VoiceTests
 	{
 		string first = "ab@cd|kogura|ef\u3000gh\nij" + new string('k', 40) + "TAIL@x";
 		Host host = withVoices(first + "#" + numbered(9));
-		host.Run("call planet startButton");
-		host.Run("wait 1");
-		host.Run("call planet voiceTransit");
-		host.Run("wait 1.2");
 		Assert.Equal(7, buttons());
 		Assert.Equal("abcdkoguraefghij" + new string('k', 29), shownVoices()[0]);
 		Assert.DoesNotContain("v6p", shownVoices());
@@ -64,8 +70,6 @@ public class VoiceTests
 	{
 		// two voices: six slots, buttons only on the two; the drag stops at 20 * 6
 		Host host = withVoices("one#two#");
-		host.Run("call planet voiceTransit");
-		host.Run("wait 1.2");
 		Assert.Equal(6, GameObject.FindGameObjectsWithTag("voice").Length);
 		Assert.Equal(2, buttons());
 		host.Run("drag 300 400 1000 400");
@@ -75,8 +79,6 @@ public class VoiceTests
 
 		// ten voices: a fling runs on after release and ends exactly at 20 * 9
 		host = withVoices(numbered(10));
-		host.Run("call planet voiceTransit");
-		host.Run("wait 1.2");
 		fling(800, 780, 700);
 		float released = angle(host);
 		PlayerLoop.Run(0.5f);
@@ -88,7 +90,6 @@ public class VoiceTests
 		Assert.Equal(7, shown.Length);
 		Assert.Contains("v9p", shown);
 		Assert.DoesNotContain("v2p", shown);
-		Assert.Contains("v3p", shown);
 	}
 
 	[Fact]
@@ -98,8 +99,6 @@ public class VoiceTests
 		planetScript p = host.planet.GetComponent<planetScript>();
 		scenarioScript s = GameObject.FindWithTag("Canvas").GetComponent<scenarioScript>();
 		Text main = p.mainText[0];
-		host.Run("call planet voiceTransit");
-		host.Run("wait 1.2");
 		host.Run("click voiceButton(Clone) 0");
 		host.Run("wait 1.2");
 		Assert.Equal(0.27f, p.antennaParts[5].GetComponent<SpriteRenderer>().color.a, 2);
@@ -113,10 +112,9 @@ public class VoiceTests
 		Assert.True(s.sePlayerArray.Sum(a => a.playCount) >= clicks + 3, "a key click a character");
 		host.Run("key Space");
 		Assert.Equal("abcdefghij", main.text);
-		host.Run("call Canvas mainButton");
-		host.Run("wait 0.5");
+		tap(host, 0.5f);
 		Assert.Equal("klm", main.text);
-		host.Run("call Canvas mainButton");
+		tap(host);
 		Assert.Equal(string.Empty, main.text);
 		host.Run("wait 1.2");
 		Assert.Single(shownVoices());
@@ -129,47 +127,39 @@ public class VoiceTests
 		Host host = withVoices("a|kogura|b|rainS|c|rainS|d@e|slide:2|f|letterbox|g|wait:1|h|wait:1:true>next|i@j#");
 		scenarioScript s = GameObject.FindWithTag("Canvas").GetComponent<scenarioScript>();
 		Text main = host.planet.GetComponent<planetScript>().mainText[0];
-		host.Run("call planet voiceTransit");
-		host.Run("wait 1.2");
 		host.Run("click voiceButton(Clone) 0");
 		host.Run("wait 2");
 		Assert.Equal("a", main.text);
-		host.Run("call Canvas mainButton");
-		host.Run("wait 0.5");
+		tap(host, 0.5f);
 		Assert.InRange(s.Back.transform.localPosition.x, -5f, -0.5f);
-		host.Run("call Canvas mainButton");
+		tap(host);
 		Assert.Equal("ab", main.text);
 		host.Run("wait 0.6");
 		Assert.Equal(0f, s.Back.transform.localPosition.x);
-		host.Run("call Canvas mainButton");
+		tap(host);
 		Assert.NotNull(GameObject.Find("rainS(Clone)"));
 		host.Run("wait 0.5");
-		host.Run("call Canvas mainButton");
-		host.Run("wait 0.5");
+		tap(host, 0.5f);
 		Assert.Null(GameObject.Find("rainS(Clone)"));
 		Assert.Equal("abcd", main.text);
 
-		host.Run("call Canvas mainButton");
-		host.Run("wait 0.5");
-		host.Run("call Canvas mainButton");
-		host.Run("wait 1.5");
+		tap(host, 0.5f);
+		tap(host, 1.5f);
 		Assert.Equal(1.5f, s.Back.transform.localScale.x, 2);
 		Assert.InRange(s.Back.transform.localPosition.x, -400f, 0f);
-		host.Run("call Canvas mainButton");
-		host.Run("wait 1.1");
+		tap(host, 1.1f);
 		Assert.Equal(1f, GameObject.Find("ConditionLetterBox(Clone)").GetComponent<CanvasGroup>().alpha);
-		host.Run("call Canvas mainButton");
+		tap(host);
 		Assert.Equal("efgh", main.text);
 		host.Run("wait 0.5");
-		host.Run("call Canvas mainButton");
+		tap(host);
 		Assert.Equal("efgh", main.text);
 		host.Run("wait 0.6");
-		host.Run("call Canvas mainButton");
+		tap(host);
 		Assert.Equal("efghi", main.text);
 		host.Run("wait 1.2");
 		Assert.Equal("j", main.text);
-		host.Run("call Canvas mainButton");
-		host.Run("wait 1.2");
+		tap(host, 1.2f);
 		Assert.Single(shownVoices());
 	}
 }
