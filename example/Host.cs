@@ -36,6 +36,8 @@ public class Host
 			case "resume": PlayerLoop.Pause(false); PlayerLoop.Frame(); break;
 			case "quit": PlayerLoop.Quit(); break;
 			case "permission": UniAndroidPermission.granted = w[1] == "on"; break;
+			case "offline": Application.internetReachability = NetworkReachability.NotReachable; break;
+			case "online": Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; break;
 			default: Console.WriteLine("unknown command: " + w[0]); break;
 		}
 		return changedTexts();
