@@ -177,6 +177,8 @@ namespace UnityEngine
 			Vector3 s = transform.lossyScale;
 			return baseRadius * Math.Max(Math.Abs(s.x), Math.Abs(s.y));
 		}
+		[NonSerialized] internal readonly int serial = ++made;
+		static int made;
 		public Collider2D() { PlayerLoop.colliders.Add(this); }
 	}
 

@@ -165,8 +165,9 @@ namespace UnityEngine
 			return live().FirstOrDefault(o => o.name == name);
 		}
 		static string path(GameObject o) { return o.transform.parent == null ? o.name : path(o.transform.parent.gameObject) + "/" + o.name; }
-		public static GameObject FindWithTag(string tag) { return live().FirstOrDefault(o => o.tag == tag); }
+		// the tag is compared first: it is cheaper than walking the parents for activeInHierarchy
+		public static GameObject FindWithTag(string tag) { return PlayerLoop.objects.FirstOrDefault(o => o.tag == tag && !o.destroyed && o.activeInHierarchy); }
 		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return live().Where(o => o.tag == tag).ToArray(); }
+		public static GameObject[] FindGameObjectsWithTag(string tag) { return PlayerLoop.objects.Where(o => o.tag == tag && !o.destroyed && o.activeInHierarchy).ToArray(); }
 	}
 }

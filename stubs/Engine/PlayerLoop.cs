@@ -12,7 +12,7 @@ namespace UnityEngine
 	{
 		internal class Invocation { public MonoBehaviour owner; public string method; public float at; public int frame; }
 
-		internal static List<GameObject> objects = new List<GameObject>();
+		internal static SceneObjects objects = new SceneObjects();
 		internal static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static List<Coroutine> coroutines = new List<Coroutine>();
 		internal static List<Invocation> invokes = new List<Invocation>();
@@ -20,7 +20,7 @@ namespace UnityEngine
 		static List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
 		static List<MonoBehaviour> pendingAwake = new List<MonoBehaviour>();
 		static List<Action> posted = new List<Action>();
-		static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
+		static Dictionary<long, (Collider2D, Collider2D)> touching = new Dictionary<long, (Collider2D, Collider2D)>();
 		internal static Coroutine running;
 
 		/// <summary>While true (the host building its scene), Awake waits for EndLoading.</summary>
@@ -101,14 +101,7 @@ namespace UnityEngine
 			posted.Clear();
 			foreach (Action a in calls) { try { a(); } catch (Exception e) { report(e); } }
 
-			foreach (MonoBehaviour b in behaviours.ToList())
-			{
-				if (b.started || b.destroyed || !b.isActiveAndEnabled) continue;
-				b.started = true;
-				MethodInfo u = MonoBehaviour.methods(b.GetType(), "Update").FirstOrDefault(m => m.GetParameters().Length == 0);
-				if (u != null) b.update = (Action)Delegate.CreateDelegate(typeof(Action), b, u);
-				message(b, "Start");
-			}
+			startNew();
 			foreach (MonoBehaviour b in behaviours.ToList())
 			{
 				if (!b.started || b.update == null || b.destroyed || !b.isActiveAndEnabled) continue;
@@ -120,9 +113,23 @@ namespace UnityEngine
 				invokes.Remove(i);
 				if (!i.owner.destroyed) message(i.owner, i.method);
 			}
+			startNew();
 			physics();
 			runCoroutines(true);
 			endOfFrame();
+		}
+
+		/// <summary>Start of behaviours not started yet; run again before the physics step, as Unity starts new objects before their first fixed update.</summary>
+		static void startNew()
+		{
+			foreach (MonoBehaviour b in behaviours.ToList())
+			{
+				if (b.started || b.destroyed || !b.isActiveAndEnabled) continue;
+				b.started = true;
+				MethodInfo u = MonoBehaviour.methods(b.GetType(), "Update").FirstOrDefault(m => m.GetParameters().Length == 0);
+				if (u != null) b.update = (Action)Delegate.CreateDelegate(typeof(Action), b, u);
+				message(b, "Start");
+			}
 		}
 
 		static void runCoroutines(bool endOfFramePhase)
@@ -135,29 +142,57 @@ namespace UnityEngine
 			coroutines.RemoveAll(c => c.done);
 		}
 
+		/// <summary>Circle overlaps by sort and sweep along x; a pair is keyed with the older collider first.</summary>
 		static void physics()
 		{
-			List<Collider2D> live = colliders.Where(c => !c.destroyed && c.enabled && !c.gameObject.isAsset && c.gameObject.activeInHierarchy).ToList();
+			List<Collider2D> live = new List<Collider2D>(colliders.Count);
+			foreach (Collider2D c in colliders)
+				if (!c.destroyed && c.enabled && !c.gameObject.isAsset && c.gameObject.activeInHierarchy) live.Add(c);
 			int n = live.Count;
 			Vector2[] centre = new Vector2[n];
-			float[] radius = new float[n];
-			for (int i = 0; i < n; i++) { centre[i] = live[i].worldCentre(); radius[i] = live[i].worldRadius(); }
-			HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
-			List<(Collider2D, Collider2D)> entered = new List<(Collider2D, Collider2D)>();
+			float[] radius = new float[n], left = new float[n];
+			int[] order = new int[n];
 			for (int i = 0; i < n; i++)
-				for (int j = i + 1; j < n; j++)
+			{
+				centre[i] = live[i].worldCentre(); radius[i] = live[i].worldRadius();
+				left[i] = centre[i].x - radius[i]; order[i] = i;
+			}
+			Array.Sort((float[])left.Clone(), order);
+			Dictionary<long, (Collider2D, Collider2D)> now = new Dictionary<long, (Collider2D, Collider2D)>(touching.Count);
+			List<(Collider2D, Collider2D)> entered = new List<(Collider2D, Collider2D)>();
+			for (int a = 0; a < n; a++)
+			{
+				int i = order[a];
+				float right = centre[i].x + radius[i];
+				for (int b = a + 1; b < n; b++)
 				{
+					int j = order[b];
+					if (left[j] > right) break;
 					if (!live[i].isTrigger && !live[j].isTrigger) continue;
 					float r = radius[i] + radius[j];
 					if ((centre[i] - centre[j]).sqrMagnitude > r * r) continue;
-					(Collider2D, Collider2D) pair = (live[i], live[j]);
-					now.Add(pair);
-					if (!touching.Contains(pair)) entered.Add(pair);
+					(Collider2D, Collider2D) pair = live[i].serial < live[j].serial ? (live[i], live[j]) : (live[j], live[i]);
+					long key = ((long)pair.Item1.serial << 32) | (uint)pair.Item2.serial;
+					now[key] = pair;
+					if (!touching.ContainsKey(key)) entered.Add(pair);
 				}
-			List<(Collider2D, Collider2D)> exited = touching.Where(p => !now.Contains(p) && !p.Item1.destroyed && !p.Item2.destroyed).ToList();
+			}
+			entered.Sort((p, q) => p.Item1.serial != q.Item1.serial ? p.Item1.serial.CompareTo(q.Item1.serial) : p.Item2.serial.CompareTo(q.Item2.serial));
+			List<(Collider2D, Collider2D)> exited = touching.Where(p => !now.ContainsKey(p.Key) && !p.Value.Item1.destroyed && !p.Value.Item2.destroyed).Select(p => p.Value).ToList();
 			touching = now;
 			foreach ((Collider2D a, Collider2D b) in entered) { send(a, b, "OnTriggerEnter2D"); send(b, a, "OnTriggerEnter2D"); }
 			foreach ((Collider2D a, Collider2D b) in exited) { send(a, b, "OnTriggerExit2D"); send(b, a, "OnTriggerExit2D"); }
+		}
+
+		/// <summary>The scene's objects in creation order; Remove looks from the end, by reference (destroyed objects compare equal to each other).</summary>
+		internal class SceneObjects : List<GameObject>
+		{
+			public new bool Remove(GameObject g)
+			{
+				for (int i = Count - 1; i >= 0; i--)
+					if (ReferenceEquals(this[i], g)) { RemoveAt(i); return true; }
+				return false;
+			}
 		}
 
 		static void send(Collider2D to, Collider2D other, string name)

@@ -58,9 +58,19 @@ namespace UnityEngine
 			return g;
 		}
 
+		static readonly Dictionary<Type, FieldInfo[]> serialised = new Dictionary<Type, FieldInfo[]>();
+
 		static void copyFields(Component from, Component to, Dictionary<object, object> map)
 		{
-			for (Type t = from.GetType(); t != typeof(Component) && t != null; t = t.BaseType)
+			foreach (FieldInfo f in fieldsOf(from.GetType())) f.SetValue(to, remap(f.GetValue(from), map));
+		}
+
+		/// <summary>The fields a copy takes over, looked up once per type.</summary>
+		static FieldInfo[] fieldsOf(Type type)
+		{
+			if (serialised.TryGetValue(type, out FieldInfo[] found)) return found;
+			List<FieldInfo> list = new List<FieldInfo>();
+			for (Type t = type; t != typeof(Component) && t != null; t = t.BaseType)
 			{
 				bool engine = t.Assembly == typeof(Prefab).Assembly;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -69,9 +79,10 @@ namespace UnityEngine
 					if (!engine && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
 					if (f.FieldType.IsArray && f.FieldType.GetElementType().IsArray) continue;
 					if (typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
-					f.SetValue(to, remap(f.GetValue(from), map));
+					list.Add(f);
 				}
 			}
+			return serialised[type] = list.ToArray();
 		}
 
 		internal static object remap(object v, Dictionary<object, object> map)
