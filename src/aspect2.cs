@@ -28,7 +28,7 @@ public class aspect2 : MonoBehaviour {
 
 	void check(){
 		if (saveAspect > 1.77f && saveAspect < 1.78f) {
-			Destroy(gameObject);
+			Destroy(this);
 		}
 	}
 		
