@@ -194,9 +194,12 @@ public class planetScript : publicAction {
 		// dropPartsLength is maintained by the parts themselves.
 		if(dropPartsLength > dropPartsCapacity){
 			GameObject[] obj = GameObject.FindGameObjectsWithTag("dropParts");
+			int left = obj.Length;
 			for(int i = dropPartsLength - dropPartsCapacity;0 < i;i--){
-				int random = Random.Range(0,obj.Length);
+				// A picked part leaves the draw, so no part is removed and counted off twice.
+				int random = Random.Range(0,left--);
 				obj[random].GetComponentInParent<dropPartsScript>().removeParts();
+				obj[random] = obj[left];
 			}
 		}
 		// isQuitAlert keeps the quit prompt from being created again while one is already open.
