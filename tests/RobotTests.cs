@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Job 4: robots spawn, fight, break into parts; robot 7 and writing mode.</summary>
+public class RobotTests
+{
+	static Host onPage1(Action save = null)
+	{
+		Host host = Scene.start(Scene.savedFolder(() => { PlayerPrefs.SetInt("ID", 1); save?.Invoke(); }));
+		host.Run("call planet startButton");
+		host.Run("wait 2");
+		host.Run("call planet transit 1");
+		return host;
+	}
+
+	static float angle(GameObject robot) { return Mathf.DeltaAngle(0, robot.transform.localEulerAngles.z); }
+
+	static int meters() { return UnityEngine.Object.FindObjectsOfType<Slider>().Count(s => s.gameObject.name == "lifeMeter(Clone)"); }
+
+	static GameObject create(planetScript planet, int index)
+	{
+		return (GameObject)typeof(planetScript).GetMethod("robotCreate", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(planet, new object[] { index });
+	}
+
+	[Fact]
+	public void spawnedRobot1PairFightsUntilOneBreaksAndItsPartsLand()
+	{
+		Host host = onPage1();
+		planetScript planet = host.planet.GetComponent<planetScript>();
+		host.Run("wait 5");
+		GameObject[] pair = GameObject.FindGameObjectsWithTag("robot1");
+		Assert.True(pair.Length >= 2);
+		Assert.All(pair, r => Assert.InRange(angle(r), -40.5f, 40.5f));
+		Assert.Equal(pair.Length, meters());
+		Assert.Empty(GameObject.FindGameObjectsWithTag("robot2"));
+
+		robot1 a = pair[0].GetComponent<robot1>(), b = pair[1].GetComponent<robot1>();
+		float lowest = 10;
+		int frames = 0;
+		while (a && b && frames++ < 60 * 60)
+		{
+			PlayerLoop.Frame();
+			lowest = Math.Min(lowest, Math.Min(a.life, b.life));
+		}
+		Assert.True(!a || !b, "one of the pair broke");
+		Assert.True(lowest <= 0);
+		Assert.Equal(GameObject.FindGameObjectsWithTag("robot1").Length, meters());
+
+		host.Run("wait 3");
+		Assert.True(planet.dropPartsLength >= 1);
+		GameObject[] landed = GameObject.FindGameObjectsWithTag("dropParts");
+		Assert.Equal(planet.dropPartsLength, landed.Length);
+		Assert.All(landed, p => Assert.InRange(p.transform.localPosition.y, 11.38f, 12.8f));
+		Assert.All(landed, p => Assert.StartsWith("dig_item1_", p.GetComponent<SpriteRenderer>().sprite.name));
+	}
+
+	[Fact]
+	public void writingModeStopsAllButRobot7WhichKeepsItsLifeAndBreaksIntoMoneyAndParts()
+	{
+		Host host = onPage1(() => PlayerPrefs.SetInt("ROBOT7_LIFE", 1234));
+		planetScript planet = host.planet.GetComponent<planetScript>();
+		host.Run("wait 4");
+		host.Run("key F1");
+		Assert.True(planet.writing);
+		host.Run("wait 2");
+		GameObject[] small = GameObject.FindGameObjectsWithTag("robot1");
+		float[] at = small.Select(angle).ToArray();
+		robot7 big = create(planet, 6).GetComponent<robot7>();
+		host.Run("wait 0.5");
+		Assert.Equal(1234f, big.life, 0);
+		float bigAt = angle(big.gameObject);
+		host.Run("wait 8");
+		Assert.Equal(at, small.Select(angle).ToArray());
+		Assert.Equal(small, GameObject.FindGameObjectsWithTag("robot1"));
+		Assert.NotEqual(bigAt, angle(big.gameObject));
+
+		// faded out alive: its life is kept, rounded up
+		big.life = 777.5f;
+		big.removeRobot();
+		host.Run("wait 1.2");
+		Assert.False(big);
+		Assert.Equal(778, PlayerPrefs.GetInt("ROBOT7_LIFE"));
+
+		big = create(planet, 6).GetComponent<robot7>();
+		host.Run("wait 0.5");
+		Assert.Equal(778f, big.life, 0);
+		int money = planet.money, parts = UnityEngine.Object.FindObjectsOfType<dropPartsScript>().Length;
+		big.life = 0;
+		host.Run("wait 0.4");
+		Assert.InRange(planet.money - money, 25000, 34999);
+		Assert.Equal(parts + 100, UnityEngine.Object.FindObjectsOfType<dropPartsScript>().Length);
+		Assert.Equal(planet.money.ToString(), planet.moneyLabel.text);
+		Assert.Equal(planet.money, PlayerPrefs.GetInt("MONEY2"));
+		Assert.Equal(0, PlayerPrefs.GetInt("ROBOT7_LIFE"));
+		host.Run("wait 1.2");
+		Assert.False(big);
+	}
+
+	[Fact]
+	public void robot7AreaDamageTicksEveryFifthSecond()
+	{
+		Host host = onPage1();
+		planetScript planet = host.planet.GetComponent<planetScript>();
+		GameObject big = create(planet, 6);
+		robot5 victim = create(planet, 4).GetComponent<robot5>();
+		List<float> hits = new List<float>();
+		float life = 300;
+		for (int f = 0; f < 61; f++)
+		{
+			victim.transform.localRotation = big.transform.localRotation;
+			PlayerLoop.Frame();
+			if (victim.life < life) { hits.Add(Time.time); Assert.Equal(30f, life - victim.life, 0); life = victim.life; }
+		}
+		Assert.InRange(hits.Count, 5, 6);
+		Assert.All(hits.Skip(1).Zip(hits, (later, earlier) => later - earlier), d => Assert.InRange(d, 0.19f, 0.22f));
+	}
+
+	[Fact]
+	public void missilesFlyBeforeTheyExplodeOnRobotsOrThePlanet()
+	{
+		// a robot 5 among the robot 1s
+		Host host = onPage1();
+		create(host.planet.GetComponent<planetScript>(), 4);
+		Dictionary<missileScript, float> born = new Dictionary<missileScript, float>(ReferenceEqualityComparer.Instance);
+		Dictionary<missileScript, float> ages = new Dictionary<missileScript, float>(ReferenceEqualityComparer.Instance);
+		for (int f = 0; f < 60 * 20; f++)
+		{
+			PlayerLoop.Frame();
+			foreach (missileScript m in UnityEngine.Object.FindObjectsOfType<missileScript>())
+				if (!born.ContainsKey(m)) born[m] = Time.time;
+			foreach (missileScript m in born.Keys.Where(m => !ages.ContainsKey(m)).ToList())
+				if (!m || !Scene.field<bool>(m, "run")) ages[m] = Time.time - born[m];
+		}
+		Assert.True(ages.Count >= 20);
+		Assert.All(ages.Values, a => Assert.InRange(a, 0.05f, 4.2f));
+		Assert.Contains(ages.Values, a => a < 3.9f);
+	}
+}
