@@ -100,23 +100,50 @@ public class RobotTests
 		Assert.False(big);
 	}
 
+	/// <summary>Times a bare target (life 300, a body tagged robot, no rival tag) kept at the attacker's angle plus offset loses damage.</summary>
+	static List<float> hits(GameObject attacker, float offset, float damage, int frames)
+	{
+		GameObject root = new GameObject("target"), body = new GameObject("body");
+		root.transform.SetParent(GameObject.FindWithTag("robotGroup").transform, false);
+		enemyClass target = root.AddComponent<enemyClass>();
+		target.life = 300;
+		body.tag = "robot";
+		body.transform.SetParent(root.transform, false);
+		body.transform.localPosition = new Vector3(0, 12.8f, 0);
+		CircleCollider2D c = body.AddComponent<CircleCollider2D>();
+		c.radius = 0.4f;
+		c.isTrigger = true;
+		List<float> at = new List<float>();
+		float life = 300;
+		for (int f = 0; f < frames; f++)
+		{
+			root.transform.localRotation = Quaternion.Euler(0, 0, attacker.transform.localEulerAngles.z + offset);
+			PlayerLoop.Frame();
+			if (target.life < life) { at.Add(Time.time); Assert.Equal(damage, life - target.life, 0); life = target.life; }
+		}
+		UnityEngine.Object.Destroy(root);
+		PlayerLoop.Frame();
+		return at;
+	}
+
 	[Fact]
-	public void robot7AreaDamageTicksEveryFifthSecond()
+	public void beamHitsEveryTenthAndRobot7AreaEveryFifthSecond()
 	{
 		Host host = onPage1();
 		planetScript planet = host.planet.GetComponent<planetScript>();
 		GameObject big = create(planet, 6);
-		robot5 victim = create(planet, 4).GetComponent<robot5>();
-		List<float> hits = new List<float>();
-		float life = 300;
-		for (int f = 0; f < 61; f++)
-		{
-			victim.transform.localRotation = big.transform.localRotation;
-			PlayerLoop.Frame();
-			if (victim.life < life) { hits.Add(Time.time); Assert.Equal(30f, life - victim.life, 0); life = victim.life; }
-		}
-		Assert.InRange(hits.Count, 5, 6);
-		Assert.All(hits.Skip(1).Zip(hits, (later, earlier) => later - earlier), d => Assert.InRange(d, 0.19f, 0.22f));
+		List<float> area = hits(big, 0, 30, 61);
+		Assert.InRange(area.Count, 5, 6);
+		Assert.All(area.Skip(1).Zip(area, (later, earlier) => later - earlier), d => Assert.InRange(d, 0.19f, 0.22f));
+		UnityEngine.Object.Destroy(big);
+		PlayerLoop.Frame();
+
+		// robot 4 opens its beam 2 s in, towards its body's right, about 6 units long
+		float start = Time.time;
+		List<float> beam = hits(create(planet, 3), -28, 3, 60 * 4);
+		Assert.InRange(beam.Count, 15, 21);
+		Assert.InRange(beam[0] - start, 2f, 2.4f);
+		Assert.All(beam.Skip(1).Zip(beam, (later, earlier) => later - earlier), d => Assert.InRange(d, 0.09f, 0.12f));
 	}
 
 	[Fact]
@@ -138,5 +165,24 @@ public class RobotTests
 		Assert.True(ages.Count >= 20);
 		Assert.All(ages.Values, a => Assert.InRange(a, 0.05f, 4.2f));
 		Assert.Contains(ages.Values, a => a < 3.9f);
+	}
+
+	[Fact]
+	public void creatureWalksWithin25DegreesAndPauses()
+	{
+		Host host = onPage1();
+		Transform me = GameObject.Find("me").transform;
+		for (int s = 0; s < 90 && Mathf.Abs(angle(me.gameObject)) > 25; s++) host.Run("wait 1");
+		float last = angle(me.gameObject), longest = 0, still = 0;
+		for (int f = 0; f < 60 * 60; f++)
+		{
+			PlayerLoop.Frame();
+			float now = angle(me.gameObject);
+			Assert.InRange(now, -25.5f, 25.5f);
+			still = now == last ? still + Time.deltaTime : 0;
+			longest = Math.Max(longest, still);
+			last = now;
+		}
+		Assert.True(longest > 0.5f, "it paused");
 	}
 }
