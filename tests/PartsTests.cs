@@ -23,14 +23,15 @@ public class PartsTests
 		Host host = onPage1();
 		planetScript planet = host.planet.GetComponent<planetScript>();
 		for (int s = 0; s < 60 && planet.dropPartsLength == 0; s++) host.Run("wait 1");
-		GameObject part = landed()[0];
+		GameObject[] before = landed();
+		GameObject part = before[0];
 		Vector3 at = Camera.main.WorldToScreenPoint(part.transform.position);
-		int money = planet.money, count = planet.dropPartsLength;
+		int money = planet.money;
 
 		host.Run(FormattableString.Invariant($"tap {at.x} {at.y}"));
 		Assert.Equal("Finish", part.tag);
-		int flung = count - planet.dropPartsLength;
-		Assert.InRange(flung, 1, count);
+		int flung = before.Count(p => p.tag == "Finish");
+		Assert.InRange(flung, 1, before.Length);
 		Assert.Equal(money, planet.money);
 		Assert.True(part.transform.localPosition.y > 11.4f);
 

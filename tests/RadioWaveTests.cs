@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -29,7 +30,8 @@ public class RadioWaveTests
 			robot7 giant = Assert.Single(Object.FindObjectsOfType<robot7>());
 			Assert.InRange(giant.life, 1, 12345);
 			Assert.Equal(90, giant.damageValue);
-			Assert.All(Object.FindObjectsOfType<robot1>(), r => Assert.Equal(6, r.damageValue));
+			// a robot1 spawned in the last frame has not had its first Update yet
+			Assert.All(Object.FindObjectsOfType<robot1>().Where(r => Scene.field<Slider>(r, "lifeMeter") != null), r => Assert.Equal(6, r.damageValue));
 			host.Run("wait 2");
 			Assert.InRange(GameObject.Find("wave0").transform.localScale.x, 1.5f, 15f);
 			host.Run("wait 23");

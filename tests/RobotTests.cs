@@ -129,6 +129,8 @@ public class RobotTests
 	[Fact]
 	public void beamHitsEveryTenthAndRobot7AreaEveryFifthSecond()
 	{
+		// a fixed draw: the beam faces the target only while robot 4's rival keeps it turned that way
+		UnityEngine.Random.InitState(7);
 		Host host = onPage1();
 		planetScript planet = host.planet.GetComponent<planetScript>();
 		GameObject big = create(planet, 6);

@@ -70,10 +70,11 @@ public class StartTests
 
 		host.Run("wait 0.1");
 		cloudKeepMove[] clouds = host.planet.GetComponentsInChildren<cloudKeepMove>();
-		float[] angles = clouds.Select(c => c.transform.localEulerAngles.z).OrderBy(a => a).ToArray();
+		// the turn so far, unwrapped: a cloud just short of 360 may already have passed it
+		float[] angles = clouds.Select(c => c.rotate).OrderBy(a => a).ToArray();
 		Assert.InRange(clouds.Length, 30, 52);
 		Assert.InRange(angles.First(), 0f, 3f);
-		Assert.InRange(angles.Last(), 345f, 360f);
+		Assert.InRange(angles.Last(), 345f, 361f);
 		Assert.All(angles.Zip(angles.Skip(1), (a, b) => b - a), gap => Assert.InRange(gap, 6.9f, 12.1f));
 		float[] before = clouds.Select(c => c.rotate).ToArray();
 		host.Run("wait 1");
