@@ -6,21 +6,12 @@ using Xunit;
 /// <summary>Job 5: parts land, a tap flings one and it pays; the money label and MONEY2 follow.</summary>
 public class PartsTests
 {
-	static Host onPage1(Action save = null)
-	{
-		Host host = Scene.start(Scene.savedFolder(() => { PlayerPrefs.SetInt("ID", 1); save?.Invoke(); }));
-		host.Run("call planet startButton");
-		host.Run("wait 2");
-		host.Run("call planet transit 1");
-		return host;
-	}
-
 	static GameObject[] landed() { return GameObject.FindGameObjectsWithTag("dropParts"); }
 
 	[Fact]
 	public void tapOnLandedPartFlingsItAndPaysWithinThreeSeconds()
 	{
-		Host host = onPage1();
+		Host host = Scene.onPage1();
 		planetScript planet = host.planet.GetComponent<planetScript>();
 		for (int s = 0; s < 60 && planet.dropPartsLength == 0; s++) host.Run("wait 1");
 		GameObject[] before = landed();
@@ -46,7 +37,7 @@ public class PartsTests
 	public void bandPaysAtOnceOtherwiseThreeSecondsAndOver200LandedTheSurplusGoes()
 	{
 		// an hour away: the start drops as many parts as fit, 200
-		Host host = onPage1(() => PlayerPrefs.SetString("PAUSE_TIME", UnbiasedTime.Instance.Now().AddHours(-1).ToString()));
+		Host host = Scene.onPage1(() => PlayerPrefs.SetString("PAUSE_TIME", UnbiasedTime.Instance.Now().AddHours(-1).ToString()));
 		planetScript planet = host.planet.GetComponent<planetScript>();
 		host.Run("wait 3");
 		Assert.Equal(200, planet.dropPartsLength);

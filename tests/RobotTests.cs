@@ -8,15 +8,6 @@ using Xunit;
 /// <summary>Job 4: robots spawn, fight, break into parts; robot 7 and writing mode.</summary>
 public class RobotTests
 {
-	static Host onPage1(Action save = null)
-	{
-		Host host = Scene.start(Scene.savedFolder(() => { PlayerPrefs.SetInt("ID", 1); save?.Invoke(); }));
-		host.Run("call planet startButton");
-		host.Run("wait 2");
-		host.Run("call planet transit 1");
-		return host;
-	}
-
 	static float angle(GameObject robot) { return Mathf.DeltaAngle(0, robot.transform.localEulerAngles.z); }
 
 	static int meters() { return UnityEngine.Object.FindObjectsOfType<Slider>().Count(s => s.gameObject.name == "lifeMeter(Clone)"); }
@@ -29,7 +20,7 @@ public class RobotTests
 	[Fact]
 	public void spawnedRobot1PairFightsUntilOneBreaksAndItsPartsLand()
 	{
-		Host host = onPage1();
+		Host host = Scene.onPage1();
 		planetScript planet = host.planet.GetComponent<planetScript>();
 		host.Run("wait 5");
 		GameObject[] pair = GameObject.FindGameObjectsWithTag("robot1");
@@ -61,7 +52,7 @@ public class RobotTests
 	[Fact]
 	public void writingModeStopsAllButRobot7WhichKeepsItsLifeAndBreaksIntoMoneyAndParts()
 	{
-		Host host = onPage1(() => PlayerPrefs.SetInt("ROBOT7_LIFE", 1234));
+		Host host = Scene.onPage1(() => PlayerPrefs.SetInt("ROBOT7_LIFE", 1234));
 		planetScript planet = host.planet.GetComponent<planetScript>();
 		host.Run("wait 4");
 		host.Run("key F1");
@@ -131,7 +122,7 @@ public class RobotTests
 	{
 		// a fixed draw: the beam faces the target only while robot 4's rival keeps it turned that way
 		UnityEngine.Random.InitState(7);
-		Host host = onPage1();
+		Host host = Scene.onPage1();
 		planetScript planet = host.planet.GetComponent<planetScript>();
 		GameObject big = create(planet, 6);
 		List<float> area = hits(big, 0, 30, 61);
@@ -152,7 +143,7 @@ public class RobotTests
 	public void missilesFlyBeforeTheyExplodeOnRobotsOrThePlanet()
 	{
 		// a robot 5 among the robot 1s
-		Host host = onPage1();
+		Host host = Scene.onPage1();
 		create(host.planet.GetComponent<planetScript>(), 4);
 		Dictionary<missileScript, float> born = new Dictionary<missileScript, float>(ReferenceEqualityComparer.Instance);
 		Dictionary<missileScript, float> ages = new Dictionary<missileScript, float>(ReferenceEqualityComparer.Instance);
@@ -172,7 +163,7 @@ public class RobotTests
 	[Fact]
 	public void creatureWalksWithin25DegreesAndPauses()
 	{
-		Host host = onPage1();
+		Host host = Scene.onPage1();
 		Transform me = GameObject.Find("me").transform;
 		for (int s = 0; s < 90 && Mathf.Abs(angle(me.gameObject)) > 25; s++) host.Run("wait 1");
 		float last = angle(me.gameObject), longest = 0, still = 0;

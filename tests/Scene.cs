@@ -28,6 +28,16 @@ public static class Scene
 
 	public static Host start(string folder = null) { return new Host(folder ?? freshFolder()); }
 
+	/// <summary>A later run (no first-run guide) past the title, on page 1 where the robots fight.</summary>
+	public static Host onPage1(Action save = null)
+	{
+		Host host = start(savedFolder(() => { PlayerPrefs.SetInt("ID", 1); save?.Invoke(); }));
+		host.Run("call planet startButton");
+		host.Run("wait 2");
+		host.Run("call planet transit 1");
+		return host;
+	}
+
 	public static T field<T>(object target, string name)
 	{
 		return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
