@@ -341,7 +341,6 @@ public static class PlanetScene
 			missileScript s = add<missileScript>(m);
 			s.smoke = blank("smoke");
 			s.smokeObject = smoke;
-			s.lifeMeterPrefab = null;
 			return m;
 		});
 	}

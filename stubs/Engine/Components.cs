@@ -11,7 +11,6 @@ namespace UnityEngine
 	public sealed class Camera : Behaviour
 	{
 		public float orthographicSize = 5f;
-		public bool orthographic = true;
 		public Rect rect = new Rect(0, 0, 1, 1);
 		static Camera mainCamera;
 
@@ -57,10 +56,7 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1f;
-		public float pitch = 1f;
 		public bool loop;
-		public bool playOnAwake;
-		public bool mute;
 		[NonSerialized] public int playCount;
 		[NonSerialized] bool playing;
 		[NonSerialized] bool paused;
@@ -75,10 +71,8 @@ namespace UnityEngine
 			}
 		}
 		public void Play() { playing = true; paused = false; startedAt = Time.time; playCount++; }
-		public void PlayOneShot(AudioClip c, float volumeScale = 1f) { playCount++; }
 		public void Stop() { playing = false; paused = false; }
 		public void Pause() { if (playing) paused = true; }
-		public void UnPause() { paused = false; }
 	}
 
 	public sealed class Sprite : Object
@@ -91,15 +85,12 @@ namespace UnityEngine
 		{
 			return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture == null ? string.Empty : texture.name };
 		}
-		public Rect textureRect { get { return rect; } }
 	}
 
 	public sealed class SpriteRenderer : Behaviour
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
-		public int sortingOrder;
 	}
 
 	public class TextAsset : Object
@@ -134,8 +125,6 @@ namespace UnityEngine
 		}
 		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
 		public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
-		public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
-		public void SetPixel(int x, int y, Color c) { pixels[y * width + x] = c; }
 		public void Apply() { }
 
 		/// <summary>Reads the screen into the texture: the renderer stand-in's screen is blank (white).</summary>
@@ -191,12 +180,9 @@ namespace UnityEngine
 	public sealed class CanvasGroup : Behaviour
 	{
 		public float alpha = 1f;
-		public bool interactable = true;
-		public bool blocksRaycasts = true;
 	}
 
 	public sealed class Canvas : Behaviour
 	{
-		public int sortingOrder;
 	}
 }

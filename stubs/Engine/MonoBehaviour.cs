@@ -76,7 +76,6 @@ namespace UnityEngine
 		[NonSerialized] internal bool awoken, started;
 		[NonSerialized] internal Action update;
 
-		public static void print(object message) { Debug.Log(message); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return start(routine, null); }
 		public Coroutine StartCoroutine(string methodName, object value = null)
@@ -101,7 +100,6 @@ namespace UnityEngine
 		public void Invoke(string methodName, float time) { PlayerLoop.invokes.Add(new PlayerLoop.Invocation { owner = this, method = methodName, at = Time.time + time, frame = Time.frameCount + 1 }); }
 		public void CancelInvoke(string methodName) { PlayerLoop.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName); }
 		public void CancelInvoke() { PlayerLoop.invokes.RemoveAll(i => i.owner == (object)this); }
-		public bool IsInvoking(string methodName) { return PlayerLoop.invokes.Exists(i => i.owner == (object)this && i.method == methodName); }
 
 		static readonly Dictionary<(Type, string), MethodInfo[]> methodCache = new Dictionary<(Type, string), MethodInfo[]>();
 

@@ -37,7 +37,6 @@ namespace UnityEngine
 			if (!alive(obj)) return;
 			PlayerLoop.queueDestroy(obj, t);
 		}
-		public static void DestroyImmediate(Object obj) { if (alive(obj)) PlayerLoop.destroyNow(obj); }
 
 		/// <summary>Live components of that type in the scene.</summary>
 		public static T[] FindObjectsOfType<T>() where T : Component
@@ -98,7 +97,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy { get { return active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public void SetActive(bool value)
 		{
@@ -167,7 +165,6 @@ namespace UnityEngine
 		static string path(GameObject o) { return o.transform.parent == null ? o.name : path(o.transform.parent.gameObject) + "/" + o.name; }
 		// the tag is compared first: it is cheaper than walking the parents for activeInHierarchy
 		public static GameObject FindWithTag(string tag) { return PlayerLoop.objects.FirstOrDefault(o => o.tag == tag && !o.destroyed && o.activeInHierarchy); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return PlayerLoop.objects.Where(o => o.tag == tag && !o.destroyed && o.activeInHierarchy).ToArray(); }
 	}
 }

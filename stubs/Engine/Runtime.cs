@@ -18,7 +18,6 @@ namespace UnityEngine
 		/// <summary>Kept in double: the clock runs on across restarts and fast-forwards, where a float would lose the frame step.</summary>
 		internal static double realtime;
 		public static float timeScale = 1f;
-		public static float fixedDeltaTime = 0.02f;
 		public static int frameCount { get; private set; }
 
 		/// <summary>A restart: game time starts over; real time runs on, as the phone's clock does.</summary>
@@ -39,7 +38,6 @@ namespace UnityEngine
 	{
 		public TouchPhase phase;
 		public Vector2 position;
-		public int fingerId;
 	}
 
 	/// <summary>Mouse and keys from the host: each queued input takes one frame.</summary>
@@ -57,11 +55,7 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) { return button == 0 && held; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-		public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
 		public static bool GetButtonDown(string name) { return GetKeyDown(button(name)); }
-		public static bool GetButton(string name) { return GetKey(button(name)); }
-		public static bool GetButtonUp(string name) { return GetKeyUp(button(name)); }
 		static KeyCode button(string name)
 		{
 			switch (name)
@@ -120,8 +114,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.WriteLine(message == null ? "Null" : message.ToString()); }
-		public static void LogWarning(object message) { Log(message); }
-		public static void LogError(object message) { Log(message); }
 	}
 
 	public static class PlayerPrefs
@@ -154,9 +146,6 @@ namespace UnityEngine
 		{
 			return values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
 		}
-		public static bool HasKey(string key) { return values.ContainsKey(key); }
-		public static void DeleteKey(string key) { values.Remove(key); }
-		public static void DeleteAll() { values.Clear(); }
 	}
 
 	/// <summary>Assets by path: text files from the Resources folder beside the program, and what the host registers.</summary>
@@ -175,7 +164,6 @@ namespace UnityEngine
 			if (found != null || (typeof(T) != typeof(TextAsset) && typeof(T) != typeof(Object))) return found;
 			return text(path) as T;
 		}
-		public static Object Load(string path) { return Load<Object>(path); }
 		public static T[] LoadAll<T>(string path) where T : Object
 		{
 			return registered.Where(r => r.path == path || r.path.StartsWith(path.TrimEnd('/') + "/")).Select(r => r.asset).OfType<T>().ToArray();
@@ -195,11 +183,10 @@ namespace UnityEngine
 	{
 		static readonly string[] layers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "back", "front", "foremost", "AddImage", "Back", "Tachie" };
 		public static int NameToLayer(string layerName) { return Array.IndexOf(layers, layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < layers.Length ? layers[layer] : string.Empty; }
 	}
 
 	/// <summary>Device stand-in for the Android Java bridge: prints each call.</summary>
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
 		string className;
 		public static List<string> calls = new List<string>();
@@ -210,7 +197,6 @@ namespace UnityEngine
 			calls.Add(line);
 			Debug.Log(line);
 		}
-		public void Dispose() { }
 	}
 }
 
@@ -225,6 +211,5 @@ namespace UnityEngine.SceneManagement
 			lastLoaded = sceneName;
 			UnityEngine.Debug.Log("[scene] LoadScene " + sceneName);
 		}
-		public static void LoadScene(int index) { LoadScene(index.ToString()); }
 	}
 }

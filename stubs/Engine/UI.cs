@@ -16,11 +16,9 @@ namespace UnityEngine.Events
 		List<(Object target, string method, object arg)> persistent = new List<(Object, string, object)>();
 
 		public void AddListener(UnityAction call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
 		public void RemoveAllListeners() { listeners.Clear(); }
 		/// <summary>Host: a listener wired in the scene, as the inspector does.</summary>
 		public void AddPersistentListener(Object target, string method, object arg = null) { persistent.Add((target, method, arg)); }
-		public int listenerCount { get { return listeners.Count + persistent.Count; } }
 
 		public void Invoke()
 		{
@@ -73,7 +71,6 @@ namespace UnityEngine.UI
 	public abstract class Graphic : Behaviour
 	{
 		public Color color = Color.white;
-		public bool raycastTarget = true;
 		public RectTransform rectTransform
 		{
 			get { return transform as RectTransform ?? gameObject.AddComponent<RectTransform>(); }
@@ -83,20 +80,16 @@ namespace UnityEngine.UI
 	public class Text : Graphic
 	{
 		public string text = string.Empty;
-		public int fontSize = 14;
 	}
 
 	public class Image : Graphic
 	{
 		public Sprite sprite;
-		public float fillAmount = 1f;
 		public bool preserveAspect;
-		public Image() { }
 	}
 
 	public class Selectable : Behaviour
 	{
-		public bool interactable = true;
 	}
 
 	public class Button : Selectable
