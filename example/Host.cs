@@ -30,7 +30,7 @@ public class Host
 			case "key": Input.QueueKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); frames(); break;
 			case "tap": Input.QueuePointer(point(w, 1), 0); Input.QueuePointer(point(w, 1), 2); frames(); break;
 			case "drag": drag(point(w, 1), point(w, 3)); break;
-			case "flick": flick(point(w, 1), point(w, 3)); break;
+			case "flick": drag(point(w, 1), point(w, 3), true); break;
 			case "wait": PlayerLoop.Run(float.Parse(w[1], CultureInfo.InvariantCulture)); break;
 			case "pause": PlayerLoop.Pause(true); break;
 			case "resume": PlayerLoop.Pause(false); PlayerLoop.Frame(); break;
@@ -54,21 +54,12 @@ public class Host
 		PlayerLoop.Frame();
 	}
 
-	static void drag(Vector2 from, Vector2 to)
+	/// <summary>A drag in 10 steps; a flick's finger lifts while still moving: the release comes one step on from the last move.</summary>
+	static void drag(Vector2 from, Vector2 to, bool flick = false)
 	{
 		const int steps = 10;
 		Input.QueuePointer(from, 0);
-		for (int i = 1; i <= steps; i++) Input.QueuePointer(from + (to - from) * ((float)i / steps), 1);
-		Input.QueuePointer(to, 2);
-		frames();
-	}
-
-	/// <summary>A drag whose finger lifts while still moving: the release comes one step on from the last move.</summary>
-	static void flick(Vector2 from, Vector2 to)
-	{
-		const int steps = 10;
-		Input.QueuePointer(from, 0);
-		for (int i = 1; i < steps; i++) Input.QueuePointer(from + (to - from) * ((float)i / steps), 1);
+		for (int i = 1; i < steps || (i == steps && !flick); i++) Input.QueuePointer(from + (to - from) * ((float)i / steps), 1);
 		Input.QueuePointer(to, 2);
 		frames();
 	}

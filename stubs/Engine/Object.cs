@@ -41,7 +41,7 @@ namespace UnityEngine
 		/// <summary>Live components of that type in the scene.</summary>
 		public static T[] FindObjectsOfType<T>() where T : Component
 		{
-			return PlayerLoop.objects.Where(o => !o.destroyed && o.activeInHierarchy).SelectMany(o => o.GetComponents<T>()).ToArray();
+			return GameObject.live().SelectMany(o => o.GetComponents<T>()).ToArray();
 		}
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
@@ -156,7 +156,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour b in GetComponents<MonoBehaviour>()) b.callByName(methodName, value, true);
 		}
 
-		static IEnumerable<GameObject> live() { return PlayerLoop.objects.Where(o => !o.destroyed && o.activeInHierarchy); }
+		internal static IEnumerable<GameObject> live() { return PlayerLoop.objects.Where(o => !o.destroyed && o.activeInHierarchy); }
 		public static GameObject Find(string name)
 		{
 			if (name.Contains("/")) return live().FirstOrDefault(o => path(o) == name.TrimStart('/') || path(o).EndsWith("/" + name));
