@@ -358,6 +358,8 @@ public class scenarioScript : MonoBehaviour
     public void scenarioStop(bool re = true)
     {
         buttonEnabled = false;
+        skipStop();
+        autoStop();
         if(display != null)
         {
             StopCoroutine(display);
@@ -1580,6 +1582,12 @@ public class scenarioScript : MonoBehaviour
     /// </summary>
     public void optionSetup()
     {
+        if(skip || auto)
+        {
+            skipStop();
+            autoStop();
+            return;
+        }
         if(backCount != 1)
         {
             if(displayCount == 0)
@@ -2622,7 +2630,10 @@ public class scenarioScript : MonoBehaviour
             }
 
             yield return new WaitForSeconds(1f);
-            mainButton();
+            if(auto)
+            {
+                mainButton();
+            }
         }
     }
 

@@ -162,4 +162,29 @@ public class VoiceTests
 		tap(host, 1.2f);
 		Assert.Single(shownVoices());
 	}
+
+	[Fact]
+	public void skipAndAutoEndWithTheVoiceOrATapOnTheOptionButton()
+	{
+		Host host = withVoices("\u3044\u3061@\u306b@\u3055\u3093#\u3088\u3093@\u3054@\u308d\u304f@\u306a\u306a#");
+		scenarioScript s = GameObject.FindWithTag("Canvas").GetComponent<scenarioScript>();
+		Text main = host.planet.GetComponent<planetScript>().mainText[0];
+		host.Run("click voiceButton(Clone) 0");
+		host.Run("wait 2");
+		host.Run("call Canvas skipButton");
+		host.Run("wait 3");
+		host.Run("click voiceButton(Clone) 1");
+		host.Run("wait 2.5");
+		Assert.Equal("\u3088\u3093", main.text);
+		Assert.Equal(1f, s.optionButton.transform.localScale.x);
+
+		host.Run("call Canvas autoButton");
+		host.Run("wait 1.6");
+		Assert.Equal("\u3054", main.text);
+		host.Run("call Canvas optionSetup");
+		host.Run("wait 4");
+		Assert.Equal("\u3054", main.text);
+		Assert.Equal(0, Scene.field<int>(s, "optionCount"));
+		Assert.Equal(1f, s.optionButton.transform.localScale.x);
+	}
 }
