@@ -1267,7 +1267,7 @@ public class planetScript : publicAction {
 				bool itemEnabled = false;
 				// An item button is full brightness only when it is affordable and not at max
 				// level, shown by a price of -1.
-				if(itemPrice[count] != -1 && itemPrice[count] < money) itemEnabled = true;
+				if(itemPrice[count] != -1 && itemPrice[count] <= money) itemEnabled = true;
 				if(itemAlphaCondition[count] != itemEnabled){
 					float alpha = itemEnabled ? 1 : 0.7f;
 					fade(itemButtonObject[count],0,alpha,0,false);
@@ -1667,6 +1667,7 @@ public class planetScript : publicAction {
 		tex.Apply();
         byte[] pngData = tex.EncodeToPNG ();
         System.IO.File.WriteAllBytes (imagePath, pngData);
+		Destroy(tex);
     }
 
 	public void requestBanner(){
@@ -1706,8 +1707,8 @@ public class planetScript : publicAction {
 	void requestInterstitial(){
 		if(adsless) return;
 		string adUnitId = "YOUR_INTERSTITIAL_AD_UNIT_ID";
-		// Only an interstitial that has been shown is destroyed before a new one is loaded.
-		if(isInterstitialClose) interstitial.Destroy();
+		// The previous interstitial, shown or not, is destroyed before a new one is loaded.
+		if(interstitial != null) interstitial.Destroy();
 		interstitial = new GoogleMobileAds.Api.InterstitialAd(adUnitId);
 		GoogleMobileAds.Api.AdRequest.Builder builder = new GoogleMobileAds.Api.AdRequest.Builder();
 		GoogleMobileAds.Api.AdRequest request = builder.Build();
