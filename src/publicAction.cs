@@ -277,21 +277,21 @@ public class publicAction : MonoBehaviour {
     IEnumerator rotateBySetup(GameObject obj, float moveRotate, float duration, bool loop, AnimationCurve curve) {
         if (obj) {
             AnimationCurve Curve = (curve != null) ? curve : nomalAnimationCurve;
-            float rotateByStartTime = Time.time;
-            float initRotate = obj.transform.localEulerAngles.z;
-            if (duration != 0) {
-                while (Time.time - rotateByStartTime <= duration) {
-                    float rotate = initRotate + moveRotate * Curve.Evaluate((Time.time - rotateByStartTime) / duration);
-                    obj.transform.localRotation = Quaternion.Euler(0, 0, rotate);
-                    yield return 0;
+            // With loop set, the same rotation starts again from the angle just reached, in this
+            // same coroutine, so the handle rotateBy returns stops it.
+            do {
+                float rotateByStartTime = Time.time;
+                float initRotate = obj.transform.localEulerAngles.z;
+                if (duration != 0) {
+                    while (Time.time - rotateByStartTime <= duration) {
+                        float rotate = initRotate + moveRotate * Curve.Evaluate((Time.time - rotateByStartTime) / duration);
+                        obj.transform.localRotation = Quaternion.Euler(0, 0, rotate);
+                        yield return 0;
+                    }
                 }
-            }
-            float resultRotate = initRotate + moveRotate;
-            obj.transform.localRotation = Quaternion.Euler(0, 0, resultRotate);
-            // With loop set, the same rotation starts again from the angle just reached.
-            if (loop) {
-                rotateBy(obj, moveRotate, duration, loop);
-            }
+                float resultRotate = initRotate + moveRotate;
+                obj.transform.localRotation = Quaternion.Euler(0, 0, resultRotate);
+            } while (loop && obj);
         }
     }
 

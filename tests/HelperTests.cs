@@ -69,6 +69,21 @@ public class HelperTests
 	}
 
 	[Fact]
+	public void loopingTurnStopsWithTheHandleItReturned()
+	{
+		Host host = Scene.start();
+		planetScript p = host.planet.GetComponent<planetScript>();
+		GameObject g = new GameObject("g");
+		Coroutine turn = p.rotateBy(g, 90, 0.2f, true);
+		PlayerLoop.Run(0.5f);
+		Assert.NotEqual(0f, g.transform.localEulerAngles.z);
+		p.StopCoroutine(turn);
+		float at = g.transform.localEulerAngles.z;
+		PlayerLoop.Run(0.5f);
+		Assert.Equal(at, g.transform.localEulerAngles.z);
+	}
+
+	[Fact]
 	public void audioFadesEndOnTheirVolumeAndBgmFadeStopsThenPlaysTheNextClip()
 	{
 		Host host = Scene.start();
