@@ -36,13 +36,14 @@ public class robot4Beam : enemyClass {
 	}
 
 	/// <summary>
-	/// Deals damageValue every 0.1 s until the slot is cleared on exit or the object is destroyed.
+	/// Deals damageValue every 0.1 s until the slot is cleared on exit, refilled, or the object is destroyed.
 	/// </summary>
 	IEnumerator attack (int index) {
 
-		enemyClass target = targets [index].GetComponentInParent <enemyClass> ();
+		GameObject obj = targets [index];
+		enemyClass target = obj.GetComponentInParent <enemyClass> ();
 		
-		while (targets [index] != null) {
+		while (targets [index] != null && targets [index] == obj) {
 			
 			target.life -= damageValue;
 			yield return new WaitForSeconds (0.1f);

@@ -165,10 +165,11 @@ public class robot7 : enemyClass {
 	
 	IEnumerator attack(int index){
 		// The enemyClass is looked up in parents because the collider can sit on a child. The loop
-		// hits every 0.2 s until the slot is cleared on exit or the object is destroyed.
-		enemyClass target = targets[index].GetComponentInParent<enemyClass>();
+		// hits every 0.2 s until the slot is cleared on exit, refilled, or the object is destroyed.
+		GameObject obj = targets[index];
+		enemyClass target = obj.GetComponentInParent<enemyClass>();
 		
-		while(targets[index] != null){
+		while(targets[index] != null && targets[index] == obj){
 			target.life -= damageValue;
 			yield return new WaitForSeconds(0.2f);
 			

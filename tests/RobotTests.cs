@@ -139,6 +139,62 @@ public class RobotTests
 		Assert.All(beam.Skip(1).Zip(beam, (later, earlier) => later - earlier), d => Assert.InRange(d, 0.09f, 0.12f));
 	}
 
+	/// <summary>A bare target (life 300, a body tagged robot at bodyAt) under parent.</summary>
+	static enemyClass bare(Transform parent, Vector3 bodyAt)
+	{
+		GameObject root = new GameObject("target"), body = new GameObject("body");
+		root.transform.SetParent(parent, false);
+		enemyClass target = root.AddComponent<enemyClass>();
+		target.life = 300;
+		body.tag = "robot";
+		body.transform.SetParent(root.transform, false);
+		body.transform.localPosition = bodyAt;
+		CircleCollider2D c = body.AddComponent<CircleCollider2D>();
+		c.radius = 0.4f;
+		c.isTrigger = true;
+		return target;
+	}
+
+	/// <summary>Life a target loses in the second after it leaves the attacker's trigger, just after a hit, while another takes its slot the next frame.</summary>
+	static float lostAfterLeaving(Transform attacker, Vector3 inside)
+	{
+		Vector3 away = new Vector3(0, 100, 0);
+		enemyClass left = bare(attacker, inside), next = bare(attacker, inside);
+		next.transform.localPosition = away;
+		PlayerLoop.Run(0.5f);
+		float life = left.life;
+		for (int f = 0; f < 60 && left.life == life; f++) PlayerLoop.Frame();
+		Assert.True(left.life < life);
+		left.transform.localPosition = away;
+		PlayerLoop.Frame();
+		next.transform.localPosition = Vector3.zero;
+		PlayerLoop.Frame();
+		life = left.life;
+		PlayerLoop.Run(1);
+		Assert.True(next.life < 300);
+		return life - left.life;
+	}
+
+	[Fact]
+	public void beamAndRobot7AreaStopHittingARobotThatLeftWhenAnotherTakesItsSlot()
+	{
+		// fixed draws here and below: the game's Random is shared with the tests that follow
+		UnityEngine.Random.InitState(7);
+		Host host = Scene.onPage1();
+		GameObject beam = new GameObject("beam");
+		beam.transform.position = new Vector3(500, 0, 0);
+		CircleCollider2D c = beam.AddComponent<CircleCollider2D>();
+		c.radius = 1;
+		c.isTrigger = true;
+		beam.AddComponent<robot4Beam>().me = beam;
+		Assert.Equal(0f, lostAfterLeaving(beam.transform, Vector3.zero));
+
+		// robot 7 kept away from the fight
+		GameObject big = create(host.planet.GetComponent<planetScript>(), 6);
+		big.transform.localPosition = new Vector3(-500, 0, 0);
+		Assert.Equal(0f, lostAfterLeaving(big.transform, new Vector3(0, 12.8f, 0)));
+	}
+
 	[Fact]
 	public void missilesFlyBeforeTheyExplodeOnRobotsOrThePlanet()
 	{
