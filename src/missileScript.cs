@@ -47,8 +47,9 @@ public class missileScript : enemyClass {
 			return;
 
 		// Speed grows by addSpeed per frame plus the frame time, so at 60 fps about 0.047 per
-		// frame; maxSpeed is assigned but this line never clamps to it.
+		// frame, up to maxSpeed.
 		speed += addSpeed + Time.deltaTime;
+		speed = (speed > maxSpeed) ? maxSpeed : speed;
 
 		// 이동
 		float x = speed * Mathf.Cos(transform.localEulerAngles.z * Mathf.PI / 180);

@@ -139,7 +139,7 @@ public class robot4 : enemyClass {
 		lifeMeterDisplay (0f, 0.7f, robot);
 		
 		// Only the beam's damage changes, set from this robot's own damageValue of 3. That gives 9
-		// during the song and 1 afterwards, because 3/3 is integer division.
+		// during the song and 3 afterwards.
 		if (song != planet.song) {
 			
 			song = planet.song;
@@ -153,7 +153,7 @@ public class robot4 : enemyClass {
 				
 				maxSpeed /= 3f;
 				addSpeed /= 3f;
-				beamScript.damageValue = damageValue / 3;
+				beamScript.damageValue = damageValue;
 			}
 		}
 

@@ -196,6 +196,32 @@ public class RobotTests
 	}
 
 	[Fact]
+	public void beamDealsItsThreeAgainAfterTheSongAndMissilesKeepToTheirTopSpeed()
+	{
+		UnityEngine.Random.InitState(7);
+		Host host = Scene.onPage1();
+		planetScript planet = host.planet.GetComponent<planetScript>();
+		robot4Beam beam = create(planet, 3).GetComponentInChildren<robot4Beam>();
+		host.Run("wait 0.2");
+		planet.song = true;
+		host.Run("wait 0.2");
+		Assert.Equal(9, beam.damageValue);
+		planet.song = false;
+		host.Run("wait 0.2");
+		Assert.Equal(3, beam.damageValue);
+
+		create(planet, 4);
+		float fastest = 0;
+		for (int f = 0; f < 60 * 10; f++)
+		{
+			PlayerLoop.Frame();
+			foreach (missileScript m in UnityEngine.Object.FindObjectsOfType<missileScript>())
+				fastest = Math.Max(fastest, Scene.field<float>(m, "speed"));
+		}
+		Assert.Equal(1.5f, fastest);
+	}
+
+	[Fact]
 	public void missilesFlyBeforeTheyExplodeOnRobotsOrThePlanet()
 	{
 		// a robot 5 among the robot 1s
