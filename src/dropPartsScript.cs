@@ -48,6 +48,7 @@ public class dropPartsScript : MonoBehaviour
         // destroyed, whether landed or not.
         if (60f< transform.localEulerAngles.z && transform.localEulerAngles.z< 100f) {
             colect();
+            return;
         }
         
 

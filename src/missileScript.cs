@@ -154,6 +154,7 @@ public class missileScript : enemyClass {
 	} 
 
 	void OnTriggerEnter2D(Collider2D col) {
+		if (!once) return;
 		if (col.tag == "robot") {
 			if (col.gameObject == me)
 				return;
@@ -200,6 +201,7 @@ public class missileScript : enemyClass {
 	}
 
 	IEnumerator explosion() {
+		once = false;
 		yield return new WaitForSeconds(random(0.05f));
 
 		GetComponent<SpriteRenderer>().sprite = smoke;

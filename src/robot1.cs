@@ -256,7 +256,7 @@ public class robot1 : enemyClass {
             ran = Random.Range(0, 4);
             Vector2 vec = (ran == 0) ? new Vector2(moveLevel, 0) : 
                             (ran == 1) ? new Vector2(-moveLevel, 0) : 
-                            (ran == 2) ? new Vector2(0, moveLevel) : new Vector2(0, moveLevel);
+                            (ran == 2) ? new Vector2(0, moveLevel) : new Vector2(0, -moveLevel);
             moveBy(robot, vec.x,vec.y,duration);
             yield return new WaitForSeconds(duration);
             moveBy(robot,-vec.x,-vec.y,duration);

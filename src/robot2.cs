@@ -324,9 +324,8 @@ public class robot2 : enemyClass {
 
 				ran = Random.Range (0, 4);
 
-				// Case 3 repeats the upward offset, so upward jitter comes up twice as often as
-				// the other directions. Each move is undone after 0.05 s.
-				Vector2 vec = ran == 0 ? new Vector2 (moveLevel, 0f) : ran == 1 ? new Vector2 (-moveLevel, 0f) : ran == 2 ? new Vector2 (0f, moveLevel) : new Vector2 (0f, moveLevel);
+				// One of four directions, each undone after 0.05 s.
+				Vector2 vec = ran == 0 ? new Vector2 (moveLevel, 0f) : ran == 1 ? new Vector2 (-moveLevel, 0f) : ran == 2 ? new Vector2 (0f, moveLevel) : new Vector2 (0f, -moveLevel);
 
 				moveBy (robot, vec.x, vec.y, duration);
 				yield return new WaitForSeconds (duration);

@@ -384,7 +384,7 @@ public class robot5 : enemyClass {
 			Vector2 vec = (ran == 0) ? new Vector2(moveLevel, 0):
 						  (ran == 1) ? new Vector2(-moveLevel, 0):
 						  (ran == 2) ? new Vector2(0, moveLevel):
-						  new Vector2(0, moveLevel);
+						  new Vector2(0, -moveLevel);
 			
 			moveBy(robot, vec.x, vec.y, duration);
 			
