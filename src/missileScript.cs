@@ -47,8 +47,9 @@ public class missileScript : enemyClass {
 			return;
 
 		// Speed grows by addSpeed per frame plus the frame time, so at 60 fps about 0.047 per
-		// frame; maxSpeed is assigned but this line never clamps to it.
+		// frame, up to maxSpeed.
 		speed += addSpeed + Time.deltaTime;
+		speed = (speed > maxSpeed) ? maxSpeed : speed;
 
 		// 이동
 		float x = speed * Mathf.Cos(transform.localEulerAngles.z * Mathf.PI / 180);
@@ -153,6 +154,7 @@ public class missileScript : enemyClass {
 	} 
 
 	void OnTriggerEnter2D(Collider2D col) {
+		if (!once) return;
 		if (col.tag == "robot") {
 			if (col.gameObject == me)
 				return;
@@ -199,6 +201,7 @@ public class missileScript : enemyClass {
 	}
 
 	IEnumerator explosion() {
+		once = false;
 		yield return new WaitForSeconds(random(0.05f));
 
 		GetComponent<SpriteRenderer>().sprite = smoke;
