@@ -45,7 +45,8 @@ public class RobotTests
 		Assert.True(planet.dropPartsLength >= 1);
 		GameObject[] landed = GameObject.FindGameObjectsWithTag("dropParts");
 		Assert.Equal(planet.dropPartsLength, landed.Length);
-		Assert.All(landed, p => Assert.InRange(p.transform.localPosition.y, 11.38f, 12.8f));
+		// 11.4..12.8, and a part just landed bounces once by up to 1 * 1 / (2 * 7) = 0.07
+		Assert.All(landed, p => Assert.InRange(p.transform.localPosition.y, 11.38f, 12.88f));
 		Assert.All(landed, p => Assert.StartsWith("dig_item1_", p.GetComponent<SpriteRenderer>().sprite.name));
 	}
 
