@@ -222,6 +222,7 @@ public static class PlanetScene
 			return a;
 		}));
 		Resources.Register("UI/0", blank("0"));
+		Resources.Register("Back/0/0", new Texture2D(4, 4));
 	}
 
 	static GameObject voiceButtonPrefab()

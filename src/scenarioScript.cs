@@ -2160,8 +2160,8 @@ public class scenarioScript : MonoBehaviour
 
             novelName = loadArray[1];
             mainCount = int.Parse(loadArray[2]);
-            // The scenario must be re-read for the restored novelName.
-            loadNovel();
+            // A slot holds only the novel's name and line, so the open scenario is read again.
+            loadNovel(string.Join("@", firstArray));
 
             secondArray = firstArray[mainCount].Split('/');
             //調整
@@ -2174,6 +2174,7 @@ public class scenarioScript : MonoBehaviour
             switch (Tachie[0])
             {
                 case "0":
+                case "00":
                 tachieNekko = "00";
                 break;
 
@@ -2189,6 +2190,7 @@ public class scenarioScript : MonoBehaviour
                 tachieNekko = Tachie[1] + ":" + Tachie[2] + ":" + Tachie[3];
                 break;
             }
+            tachieSetup();
 
             soundNekko = loadArray[5];
             nameNekko = loadArray[6];

@@ -189,6 +189,21 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void loadingASlotBringsBackItsLineAndPortraits()
+	{
+		(Host host, scenarioScript s, Text page) = open("b/0/0/0/_one@b/0/0/0/_two@b/0/0/0/_three|tachie:ann|m|moveTo:tachie1:100:50:0|x@b/0/0/0/_four|moveTo:tachie1:-200:0:0|y@b/0/0/0/_five", () => PlayerPrefs.SetFloat("TEXTSPEED", 0));
+		step(host, page, "b/0/0/0/_threemx");
+		foreach (string c in new[] { "optionSetup", "saveSetup", "saloKakuninSetup 2", "saveLoadKakuninTrue" }) host.Run("call Canvas " + c);
+		step(host, page, "b/0/0/0/_foury");
+		foreach (string c in new[] { "optionSetup", "loadSetup", "saloKakuninSetup 2", "saveLoadKakuninTrue" }) host.Run("call Canvas " + c);
+		host.Run("wait 6");
+		Assert.Equal("threemx", page.text);
+		Assert.Equal(new Vector3(100, 50, 0), s.Tachie1.transform.localPosition);
+		foreach (string c in new[] { "optionSetup", "saveSetup", "saloKakuninSetup 4", "saveLoadKakuninTrue" }) host.Run("call Canvas " + c);
+		Assert.StartsWith("1/ann^100^50^", PlayerPrefs.GetString("SAVEDATA4").Split('@')[4]);
+	}
+
+	[Fact]
 	public void skipAndAutoAdvanceThePagesByThemselves()
 	{
 		(Host host, scenarioScript s, Text page) = open("one@two@three");
