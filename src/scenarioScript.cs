@@ -3034,7 +3034,7 @@ public class scenarioScript : MonoBehaviour
         {
             //attribute変数
             float rotateToStartTime = Time.time;
-            float initRotate = obj.transform.rotation.z;
+            float initRotate = obj.transform.eulerAngles.z;
             float moveRotate = resultRotate - initRotate;
             float duration = !skip ? Duration : skipDuration;
 
@@ -3093,7 +3093,7 @@ public class scenarioScript : MonoBehaviour
         {
             //attribute変数
             float rotateByStartTime = Time.time;
-            float initRotate = obj.transform.rotation.z;
+            float initRotate = obj.transform.eulerAngles.z;
             float duration = !skip ? Duration : skipDuration;
 
 
@@ -3690,8 +3690,7 @@ public class scenarioScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Substring match. Each non-empty entry overwrites the result, so only the last entry decides
-    /// it.
+    /// Substring match. Any non-empty entry that contains the name makes the result true.
     /// </summary>
     bool arrayCheckSequence(string sequenceName)
     {
@@ -3704,7 +3703,7 @@ public class scenarioScript : MonoBehaviour
                 if(A != string.Empty)
                 {
                     int check = A.IndexOf(sequenceName);
-                    boolean = (check == -1) ? false : true ;
+                    boolean = (check == -1) ? boolean : true ;
                 }
             }
         }
@@ -4209,7 +4208,7 @@ public class scenarioScript : MonoBehaviour
             case "remove":
             return float.Parse(returnActionArray[2]);
 
-            case "anime":
+            case "animation":
             switch(returnActionArray[2])
             {
                 case "stop":
@@ -4741,8 +4740,8 @@ public class scenarioScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Toggles the letterbox. Removing it uses a touchEnabled fade that does not destroy the
-    /// instance, so it stays at alpha 0 under the same name, and the next call fades it out again.
+    /// Toggles the letterbox. Removing it uses a touchEnabled fade that destroys the instance at the
+    /// end, so the next call makes a new one.
     /// </summary>
     void letterBox()
     {
@@ -4751,7 +4750,7 @@ public class scenarioScript : MonoBehaviour
 
         if(letterBox)
         {
-            fade(letterBox,startAlpha:1,resultAlpha:0,duration:duration,touchEnabled:true);
+            fade(letterBox,startAlpha:1,resultAlpha:0,duration:duration,touchEnabled:true,destroy:true);
 
             LETTERBOX = "00";
         }

@@ -164,6 +164,34 @@ public class VoiceTests
 	}
 
 	[Fact]
+	public void rotationsAddUpAndARemovedLetterboxComesBack()
+	{
+		Host host = withVoices("a|rotateBy:back:30:0|b|rotateBy:back:30:0|c|letterbox|d|letterbox|e|letterbox|f#");
+		scenarioScript s = GameObject.FindWithTag("Canvas").GetComponent<scenarioScript>();
+		host.Run("click voiceButton(Clone) 0");
+		host.Run("wait 2");
+		tap(host, 0.5f);
+		tap(host, 0.5f);
+		Assert.Equal(60f, s.Back.transform.eulerAngles.z, 1);
+		for (int i = 0; i < 3; i++) tap(host, 1.2f);
+		Assert.Equal(1f, GameObject.Find("ConditionLetterBox(Clone)").GetComponent<CanvasGroup>().alpha);
+	}
+
+	[Fact]
+	public void sequenceStepsWaitForAnAnimationAndRunBesideAnotherSequence()
+	{
+		Host host = withVoices("a|animation:back:p^q:0.5:false:0>rotateBy:back:30:0|b|wait:0.5:true>moveBy:back:100:0:0|c#");
+		scenarioScript s = GameObject.FindWithTag("Canvas").GetComponent<scenarioScript>();
+		host.Run("click voiceButton(Clone) 0");
+		host.Run("wait 2");
+		tap(host, 0.3f);
+		Assert.Equal(0f, s.Back.transform.eulerAngles.z);
+		tap(host, 1.5f);
+		Assert.Equal(100f, s.Back.transform.localPosition.x);
+		Assert.Equal(30f, s.Back.transform.eulerAngles.z, 1);
+	}
+
+	[Fact]
 	public void skipAndAutoEndWithTheVoiceOrATapOnTheOptionButton()
 	{
 		Host host = withVoices("\u3044\u3061@\u306b@\u3055\u3093#\u3088\u3093@\u3054@\u308d\u304f@\u306a\u306a#");
