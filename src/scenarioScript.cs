@@ -1001,6 +1001,7 @@ public class scenarioScript : MonoBehaviour
             fade(TextFrame,startAlpha:TextFrame.GetComponent<CanvasGroup>().alpha,resultAlpha:0,duration:duration);
             fade(frontGroup,startAlpha:1,resultAlpha:0,duration:duration);
             StartCoroutine(setSiblingDeray(frontGroup, last:false,duration:duration));
+            textHideCondition = true;
         }
 
         else if(condition == false)
@@ -2245,7 +2246,7 @@ public class scenarioScript : MonoBehaviour
                 string[] addMaskSplit = loadArray[12].Split('|');
                 foreach(string addMask in addMaskSplit)
                 {
-                    if(addMask.IndexOf("/") != -1)
+                    if(addMask != string.Empty)
                     {
                         string[] array = addMask.Split('/');
                         string[] mask = array[0].Split('^');
@@ -2740,6 +2741,7 @@ public class scenarioScript : MonoBehaviour
             string[] loadArray = ActionName.Split('|');
             actionName = loadArray[0];
             count = int.Parse(loadArray[1]);
+            loadCount = count;
         }
 
         // On a fresh start the index recorded here is -1. The loop then replaces it with the
