@@ -2194,7 +2194,7 @@ public class scenarioScript : MonoBehaviour
             tachieSetup();
 
             soundNekko = loadArray[5];
-            nameNekko = loadArray[6];
+            nameNekko = loadArray[6] == "00" ? "0" : loadArray[6];
 
             string[] flg = loadArray[7].Split(':');
             flg1 = int.Parse(flg[0]);

@@ -199,6 +199,7 @@ public class MenuTests
 		host.Run("wait 6");
 		Assert.Equal("threemx", page.text);
 		Assert.Equal(new Vector3(100, 50, 0), s.Tachie1.transform.localPosition);
+		Assert.Equal(0f, s.NameFrame.GetComponent<CanvasGroup>().alpha);
 		foreach (string c in new[] { "optionSetup", "saveSetup", "saloKakuninSetup 4", "saveLoadKakuninTrue" }) host.Run("call Canvas " + c);
 		Assert.StartsWith("1/ann^100^50^", PlayerPrefs.GetString("SAVEDATA4").Split('@')[4]);
 	}
