@@ -2165,6 +2165,8 @@ public class scenarioScript : MonoBehaviour
             loadNovel(string.Join("@", firstArray));
 
             secondArray = firstArray[mainCount].Split('/');
+            // A plain voice line is all text; the space stands for the character dropped below.
+            if(secondArray.Length < 5) secondArray = new string[]{ "0", "0", "0", "0", " " + firstArray[mainCount] };
             //調整
             string loadData = secondArray[0] + "/" + secondArray[1] + "/" + secondArray[2] + "/" + secondArray[3] + "/" + secondArray[4] + "/";
 

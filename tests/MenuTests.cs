@@ -202,6 +202,15 @@ public class MenuTests
 		Assert.Equal(0f, s.NameFrame.GetComponent<CanvasGroup>().alpha);
 		foreach (string c in new[] { "optionSetup", "saveSetup", "saloKakuninSetup 4", "saveLoadKakuninTrue" }) host.Run("call Canvas " + c);
 		Assert.StartsWith("1/ann^100^50^", PlayerPrefs.GetString("SAVEDATA4").Split('@')[4]);
+
+		(host, s, page) = open("one@two@three|kogura|x@four", () => PlayerPrefs.SetFloat("TEXTSPEED", 0));
+		step(host, page, "three");
+		foreach (string c in new[] { "optionSetup", "saveSetup", "saloKakuninSetup 5", "saveLoadKakuninTrue" }) host.Run("call Canvas " + c);
+		step(host, page, "four");
+		foreach (string c in new[] { "optionSetup", "loadSetup", "saloKakuninSetup 5", "saveLoadKakuninTrue" }) host.Run("call Canvas " + c);
+		host.Run("wait 6");
+		Assert.Equal("three", page.text);
+		step(host, page, "threex");
 	}
 
 	[Fact]
