@@ -1001,6 +1001,7 @@ public class scenarioScript : MonoBehaviour
             fade(TextFrame,startAlpha:TextFrame.GetComponent<CanvasGroup>().alpha,resultAlpha:0,duration:duration);
             fade(frontGroup,startAlpha:1,resultAlpha:0,duration:duration);
             StartCoroutine(setSiblingDeray(frontGroup, last:false,duration:duration));
+            textHideCondition = true;
         }
 
         else if(condition == false)
@@ -2160,10 +2161,12 @@ public class scenarioScript : MonoBehaviour
 
             novelName = loadArray[1];
             mainCount = int.Parse(loadArray[2]);
-            // The scenario must be re-read for the restored novelName.
-            loadNovel();
+            // A slot holds only the novel's name and line, so the open scenario is read again.
+            loadNovel(string.Join("@", firstArray));
 
             secondArray = firstArray[mainCount].Split('/');
+            // A plain voice line is all text; the space stands for the character dropped below.
+            if(secondArray.Length < 5) secondArray = new string[]{ "0", "0", "0", "0", " " + firstArray[mainCount] };
             //調整
             string loadData = secondArray[0] + "/" + secondArray[1] + "/" + secondArray[2] + "/" + secondArray[3] + "/" + secondArray[4] + "/";
 
@@ -2174,6 +2177,7 @@ public class scenarioScript : MonoBehaviour
             switch (Tachie[0])
             {
                 case "0":
+                case "00":
                 tachieNekko = "00";
                 break;
 
@@ -2189,9 +2193,10 @@ public class scenarioScript : MonoBehaviour
                 tachieNekko = Tachie[1] + ":" + Tachie[2] + ":" + Tachie[3];
                 break;
             }
+            tachieSetup();
 
             soundNekko = loadArray[5];
-            nameNekko = loadArray[6];
+            nameNekko = loadArray[6] == "00" ? "0" : loadArray[6];
 
             string[] flg = loadArray[7].Split(':');
             flg1 = int.Parse(flg[0]);
@@ -2243,7 +2248,7 @@ public class scenarioScript : MonoBehaviour
                 string[] addMaskSplit = loadArray[12].Split('|');
                 foreach(string addMask in addMaskSplit)
                 {
-                    if(addMask.IndexOf("/") != -1)
+                    if(addMask != string.Empty)
                     {
                         string[] array = addMask.Split('/');
                         string[] mask = array[0].Split('^');
@@ -2738,6 +2743,7 @@ public class scenarioScript : MonoBehaviour
             string[] loadArray = ActionName.Split('|');
             actionName = loadArray[0];
             count = int.Parse(loadArray[1]);
+            loadCount = count;
         }
 
         // On a fresh start the index recorded here is -1. The loop then replaces it with the
@@ -3032,7 +3038,7 @@ public class scenarioScript : MonoBehaviour
         {
             //attribute変数
             float rotateToStartTime = Time.time;
-            float initRotate = obj.transform.rotation.z;
+            float initRotate = obj.transform.eulerAngles.z;
             float moveRotate = resultRotate - initRotate;
             float duration = !skip ? Duration : skipDuration;
 
@@ -3091,7 +3097,7 @@ public class scenarioScript : MonoBehaviour
         {
             //attribute変数
             float rotateByStartTime = Time.time;
-            float initRotate = obj.transform.rotation.z;
+            float initRotate = obj.transform.eulerAngles.z;
             float duration = !skip ? Duration : skipDuration;
 
 
@@ -3688,8 +3694,7 @@ public class scenarioScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Substring match. Each non-empty entry overwrites the result, so only the last entry decides
-    /// it.
+    /// Substring match. Any non-empty entry that contains the name makes the result true.
     /// </summary>
     bool arrayCheckSequence(string sequenceName)
     {
@@ -3702,7 +3707,7 @@ public class scenarioScript : MonoBehaviour
                 if(A != string.Empty)
                 {
                     int check = A.IndexOf(sequenceName);
-                    boolean = (check == -1) ? false : true ;
+                    boolean = (check == -1) ? boolean : true ;
                 }
             }
         }
@@ -4207,7 +4212,7 @@ public class scenarioScript : MonoBehaviour
             case "remove":
             return float.Parse(returnActionArray[2]);
 
-            case "anime":
+            case "animation":
             switch(returnActionArray[2])
             {
                 case "stop":
@@ -4739,8 +4744,8 @@ public class scenarioScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Toggles the letterbox. Removing it uses a touchEnabled fade that does not destroy the
-    /// instance, so it stays at alpha 0 under the same name, and the next call fades it out again.
+    /// Toggles the letterbox. Removing it uses a touchEnabled fade that destroys the instance at the
+    /// end, so the next call makes a new one.
     /// </summary>
     void letterBox()
     {
@@ -4749,7 +4754,7 @@ public class scenarioScript : MonoBehaviour
 
         if(letterBox)
         {
-            fade(letterBox,startAlpha:1,resultAlpha:0,duration:duration,touchEnabled:true);
+            fade(letterBox,startAlpha:1,resultAlpha:0,duration:duration,touchEnabled:true,destroy:true);
 
             LETTERBOX = "00";
         }
