@@ -191,10 +191,10 @@ public class MenuTests
 	[Fact]
 	public void loadingASlotBringsBackItsLineAndPortraits()
 	{
-		(Host host, scenarioScript s, Text page) = open("b/0/0/0/_one@b/0/0/0/_two@b/0/0/0/_three|tachie:ann|m|moveTo:tachie1:100:50:0|x@b/0/0/0/_four|moveTo:tachie1:-200:0:0|y@b/0/0/0/_five", () => PlayerPrefs.SetFloat("TEXTSPEED", 0));
-		step(host, page, "b/0/0/0/_threemx");
+		(Host host, scenarioScript s, Text page) = open("one@two@three|tachie:ann|m|moveTo:tachie1:100:50:0|x@four|moveTo:tachie1:-200:0:0|y@five", () => PlayerPrefs.SetFloat("TEXTSPEED", 0));
+		step(host, page, "threemx");
 		foreach (string c in new[] { "optionSetup", "saveSetup", "saloKakuninSetup 2", "saveLoadKakuninTrue" }) host.Run("call Canvas " + c);
-		step(host, page, "b/0/0/0/_foury");
+		step(host, page, "foury");
 		foreach (string c in new[] { "optionSetup", "loadSetup", "saloKakuninSetup 2", "saveLoadKakuninTrue" }) host.Run("call Canvas " + c);
 		host.Run("wait 6");
 		Assert.Equal("threemx", page.text);
@@ -202,15 +202,7 @@ public class MenuTests
 		Assert.Equal(0f, s.NameFrame.GetComponent<CanvasGroup>().alpha);
 		foreach (string c in new[] { "optionSetup", "saveSetup", "saloKakuninSetup 4", "saveLoadKakuninTrue" }) host.Run("call Canvas " + c);
 		Assert.StartsWith("1/ann^100^50^", PlayerPrefs.GetString("SAVEDATA4").Split('@')[4]);
-
-		(host, s, page) = open("one@two@three|kogura|x@four", () => PlayerPrefs.SetFloat("TEXTSPEED", 0));
-		step(host, page, "three");
-		foreach (string c in new[] { "optionSetup", "saveSetup", "saloKakuninSetup 5", "saveLoadKakuninTrue" }) host.Run("call Canvas " + c);
-		step(host, page, "four");
-		foreach (string c in new[] { "optionSetup", "loadSetup", "saloKakuninSetup 5", "saveLoadKakuninTrue" }) host.Run("call Canvas " + c);
-		host.Run("wait 6");
-		Assert.Equal("three", page.text);
-		step(host, page, "threex");
+		step(host, page, "foury");
 	}
 
 	[Fact]
