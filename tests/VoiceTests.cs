@@ -21,6 +21,15 @@ public class VoiceTests
 		return host;
 	}
 
+	/// <summary>Voice 0 of these voices open in the viewer, past its start.</summary>
+	static (Host, scenarioScript) opened(string voices)
+	{
+		Host host = withVoices(voices);
+		host.Run("click voiceButton(Clone) 0");
+		host.Run("wait 2");
+		return (host, GameObject.FindWithTag("Canvas").GetComponent<scenarioScript>());
+	}
+
 	static string numbered(int n) { return string.Concat(Enumerable.Range(0, n).Select(i => "v" + i + "@p#")); }
 
 	static string[] shownVoices()
@@ -124,11 +133,8 @@ public class VoiceTests
 	[Fact]
 	public void actionSegmentsRunWhenTheirPartStarts()
 	{
-		Host host = withVoices("a|kogura|b|rainS|c|rainS|d@e|slide:2|f|letterbox|g|wait:1|h|wait:1:true>next|i@j#");
-		scenarioScript s = GameObject.FindWithTag("Canvas").GetComponent<scenarioScript>();
+		(Host host, scenarioScript s) = opened("a|kogura|b|rainS|c|rainS|d@e|slide:2|f|letterbox|g|wait:1|h|wait:1:true>next|i@j#");
 		Text main = host.planet.GetComponent<planetScript>().mainText[0];
-		host.Run("click voiceButton(Clone) 0");
-		host.Run("wait 2");
 		Assert.Equal("a", main.text);
 		tap(host, 0.5f);
 		Assert.InRange(s.Back.transform.localPosition.x, -5f, -0.5f);
@@ -166,10 +172,7 @@ public class VoiceTests
 	[Fact]
 	public void rotationsAddUpAndARemovedLetterboxComesBack()
 	{
-		Host host = withVoices("a|rotateBy:back:30:0|b|rotateBy:back:30:0|c|letterbox|d|letterbox|e|letterbox|f#");
-		scenarioScript s = GameObject.FindWithTag("Canvas").GetComponent<scenarioScript>();
-		host.Run("click voiceButton(Clone) 0");
-		host.Run("wait 2");
+		(Host host, scenarioScript s) = opened("a|rotateBy:back:30:0|b|rotateBy:back:30:0|c|letterbox|d|letterbox|e|letterbox|f#");
 		tap(host, 0.5f);
 		tap(host, 0.5f);
 		Assert.Equal(60f, s.Back.transform.eulerAngles.z, 1);
@@ -180,10 +183,7 @@ public class VoiceTests
 	[Fact]
 	public void sequenceStepsWaitForAnAnimationAndRunBesideAnotherSequence()
 	{
-		Host host = withVoices("a|animation:back:p^q:0.5:false:0>rotateBy:back:30:0|b|wait:0.5:true>moveBy:back:100:0:0|c#");
-		scenarioScript s = GameObject.FindWithTag("Canvas").GetComponent<scenarioScript>();
-		host.Run("click voiceButton(Clone) 0");
-		host.Run("wait 2");
+		(Host host, scenarioScript s) = opened("a|animation:back:p^q:0.5:false:0>rotateBy:back:30:0|b|wait:0.5:true>moveBy:back:100:0:0|c#");
 		tap(host, 0.3f);
 		Assert.Equal(0f, s.Back.transform.eulerAngles.z);
 		tap(host, 1.5f);
@@ -194,11 +194,8 @@ public class VoiceTests
 	[Fact]
 	public void skipAndAutoEndWithTheVoiceOrATapOnTheOptionButton()
 	{
-		Host host = withVoices("\u3044\u3061@\u306b@\u3055\u3093#\u3088\u3093@\u3054@\u308d\u304f@\u306a\u306a#");
-		scenarioScript s = GameObject.FindWithTag("Canvas").GetComponent<scenarioScript>();
+		(Host host, scenarioScript s) = opened("\u3044\u3061@\u306b@\u3055\u3093#\u3088\u3093@\u3054@\u308d\u304f@\u306a\u306a#");
 		Text main = host.planet.GetComponent<planetScript>().mainText[0];
-		host.Run("click voiceButton(Clone) 0");
-		host.Run("wait 2");
 		host.Run("call Canvas skipButton");
 		host.Run("wait 3");
 		host.Run("click voiceButton(Clone) 1");
