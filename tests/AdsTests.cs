@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>Job 16: the banner follows the pages, an interstitial on every third return to page 0, none with ad removal.</summary>
+/// <summary>The banner follows the pages, an interstitial on every third return to page 0, none with ad removal.</summary>
 public class AdsTests
 {
 	static Host started() { return Scene.start(Scene.savedFolder(() => PlayerPrefs.SetInt("ID", 1))); }

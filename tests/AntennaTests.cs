@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 6 and 7: growing the antenna with money, then receiving a voice.</summary>
+/// <summary>Growing the antenna with money, then receiving a voice.</summary>
 public class AntennaTests
 {
 	static planetScript planetOf(Host host) { return host.planet.GetComponent<planetScript>(); }

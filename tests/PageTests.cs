@@ -3,7 +3,7 @@ using GoogleMobileAds.Api;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 3: pages, writing mode and turning the planet by hand.</summary>
+/// <summary>Pages, writing mode and turning the planet by hand.</summary>
 public class PageTests
 {
 	/// <summary>A later run (no guide) with the title gone.</summary>

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 5: parts land, a tap flings one and it pays; the money label and MONEY2 follow.</summary>
+/// <summary>Parts land, a tap flings one and it pays; the money label and MONEY2 follow.</summary>
 public class PartsTests
 {
 	static GameObject[] landed() { return GameObject.FindGameObjectsWithTag("dropParts"); }

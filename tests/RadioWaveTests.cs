@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 14: the radio-wave boost, its recharge and the reward-video offer.</summary>
+/// <summary>The radio-wave boost, its recharge and the reward-video offer.</summary>
 public class RadioWaveTests
 {
 	static string label() { return GameObject.Find("antennaMeterLabal2").GetComponent<Text>().text; }

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 4: robots spawn, fight, break into parts; robot 7 and writing mode.</summary>
+/// <summary>Robots spawn, fight, break into parts; robot 7 and writing mode.</summary>
 public class RobotTests
 {
 	static float angle(GameObject robot) { return Mathf.DeltaAngle(0, robot.transform.localEulerAngles.z); }

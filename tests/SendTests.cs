@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 11-13: the send antenna, sending a voice from the writing screen, the sent list.</summary>
+/// <summary>The send antenna, sending a voice from the writing screen, the sent list.</summary>
 public class SendTests
 {
 	internal static string label(string name) { return GameObject.Find(name).GetComponent<Text>().text; }

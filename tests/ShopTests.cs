@@ -7,7 +7,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 15: robot and radio levels bought with money; points and ad removal through the store.</summary>
+/// <summary>Robot and radio levels bought with money; points and ad removal through the store.</summary>
 public class ShopTests
 {
 	static string text(string name) { return GameObject.Find(name).GetComponent<Text>().text; }

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 1 and 2: the start from saved state, the title and the first-run guide.</summary>
+/// <summary>The start from saved state, the title and the first-run guide.</summary>
 public class StartTests
 {
 	static string label(string name) { return GameObject.Find(name).GetComponent<Text>().text; }

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 8 and 9: the list of received voices and the viewer that types a voice out.</summary>
+/// <summary>The list of received voices and the viewer that types a voice out.</summary>
 public class VoiceTests
 {
 	/// <summary>The received list open on these voices.</summary>
