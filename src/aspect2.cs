@@ -13,8 +13,7 @@ public class aspect2 : MonoBehaviour {
 	}
 	
 	void rectSet(){
-		Rect rect = calcAspect();
-		camera.rect = rect;
+		camera.rect = calcAspect();
 	}
 	// Update is called once per frame
 	void Update () {
@@ -39,7 +38,7 @@ public class aspect2 : MonoBehaviour {
 		float height = (float)Screen.height;
 		float defaultWidth = 6.664f;
 		float sennkei = width / height;
-		float camera16SennkeiRetsudo = (float)Screen.width / (float)Screen.height;
+		float camera16SennkeiRetsudo = (float)Screen.width / Screen.height;
 		float camera16Tate = defaultWidth - 1.107f * (sennkei - 1.3333334f) / 0.26666668f;
 		camera.orthographicSize = camera16Tate;
 		float camera16m = camera16SennkeiRetsudo / sennkei;
