@@ -44,9 +44,9 @@ public class clickCircleScript : MonoBehaviour {
 			if(this.high){
 				if(this.posX != this.transform.localPosition.x){
 				Vector3 planetAngles = planet.transform.localEulerAngles;
-				float roto = -5 * (this.transform.localPosition.x - this.posX);
-				if (Mathf.Abs ((planetAngles.z + roto) - 90) <= 30) {
-					planet.transform.localRotation = Quaternion.Euler (0, 0, planetAngles.z + roto);
+				float rotationStep = -5 * (this.transform.localPosition.x - this.posX);
+				if (Mathf.Abs ((planetAngles.z + rotationStep) - 90) <= 30) {
+					planet.transform.localRotation = Quaternion.Euler (0, 0, planetAngles.z + rotationStep);
 				}
 				this.posX = this.transform.localPosition.x;
 				}
@@ -79,12 +79,12 @@ public class clickCircleScript : MonoBehaviour {
 
 		if(this.inertia){
 			Vector3 planetAngles = planet.transform.localEulerAngles;
-			float radio = planetAngles.z + (this.inertiaForce * Time.deltaTime);
-			if (Mathf.Abs (radio - 90) <= 30) {
-				planet.transform.localRotation = Quaternion.Euler (0, 0, radio);
+			float newAngle = planetAngles.z + (this.inertiaForce * Time.deltaTime);
+			if (Mathf.Abs (newAngle - 90) <= 30) {
+				planet.transform.localRotation = Quaternion.Euler (0, 0, newAngle);
 			} else {
-				int rd = (0 > (radio - 90)) ? -30 : 30 ;
-				planet.rotateTo (planet.gameObject, rd + 90 , 0.1f,null);
+				int edgeOffset = (0 > (newAngle - 90)) ? -30 : 30 ;
+				planet.rotateTo (planet.gameObject, edgeOffset + 90 , 0.1f,null);
 				this.inertia = false;
 			}
 
