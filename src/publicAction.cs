@@ -118,11 +118,11 @@ public class publicAction : MonoBehaviour {
                 if (obj == null) {
                     break;
                 }
-                float[] array = new float[4];
+                float[] currentArray = new float[4];
                 for(int j = 0; j < 4; j++) {
-                    array[j] = initArray[j] + moveArray[j] * nomalAnimationCurve.Evaluate((Time.time - colorationStartTime) / duration);
+                    currentArray[j] = initArray[j] + moveArray[j] * nomalAnimationCurve.Evaluate((Time.time - colorationStartTime) / duration);
                 }
-                spr.color = new Color(array[0],array[1],array[2],array[3]);
+                spr.color = new Color(currentArray[0],currentArray[1],currentArray[2],currentArray[3]);
                 yield return 0;
             }
         }
@@ -134,16 +134,16 @@ public class publicAction : MonoBehaviour {
     public void fadeAudio(AudioSource aud, float startValume, float resultValume, float duration, AudioClip next = null) {
         StartCoroutine(fadeSetup(aud, startValume, resultValume, duration, next));
     }
-    IEnumerator fadeSetup(AudioSource aud, float startAlpha, float resultAlpha, float duration, AudioClip next) {
+    IEnumerator fadeSetup(AudioSource aud, float startVolume, float resultVolume, float duration, AudioClip next) {
         float fadeStartTime = Time.time;
-        float moveAlpha = resultAlpha - startAlpha;
+        float moveVolume = resultVolume - startVolume;
         if (duration != 0) {
             while (Time.time - fadeStartTime <= duration) {
-                aud.volume = startAlpha + moveAlpha * nomalAnimationCurve.Evaluate((Time.time - fadeStartTime) / duration);
+                aud.volume = startVolume + moveVolume * nomalAnimationCurve.Evaluate((Time.time - fadeStartTime) / duration);
                 yield return 0;
             }
         }
-        aud.volume = resultAlpha;
+        aud.volume = resultVolume;
     }
 	
     public void bgmFade(AudioSource aud, float duration, AudioClip nextClip = null, bool reVolume = true) {
@@ -204,8 +204,7 @@ public class publicAction : MonoBehaviour {
         if (obj) {
             AnimationCurve Curve = (curve != null) ? curve : nomalAnimationCurve;
             float moveByStartTime = Time.time;
-            Vector3 temp = obj.transform.localPosition;
-            float initPositionX = temp.x;
+            float initPositionX = obj.transform.localPosition.x;
             float initPositionY = obj.transform.localPosition.y;
             Vector2 position = obj.transform.localPosition;
             if (duration != 0) {
