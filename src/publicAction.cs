@@ -297,19 +297,19 @@ public class publicAction : MonoBehaviour {
     public void push(string text, int unixtime, int unique_id)
     {
         // Relies on the Android Java bridge; the Java side takes text, time and id.
-        AndroidJavaObject obj = new AndroidJavaObject("com.example.localNotification");
+        AndroidJavaObject localNotification = new AndroidJavaObject("com.example.localNotification");
 
-        if (obj != null)
+        if (localNotification != null)
         {
-            obj.Call("sendNotification",text,unixtime,unique_id);
+            localNotification.Call("sendNotification",text,unixtime,unique_id);
         }
     }
 
     // 通知をキャンセル
     public void cancelPush()
     {
-        AndroidJavaObject obj = new AndroidJavaObject("com.example.localNotification");
+        AndroidJavaObject localNotification = new AndroidJavaObject("com.example.localNotification");
         // Cancels with a fixed id rather than one passed in.
-        obj.Call("cancelNotification", 12071207);
+        localNotification.Call("cancelNotification", 12071207);
     }
 }
