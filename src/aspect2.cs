@@ -34,8 +34,8 @@ public class aspect2 : MonoBehaviour {
 			
 	public Rect calcAspect(){
 		
-		float width = (float)Screen.width;
-		float height = (float)Screen.height;
+		float width = Screen.width;
+		float height = Screen.height;
 		float defaultWidth = 6.664f;
 		float sennkei = width / height;
 		float camera16SennkeiRetsudo = (float)Screen.width / Screen.height;
