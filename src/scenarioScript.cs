@@ -970,8 +970,7 @@ public class scenarioScript : MonoBehaviour
     Sprite spriteLoad(string name)
     {
         var t = Resources.Load<Texture2D>(name);
-        var sp = Sprite.Create(t,new Rect(0f,0f,t.width,t.height), Vector2.zero);
-        return sp;
+        return Sprite.Create(t,new Rect(0f,0f,t.width,t.height), Vector2.zero);
     }
 
     /// <summary>
@@ -1839,18 +1838,12 @@ public class scenarioScript : MonoBehaviour
     /// </summary>
     void save()
     {
-        string a,b,c,e;
-
         //日付
         string month = System.DateTime.Now.Month.ToString().Length == 2 ? System.DateTime.Now.Month.ToString() : "0" + System.DateTime.Now.Month.ToString();
         string day = System.DateTime.Now.Day.ToString().Length == 2 ? System.DateTime.Now.Day.ToString() : "0" + System.DateTime.Now.Day.ToString();
         string hour = System.DateTime.Now.Hour.ToString().Length == 2 ? System.DateTime.Now.Hour.ToString() : "0" + System.DateTime.Now.Hour.ToString();
         string min = System.DateTime.Now.Minute.ToString().Length == 2 ? System.DateTime.Now.Minute.ToString() : "0" + System.DateTime.Now.Minute.ToString();
-        a = month;
-        b = day;
-        c = hour;
-        e = min;
-        string time = System.DateTime.Now.Year.ToString() + "/" + a + "/" + b + " " + c + ":" + e;
+        string time = System.DateTime.Now.Year.ToString() + "/" + month + "/" + day + " " + hour + ":" + min;
         //セーブデータ
         string textNumber;
         // A save on the last line points at the line before it.
@@ -1906,8 +1899,7 @@ public class scenarioScript : MonoBehaviour
         else
         {
             // Drops the leading '|' so that splitting on load yields no empty group.
-            string A = addImageA.Substring(1,addImageA.Length-1);
-            addImageA = A;
+            addImageA = addImageA.Substring(1,addImageA.Length-1);
         }
 
         string addMaskA = string.Empty;
@@ -2695,8 +2687,7 @@ public class scenarioScript : MonoBehaviour
         startTime = Time.time;
 
         // The appended '#' adds an empty last part, which actionSetup ignores.
-        string actionData = actionName + "#";
-        string[] actionArray = actionData.Split('#');
+        string[] actionArray = (actionName + "#").Split('#');
         int actionCount = 0;
 
         while(actionCount < actionArray.Length)
@@ -3191,8 +3182,7 @@ public class scenarioScript : MonoBehaviour
 
     GameObject findAddGameObject(string name)
     {
-        GameObject obj = GameObject.Find("addImage¥" + name);
-        return obj;
+        return GameObject.Find("addImage¥" + name);
     }
 
     /// <summary>
@@ -3567,8 +3557,7 @@ public class scenarioScript : MonoBehaviour
                 }
             }
 
-            string updateData = data + "/" + addString;
-            animationCheckArray = updateData.Split('/');
+            animationCheckArray = (data + "/" + addString).Split('/');
         }
         else if(arrayName == "touchEnabledCheckArray")
         {
@@ -3583,8 +3572,7 @@ public class scenarioScript : MonoBehaviour
                 }
             }
 
-            string updateData = data + "/" + addString;
-            touchEnabledCheckArray = updateData.Split('/');
+            touchEnabledCheckArray = (data + "/" + addString).Split('/');
         }
         else if(arrayName == "sequenceCheckArray")
         {
@@ -3599,8 +3587,7 @@ public class scenarioScript : MonoBehaviour
                 }
             }
 
-            string updateData = data + "/" + addString;
-            sequenceCheckArray = updateData.Split('/');
+            sequenceCheckArray = (data + "/" + addString).Split('/');
         }
     }
 
