@@ -1370,26 +1370,26 @@ public class scenarioScript : MonoBehaviour
                     else
                     {
 
-                        string[] array = nextSpriteName.Split('^');
+                        string[] nextSpriteSplit = nextSpriteName.Split('^');
 
-                        tachie.sprite = Resources.Load<Sprite>("Tachie/" + array[0]);
+                        tachie.sprite = Resources.Load<Sprite>("Tachie/" + nextSpriteSplit[0]);
                         // The default layout is applied first so that scale and rotation are reset
                         // before the explicit values overwrite position and the optional fields.
                         tachiePosition(Tachie);
-                        Tachie.transform.localPosition = new Vector2(float.Parse(array[1]), float.Parse(array[2]));
+                        Tachie.transform.localPosition = new Vector2(float.Parse(nextSpriteSplit[1]), float.Parse(nextSpriteSplit[2]));
 
-                        if (array.Length >= 5)
+                        if (nextSpriteSplit.Length >= 5)
                         {
-                            Tachie.transform.localScale = new Vector2(float.Parse(array[3]), float.Parse(array[4]));
+                            Tachie.transform.localScale = new Vector2(float.Parse(nextSpriteSplit[3]), float.Parse(nextSpriteSplit[4]));
                         }
 
-                        float resultAlpha = (array.Length < 6) ? 1f : float.Parse(array[5]);
+                        float resultAlpha = (nextSpriteSplit.Length < 6) ? 1f : float.Parse(nextSpriteSplit[5]);
 
-                        if (array.Length >= 7)
+                        if (nextSpriteSplit.Length >= 7)
                         {
-                            Tachie.transform.rotation = Quaternion.Euler(0, 0, float.Parse(array[6]));
+                            Tachie.transform.rotation = Quaternion.Euler(0, 0, float.Parse(nextSpriteSplit[6]));
                         }
-                        setTachieStorage(Tachie,array[0]);
+                        setTachieStorage(Tachie,nextSpriteSplit[0]);
 
                         yield return new WaitForSeconds(0.05f);
                         StartCoroutine(tachieFadeIn(Tachie, resultAlpha));
@@ -1928,11 +1928,11 @@ public class scenarioScript : MonoBehaviour
                     }
                     else
                     {
-                        string[] array = A.Split('¥');
+                        string[] entrySplit = A.Split('¥');
                         // An entry "animation:addImage¥name:..." loses the 8-character "addImage"
                         // before '¥', so it is saved as "animation:name:...". That is the script
                         // syntax findAddGameObject expects.
-                        animationA += "/" + array[0].Substring(0,array[0].Length-8) + array[1];
+                        animationA += "/" + entrySplit[0].Substring(0,entrySplit[0].Length-8) + entrySplit[1];
                     }
                 }
             }
@@ -1956,8 +1956,8 @@ public class scenarioScript : MonoBehaviour
                     }
                     else
                     {
-                        string[] array = A.Split('¥');
-                        touchEnabledA += "/" + array[0].Substring(0,array[0].Length-8) + array[1];
+                        string[] entrySplit = A.Split('¥');
+                        touchEnabledA += "/" + entrySplit[0].Substring(0,entrySplit[0].Length-8) + entrySplit[1];
                     }
                 }
             }
@@ -2104,10 +2104,10 @@ public class scenarioScript : MonoBehaviour
                 {
                     if(A != string.Empty)
                     {
-                        string[] array = A.Split(':');
+                        string[] entrySplit = A.Split(':');
                         // The second field of each entry is the object name, so stopping removes
                         // the entry before the object is destroyed below.
-                        animationStopEnd(GameObject.Find(array[1]));
+                        animationStopEnd(GameObject.Find(entrySplit[1]));
                     }
                 }
             }
@@ -2118,8 +2118,8 @@ public class scenarioScript : MonoBehaviour
                 {
                     if(A != string.Empty)
                     {
-                        string[] array = A.Split(':');
-                        touchEnabledStop(array[0],GameObject.Find(array[1]).name);
+                        string[] entrySplit = A.Split(':');
+                        touchEnabledStop(entrySplit[0],GameObject.Find(entrySplit[1]).name);
                     }
                 }
             }
@@ -2242,13 +2242,13 @@ public class scenarioScript : MonoBehaviour
                 {
                     if(addMask != string.Empty)
                     {
-                        string[] array = addMask.Split('/');
-                        string[] mask = array[0].Split('^');
+                        string[] maskParts = addMask.Split('/');
+                        string[] mask = maskParts[0].Split('^');
                         loadData = loadData + mask[0] + "/" + mask[1] + "/" + mask[2] + "/";
 
-                        for (int i = 1; i < array.Length; i++)
+                        for (int i = 1; i < maskParts.Length; i++)
                         {
-                            string[] maskChild = array[i].Split('^');
+                            string[] maskChild = maskParts[i].Split('^');
                             loadData = loadData + maskChild[0] + "/" + maskChild[1] + "/" + maskChild[2] + "/";
                         }
                     }
@@ -3722,22 +3722,22 @@ public class scenarioScript : MonoBehaviour
         switch (actionNekko)
         {
             case "pyon":
-            char char1;
-            string text1 = actionNekko2;
-            for (int i = 0; i < text1.Length; i++)
+            char pyonNumber;
+            string pyonNumbers = actionNekko2;
+            for (int i = 0; i < pyonNumbers.Length; i++)
             {
-                char1 = text1[i];
-                StartCoroutine(pyon(int.Parse(char1.ToString()) - 1));
+                pyonNumber = pyonNumbers[i];
+                StartCoroutine(pyon(int.Parse(pyonNumber.ToString()) - 1));
             }
             break;
 
             case "buruburu":
-            char char2;
-            string text2 = actionNekko2;
-            for (int i = 0; i < text2.Length; i++)
+            char buruburuNumber;
+            string buruburuNumbers = actionNekko2;
+            for (int i = 0; i < buruburuNumbers.Length; i++)
             {
-                char2 = text2[i];
-                StartCoroutine(buruburu(int.Parse(char2.ToString()) - 1));
+                buruburuNumber = buruburuNumbers[i];
+                StartCoroutine(buruburu(int.Parse(buruburuNumber.ToString()) - 1));
             }
             break;
 
@@ -3776,22 +3776,22 @@ public class scenarioScript : MonoBehaviour
             break;
 
             case "zun":
-            char char3;
-            string text3 = actionNekko2;
-            for (int i = 0; i < text3.Length; i++)
+            char zunNumber;
+            string zunNumbers = actionNekko2;
+            for (int i = 0; i < zunNumbers.Length; i++)
             {
-                char3 = text3[i];
-                StartCoroutine(zun(int.Parse(char3.ToString()) - 1));
+                zunNumber = zunNumbers[i];
+                StartCoroutine(zun(int.Parse(zunNumber.ToString()) - 1));
             }
             break;
 
             case "sa":
-            char char4;
-            string text4 = actionNekko2;
-            for (int i = 0; i < text4.Length; i++)
+            char saNumber;
+            string saNumbers = actionNekko2;
+            for (int i = 0; i < saNumbers.Length; i++)
             {
-                char4 = text4[i];
-                StartCoroutine(sa(int.Parse(char4.ToString()) - 1));
+                saNumber = saNumbers[i];
+                StartCoroutine(sa(int.Parse(saNumber.ToString()) - 1));
             }
             break;
 
