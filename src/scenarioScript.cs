@@ -573,18 +573,18 @@ public class scenarioScript : MonoBehaviour
                 {
                     BACK = backArray[0];
 
-                    string back;
+                    string backName;
                     if(backArray[0].IndexOf("in_out") == -1)
                     {
-                        back = "Back/" + characterNumber + "/" + backArray[0];
+                        backName = "Back/" + characterNumber + "/" + backArray[0];
                     }
                     else
                     {
-                        back = "Back/" + "in_out/" + backArray[0];
+                        backName = "Back/" + "in_out/" + backArray[0];
                     }
 
                     var TextHide = backArray.Length >= 3 ? backArray[2] == "true" ? 1 : backArray[2] == "false" ? -1 : 0 : 0;
-                    backConection(backArray[1],back,TextHide);//fade:0.5:true:"Back/" + characterNumber + "/" + backArray[0]
+                    backConection(backArray[1],backName,TextHide);//fade:0.5:true:"Back/" + characterNumber + "/" + backArray[0]
                 }
             }
             else
@@ -1650,20 +1650,20 @@ public class scenarioScript : MonoBehaviour
                 {
                     if(mainCount - i >= 0)
                     {
-                        string backlogName = firstArray[mainCount- i];
-                        string[] backlogNameSplit = backlogName.Split('/');
+                        string backlogLine = firstArray[mainCount- i];
+                        string[] backlogLineSplit = backlogLine.Split('/');
 
-                        if(backlogNameSplit.Length > 2)
+                        if(backlogLineSplit.Length > 2)
                         {
-                            string name = backlogNameSplit[3];
-                            string textData = backlogNameSplit[4];
+                            string name = backlogLineSplit[3];
+                            string textData = backlogLineSplit[4];
 
                             if(name != "0")
                             {
                                 setBacklog += "\n" + name;
                             }
                             setBacklog += textData;
-                            if(backlogNameSplit.Length >= 6)
+                            if(backlogLineSplit.Length >= 6)
                             {
                                 setBacklog += "\n";
                             }
@@ -3639,7 +3639,7 @@ public class scenarioScript : MonoBehaviour
     /// </summary>
     bool arrayCheckString(string[] stringArray, string checkAction, string checkString)
     {
-        bool boolean = false;
+        bool found = false;
 
         if(stringArray != null)
         {
@@ -3650,13 +3650,13 @@ public class scenarioScript : MonoBehaviour
                     string[] split = A.Split(':');
                     if(split[0] == checkAction && split[1] == checkString)
                     {
-                        boolean = true;
+                        found = true;
                     }
                 }
             }
         }
 
-        return boolean;
+        return found;
     }
 
     void arrayRemoveSequence(string sequenceName)
@@ -3685,7 +3685,7 @@ public class scenarioScript : MonoBehaviour
     /// </summary>
     bool arrayCheckSequence(string sequenceName)
     {
-        bool boolean = false;
+        bool found = false;
 
         if(sequenceCheckArray != null)
         {
@@ -3694,11 +3694,11 @@ public class scenarioScript : MonoBehaviour
                 if(A != string.Empty)
                 {
                     int check = A.IndexOf(sequenceName);
-                    boolean = (check == -1) ? boolean : true ;
+                    found = (check == -1) ? found : true ;
                 }
             }
         }
-        return boolean;
+        return found;
     }
 
     //------------------------------------------------------------------------------------------------------------------
@@ -4747,10 +4747,10 @@ public class scenarioScript : MonoBehaviour
         }
         else
         {
-            GameObject BackResets = Instantiate(LetterBox);
-            BackResets.GetComponent<RectTransform>().SetParent(BackRectTransform, false);
+            GameObject newLetterBox = Instantiate(LetterBox);
+            newLetterBox.GetComponent<RectTransform>().SetParent(BackRectTransform, false);
 
-            fade(BackResets,startAlpha:0,resultAlpha:1,duration:duration,touchEnabled:false);
+            fade(newLetterBox,startAlpha:0,resultAlpha:1,duration:duration,touchEnabled:false);
 
             LETTERBOX = "letterbox";
         }
