@@ -1917,18 +1917,18 @@ public class scenarioScript : MonoBehaviour
         string animationA = string.Empty;
         if(animationCheckArray != null)
         {
-            foreach(string A in animationCheckArray)
+            foreach(string entry in animationCheckArray)
             {
-                if(A != string.Empty)
+                if(entry != string.Empty)
                 {
-                    int check = A.IndexOf("¥");
+                    int check = entry.IndexOf("¥");
                     if(check == -1)
                     {
-                        animationA += "/" + A;
+                        animationA += "/" + entry;
                     }
                     else
                     {
-                        string[] entrySplit = A.Split('¥');
+                        string[] entrySplit = entry.Split('¥');
                         // An entry "animation:addImage¥name:..." loses the 8-character "addImage"
                         // before '¥', so it is saved as "animation:name:...". That is the script
                         // syntax findAddGameObject expects.
@@ -1945,18 +1945,18 @@ public class scenarioScript : MonoBehaviour
         string touchEnabledA = string.Empty;
         if(touchEnabledCheckArray != null)
         {
-            foreach(string A in touchEnabledCheckArray)
+            foreach(string entry in touchEnabledCheckArray)
             {
-                if(A != string.Empty)
+                if(entry != string.Empty)
                 {
-                    int check = A.IndexOf("¥");
+                    int check = entry.IndexOf("¥");
                     if(check == -1)
                     {
-                        touchEnabledA += "/" + A;
+                        touchEnabledA += "/" + entry;
                     }
                     else
                     {
-                        string[] entrySplit = A.Split('¥');
+                        string[] entrySplit = entry.Split('¥');
                         touchEnabledA += "/" + entrySplit[0].Substring(0,entrySplit[0].Length-8) + entrySplit[1];
                     }
                 }
@@ -1970,11 +1970,11 @@ public class scenarioScript : MonoBehaviour
         string sequenceA = string.Empty;
         if(sequenceCheckArray != null)
         {
-            foreach(string A in sequenceCheckArray)
+            foreach(string entry in sequenceCheckArray)
             {
-                if(A != string.Empty)
+                if(entry != string.Empty)
                 {
-                    sequenceA += "/" + A;
+                    sequenceA += "/" + entry;
                 }
             }
         }
@@ -2100,11 +2100,11 @@ public class scenarioScript : MonoBehaviour
 
             if(animationCheckArray != null)
             {
-                foreach(string A in animationCheckArray)
+                foreach(string entry in animationCheckArray)
                 {
-                    if(A != string.Empty)
+                    if(entry != string.Empty)
                     {
-                        string[] entrySplit = A.Split(':');
+                        string[] entrySplit = entry.Split(':');
                         // The second field of each entry is the object name, so stopping removes
                         // the entry before the object is destroyed below.
                         animationStopEnd(GameObject.Find(entrySplit[1]));
@@ -2114,11 +2114,11 @@ public class scenarioScript : MonoBehaviour
 
             if(touchEnabledCheckArray != null)
             {
-                foreach(string A in touchEnabledCheckArray)
+                foreach(string entry in touchEnabledCheckArray)
                 {
-                    if(A != string.Empty)
+                    if(entry != string.Empty)
                     {
-                        string[] entrySplit = A.Split(':');
+                        string[] entrySplit = entry.Split(':');
                         touchEnabledStop(entrySplit[0],GameObject.Find(entrySplit[1]).name);
                     }
                 }
@@ -2259,11 +2259,11 @@ public class scenarioScript : MonoBehaviour
             {
                 string[] animationSplit = loadArray[13].Split('/');
 
-                foreach(string A in animationSplit)
+                foreach(string entry in animationSplit)
                 {
-                    if(A != string.Empty)
+                    if(entry != string.Empty)
                     {
-                        loadData = loadData + A + "/";
+                        loadData = loadData + entry + "/";
                     }
                 }
             }
@@ -2272,11 +2272,11 @@ public class scenarioScript : MonoBehaviour
             {
                 string[] touchEnabledSplit = loadArray[14].Split('/');
 
-                foreach(string A in touchEnabledSplit)
+                foreach(string entry in touchEnabledSplit)
                 {
-                    if(A != string.Empty)
+                    if(entry != string.Empty)
                     {
-                        loadData = loadData + A + "/";
+                        loadData = loadData + entry + "/";
                     }
                 }
             }
@@ -2285,11 +2285,11 @@ public class scenarioScript : MonoBehaviour
             {
                 string[] sequenceSplit = loadArray[15].Split('/');
 
-                foreach(string A in sequenceSplit)
+                foreach(string entry in sequenceSplit)
                 {
-                    if(A != string.Empty)
+                    if(entry != string.Empty)
                     {
-                        loadData = loadData + A + "/";
+                        loadData = loadData + entry + "/";
                     }
                 }
             }
@@ -3548,11 +3548,11 @@ public class scenarioScript : MonoBehaviour
         {
             if(animationCheckArray != null)
             {
-                foreach(string A in animationCheckArray)
+                foreach(string entry in animationCheckArray)
                 {
-                    if(A != string.Empty)
+                    if(entry != string.Empty)
                     {
-                        data += "/" + A;
+                        data += "/" + entry;
                     }
                 }
             }
@@ -3563,11 +3563,11 @@ public class scenarioScript : MonoBehaviour
         {
             if(touchEnabledCheckArray != null)
             {
-                foreach(string A in touchEnabledCheckArray)
+                foreach(string entry in touchEnabledCheckArray)
                 {
-                    if(A != string.Empty)
+                    if(entry != string.Empty)
                     {
-                        data += "/" + A;
+                        data += "/" + entry;
                     }
                 }
             }
@@ -3578,11 +3578,11 @@ public class scenarioScript : MonoBehaviour
         {
             if(sequenceCheckArray != null)
             {
-                foreach(string A in sequenceCheckArray)
+                foreach(string entry in sequenceCheckArray)
                 {
-                    if(A != string.Empty)
+                    if(entry != string.Empty)
                     {
-                        data += "/" + A;
+                        data += "/" + entry;
                     }
                 }
             }
@@ -3643,11 +3643,11 @@ public class scenarioScript : MonoBehaviour
 
         if(stringArray != null)
         {
-            foreach(string A in stringArray)
+            foreach(string entry in stringArray)
             {
-                if(A != string.Empty)
+                if(entry != string.Empty)
                 {
-                    string[] split = A.Split(':');
+                    string[] split = entry.Split(':');
                     if(split[0] == checkAction && split[1] == checkString)
                     {
                         found = true;
@@ -3689,11 +3689,11 @@ public class scenarioScript : MonoBehaviour
 
         if(sequenceCheckArray != null)
         {
-            foreach(string A in sequenceCheckArray)
+            foreach(string entry in sequenceCheckArray)
             {
-                if(A != string.Empty)
+                if(entry != string.Empty)
                 {
-                    int check = A.IndexOf(sequenceName);
+                    int check = entry.IndexOf(sequenceName);
                     found = (check == -1) ? found : true ;
                 }
             }
