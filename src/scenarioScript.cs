@@ -4399,17 +4399,17 @@ public class scenarioScript : MonoBehaviour
         Vector3 initScale = Back.transform.localScale;
         Vector3 moveScale = initScale * 0.02f;
 
-        float initPosition1 = Back.transform.localPosition.x;
-        float initPosition2 = Back.transform.localPosition.y;
-        float initPosition3 = Tachie1.transform.localPosition.x;
-        float initPosition4 = Tachie1.transform.localPosition.y;
-        float initPosition5 = Tachie2.transform.localPosition.x;
-        float initPosition6 = Tachie2.transform.localPosition.y;
-        float initPosition7 = Tachie3.transform.localPosition.x;
-        float initPosition8 = Tachie3.transform.localPosition.y;
+        float initBackX = Back.transform.localPosition.x;
+        float initBackY = Back.transform.localPosition.y;
+        float initTachie1X = Tachie1.transform.localPosition.x;
+        float initTachie1Y = Tachie1.transform.localPosition.y;
+        float initTachie2X = Tachie2.transform.localPosition.x;
+        float initTachie2Y = Tachie2.transform.localPosition.y;
+        float initTachie3X = Tachie3.transform.localPosition.x;
+        float initTachie3Y = Tachie3.transform.localPosition.y;
 
-        float movePosition1 = -20f;
-        float movePosition2 = 20f;
+        float moveX = -20f;
+        float moveY = 20f;
 
         Vector2 position = Back.transform.localPosition;
         Vector2 position1 = Tachie1.transform.localPosition;
@@ -4422,17 +4422,17 @@ public class scenarioScript : MonoBehaviour
 
             Back.transform.localScale = initScale + moveScale * guraCurve3.Evaluate((Time.time - startTime)/duration);
 
-            position.x = initPosition1 + movePosition1 * guraCurve1.Evaluate((Time.time - startTime)/duration);
-            position.y = initPosition2 + movePosition2 * guraCurve2.Evaluate((Time.time - startTime)/duration);
+            position.x = initBackX + moveX * guraCurve1.Evaluate((Time.time - startTime)/duration);
+            position.y = initBackY + moveY * guraCurve2.Evaluate((Time.time - startTime)/duration);
 
-            position1.x = initPosition3 + movePosition1 * guraCurve1.Evaluate((Time.time - startTime)/duration);
-            position1.y = initPosition4 + movePosition2 * guraCurve2.Evaluate((Time.time - startTime)/duration);
+            position1.x = initTachie1X + moveX * guraCurve1.Evaluate((Time.time - startTime)/duration);
+            position1.y = initTachie1Y + moveY * guraCurve2.Evaluate((Time.time - startTime)/duration);
 
-            position2.x = initPosition5 + movePosition1 * guraCurve1.Evaluate((Time.time - startTime)/duration);
-            position2.y = initPosition6 + movePosition2 * guraCurve2.Evaluate((Time.time - startTime)/duration);
+            position2.x = initTachie2X + moveX * guraCurve1.Evaluate((Time.time - startTime)/duration);
+            position2.y = initTachie2Y + moveY * guraCurve2.Evaluate((Time.time - startTime)/duration);
 
-            position3.x = initPosition7 + movePosition1 * guraCurve1.Evaluate((Time.time - startTime)/duration);
-            position3.y = initPosition8 + movePosition2 * guraCurve2.Evaluate((Time.time - startTime)/duration);
+            position3.x = initTachie3X + moveX * guraCurve1.Evaluate((Time.time - startTime)/duration);
+            position3.y = initTachie3Y + moveY * guraCurve2.Evaluate((Time.time - startTime)/duration);
 
             Back.transform.localPosition = position;
             Tachie1.transform.localPosition = position1;
@@ -4442,14 +4442,14 @@ public class scenarioScript : MonoBehaviour
             yield return 0;
         }
 
-        position.x = initPosition1;
-        position.y = initPosition2;
-        position1.x = initPosition3;
-        position1.y = initPosition4;
-        position2.x = initPosition5;
-        position2.y = initPosition6;
-        position3.x = initPosition7;
-        position3.y = initPosition8;
+        position.x = initBackX;
+        position.y = initBackY;
+        position1.x = initTachie1X;
+        position1.y = initTachie1Y;
+        position2.x = initTachie2X;
+        position2.y = initTachie2Y;
+        position3.x = initTachie3X;
+        position3.y = initTachie3Y;
 
         Back.transform.localPosition = position;
         Tachie1.transform.localPosition = position1;
@@ -4471,17 +4471,17 @@ public class scenarioScript : MonoBehaviour
         Vector3 initScale = Back.transform.localScale;
         Vector3 moveScale = initScale * 0.01f;
 
-        float initPosition1 = Back.transform.localPosition.x;
-        float initPosition2 = Back.transform.localPosition.y;
-        float initPosition3 = Tachie1.transform.localPosition.x;
-        float initPosition4 = Tachie1.transform.localPosition.y;
-        float initPosition5 = Tachie2.transform.localPosition.x;
-        float initPosition6 = Tachie2.transform.localPosition.y;
-        float initPosition7 = Tachie3.transform.localPosition.x;
-        float initPosition8 = Tachie3.transform.localPosition.y;
+        float initBackX = Back.transform.localPosition.x;
+        float initBackY = Back.transform.localPosition.y;
+        float initTachie1X = Tachie1.transform.localPosition.x;
+        float initTachie1Y = Tachie1.transform.localPosition.y;
+        float initTachie2X = Tachie2.transform.localPosition.x;
+        float initTachie2Y = Tachie2.transform.localPosition.y;
+        float initTachie3X = Tachie3.transform.localPosition.x;
+        float initTachie3Y = Tachie3.transform.localPosition.y;
 
-        float movePosition1 = -5f;
-        float movePosition2 = 5f;
+        float moveX = -5f;
+        float moveY = 5f;
 
         Vector2 position = Back.transform.localPosition;
         Vector2 position1 = Tachie1.transform.localPosition;
@@ -4494,17 +4494,17 @@ public class scenarioScript : MonoBehaviour
 
             Back.transform.localScale = initScale + moveScale * guraCurve3.Evaluate((Time.time - startTime)/duration);
 
-            position.x = initPosition1 + movePosition1 * guraCurve1.Evaluate((Time.time - startTime)/duration);
-            position.y = initPosition2 + movePosition2 * guraCurve2.Evaluate((Time.time - startTime)/duration);
+            position.x = initBackX + moveX * guraCurve1.Evaluate((Time.time - startTime)/duration);
+            position.y = initBackY + moveY * guraCurve2.Evaluate((Time.time - startTime)/duration);
 
-            position1.x = initPosition3 + movePosition1 * guraCurve1.Evaluate((Time.time - startTime)/duration);
-            position1.y = initPosition4 + movePosition2 * guraCurve2.Evaluate((Time.time - startTime)/duration);
+            position1.x = initTachie1X + moveX * guraCurve1.Evaluate((Time.time - startTime)/duration);
+            position1.y = initTachie1Y + moveY * guraCurve2.Evaluate((Time.time - startTime)/duration);
 
-            position2.x = initPosition5 + movePosition1 * guraCurve1.Evaluate((Time.time - startTime)/duration);
-            position2.y = initPosition6 + movePosition2 * guraCurve2.Evaluate((Time.time - startTime)/duration);
+            position2.x = initTachie2X + moveX * guraCurve1.Evaluate((Time.time - startTime)/duration);
+            position2.y = initTachie2Y + moveY * guraCurve2.Evaluate((Time.time - startTime)/duration);
 
-            position3.x = initPosition7 + movePosition1 * guraCurve1.Evaluate((Time.time - startTime)/duration);
-            position3.y = initPosition8 + movePosition2 * guraCurve2.Evaluate((Time.time - startTime)/duration);
+            position3.x = initTachie3X + moveX * guraCurve1.Evaluate((Time.time - startTime)/duration);
+            position3.y = initTachie3Y + moveY * guraCurve2.Evaluate((Time.time - startTime)/duration);
 
             Back.transform.localPosition = position;
             Tachie1.transform.localPosition = position1;
@@ -4514,14 +4514,14 @@ public class scenarioScript : MonoBehaviour
             yield return 0;
         }
 
-        position.x = initPosition1;
-        position.y = initPosition2;
-        position1.x = initPosition3;
-        position1.y = initPosition4;
-        position2.x = initPosition5;
-        position2.y = initPosition6;
-        position3.x = initPosition7;
-        position3.y = initPosition8;
+        position.x = initBackX;
+        position.y = initBackY;
+        position1.x = initTachie1X;
+        position1.y = initTachie1Y;
+        position2.x = initTachie2X;
+        position2.y = initTachie2Y;
+        position3.x = initTachie3X;
+        position3.y = initTachie3Y;
 
         Back.transform.localPosition = position;
         Tachie1.transform.localPosition = position1;
