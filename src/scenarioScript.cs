@@ -1779,7 +1779,7 @@ public class scenarioScript : MonoBehaviour
         // Slots are 1-based in PlayerPrefs ("SAVEDATA1".."SAVEDATA12") but 0-based in this array.
         // An empty slot shows a blank date, and a filled one shows field 0, the timestamp.
         saloTextArray = new Text[]{ saloText1,saloText2,saloText3,saloText4,saloText5,saloText6,saloText7,saloText8,saloText9,saloText10,saloText11,saloText12};
-        for (int i = 1; i <= 12; i++)
+        for (int i = 1; i <= saloTextArray.Length; i++)
         {
             string getData = PlayerPrefs.GetString("SAVEDATA" + i,"none");
             if(getData == "none")
