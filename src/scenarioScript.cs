@@ -573,18 +573,18 @@ public class scenarioScript : MonoBehaviour
                 {
                     BACK = backArray[0];
 
-                    string back;
+                    string backName;
                     if(backArray[0].IndexOf("in_out") == -1)
                     {
-                        back = "Back/" + characterNumber + "/" + backArray[0];
+                        backName = "Back/" + characterNumber + "/" + backArray[0];
                     }
                     else
                     {
-                        back = "Back/" + "in_out/" + backArray[0];
+                        backName = "Back/" + "in_out/" + backArray[0];
                     }
 
                     var TextHide = backArray.Length >= 3 ? backArray[2] == "true" ? 1 : backArray[2] == "false" ? -1 : 0 : 0;
-                    backConection(backArray[1],back,TextHide);//fade:0.5:true:"Back/" + characterNumber + "/" + backArray[0]
+                    backConection(backArray[1],backName,TextHide);//fade:0.5:true:"Back/" + characterNumber + "/" + backArray[0]
                 }
             }
             else
@@ -970,8 +970,7 @@ public class scenarioScript : MonoBehaviour
     Sprite spriteLoad(string name)
     {
         var t = Resources.Load<Texture2D>(name);
-        var sp = Sprite.Create(t,new Rect(0f,0f,t.width,t.height), Vector2.zero);
-        return sp;
+        return Sprite.Create(t,new Rect(0f,0f,t.width,t.height), Vector2.zero);
     }
 
     /// <summary>
@@ -1371,26 +1370,26 @@ public class scenarioScript : MonoBehaviour
                     else
                     {
 
-                        string[] array = nextSpriteName.Split('^');
+                        string[] nextSpriteSplit = nextSpriteName.Split('^');
 
-                        tachie.sprite = Resources.Load<Sprite>("Tachie/" + array[0]);
+                        tachie.sprite = Resources.Load<Sprite>("Tachie/" + nextSpriteSplit[0]);
                         // The default layout is applied first so that scale and rotation are reset
                         // before the explicit values overwrite position and the optional fields.
                         tachiePosition(Tachie);
-                        Tachie.transform.localPosition = new Vector2(float.Parse(array[1]), float.Parse(array[2]));
+                        Tachie.transform.localPosition = new Vector2(float.Parse(nextSpriteSplit[1]), float.Parse(nextSpriteSplit[2]));
 
-                        if (array.Length >= 5)
+                        if (nextSpriteSplit.Length >= 5)
                         {
-                            Tachie.transform.localScale = new Vector2(float.Parse(array[3]), float.Parse(array[4]));
+                            Tachie.transform.localScale = new Vector2(float.Parse(nextSpriteSplit[3]), float.Parse(nextSpriteSplit[4]));
                         }
 
-                        float resultAlpha = (array.Length < 6) ? 1f : float.Parse(array[5]);
+                        float resultAlpha = (nextSpriteSplit.Length < 6) ? 1f : float.Parse(nextSpriteSplit[5]);
 
-                        if (array.Length >= 7)
+                        if (nextSpriteSplit.Length >= 7)
                         {
-                            Tachie.transform.rotation = Quaternion.Euler(0, 0, float.Parse(array[6]));
+                            Tachie.transform.rotation = Quaternion.Euler(0, 0, float.Parse(nextSpriteSplit[6]));
                         }
-                        setTachieStorage(Tachie,array[0]);
+                        setTachieStorage(Tachie,nextSpriteSplit[0]);
 
                         yield return new WaitForSeconds(0.05f);
                         StartCoroutine(tachieFadeIn(Tachie, resultAlpha));
@@ -1651,20 +1650,20 @@ public class scenarioScript : MonoBehaviour
                 {
                     if(mainCount - i >= 0)
                     {
-                        string backlogName = firstArray[mainCount- i];
-                        string[] backlogNameSplit = backlogName.Split('/');
+                        string backlogLine = firstArray[mainCount- i];
+                        string[] backlogLineSplit = backlogLine.Split('/');
 
-                        if(backlogNameSplit.Length > 2)
+                        if(backlogLineSplit.Length > 2)
                         {
-                            string name = backlogNameSplit[3];
-                            string textData = backlogNameSplit[4];
+                            string name = backlogLineSplit[3];
+                            string textData = backlogLineSplit[4];
 
                             if(name != "0")
                             {
                                 setBacklog += "\n" + name;
                             }
                             setBacklog += textData;
-                            if(backlogNameSplit.Length >= 6)
+                            if(backlogLineSplit.Length >= 6)
                             {
                                 setBacklog += "\n";
                             }
@@ -1780,7 +1779,7 @@ public class scenarioScript : MonoBehaviour
         // Slots are 1-based in PlayerPrefs ("SAVEDATA1".."SAVEDATA12") but 0-based in this array.
         // An empty slot shows a blank date, and a filled one shows field 0, the timestamp.
         saloTextArray = new Text[]{ saloText1,saloText2,saloText3,saloText4,saloText5,saloText6,saloText7,saloText8,saloText9,saloText10,saloText11,saloText12};
-        for (int i = 1; i <= 12; i++)
+        for (int i = 1; i <= saloTextArray.Length; i++)
         {
             string getData = PlayerPrefs.GetString("SAVEDATA" + i,"none");
             if(getData == "none")
@@ -1839,18 +1838,12 @@ public class scenarioScript : MonoBehaviour
     /// </summary>
     void save()
     {
-        string a,b,c,e;
-
         //日付
         string month = System.DateTime.Now.Month.ToString().Length == 2 ? System.DateTime.Now.Month.ToString() : "0" + System.DateTime.Now.Month.ToString();
         string day = System.DateTime.Now.Day.ToString().Length == 2 ? System.DateTime.Now.Day.ToString() : "0" + System.DateTime.Now.Day.ToString();
         string hour = System.DateTime.Now.Hour.ToString().Length == 2 ? System.DateTime.Now.Hour.ToString() : "0" + System.DateTime.Now.Hour.ToString();
         string min = System.DateTime.Now.Minute.ToString().Length == 2 ? System.DateTime.Now.Minute.ToString() : "0" + System.DateTime.Now.Minute.ToString();
-        a = month;
-        b = day;
-        c = hour;
-        e = min;
-        string time = System.DateTime.Now.Year.ToString() + "/" + a + "/" + b + " " + c + ":" + e;
+        string time = System.DateTime.Now.Year.ToString() + "/" + month + "/" + day + " " + hour + ":" + min;
         //セーブデータ
         string textNumber;
         // A save on the last line points at the line before it.
@@ -1906,8 +1899,7 @@ public class scenarioScript : MonoBehaviour
         else
         {
             // Drops the leading '|' so that splitting on load yields no empty group.
-            string A = addImageA.Substring(1,addImageA.Length-1);
-            addImageA = A;
+            addImageA = addImageA.Substring(1,addImageA.Length-1);
         }
 
         string addMaskA = string.Empty;
@@ -1925,22 +1917,22 @@ public class scenarioScript : MonoBehaviour
         string animationA = string.Empty;
         if(animationCheckArray != null)
         {
-            foreach(string A in animationCheckArray)
+            foreach(string entry in animationCheckArray)
             {
-                if(A != string.Empty)
+                if(entry != string.Empty)
                 {
-                    int check = A.IndexOf("¥");
+                    int check = entry.IndexOf("¥");
                     if(check == -1)
                     {
-                        animationA += "/" + A;
+                        animationA += "/" + entry;
                     }
                     else
                     {
-                        string[] array = A.Split('¥');
+                        string[] entrySplit = entry.Split('¥');
                         // An entry "animation:addImage¥name:..." loses the 8-character "addImage"
                         // before '¥', so it is saved as "animation:name:...". That is the script
                         // syntax findAddGameObject expects.
-                        animationA += "/" + array[0].Substring(0,array[0].Length-8) + array[1];
+                        animationA += "/" + entrySplit[0].Substring(0,entrySplit[0].Length-8) + entrySplit[1];
                     }
                 }
             }
@@ -1953,19 +1945,19 @@ public class scenarioScript : MonoBehaviour
         string touchEnabledA = string.Empty;
         if(touchEnabledCheckArray != null)
         {
-            foreach(string A in touchEnabledCheckArray)
+            foreach(string entry in touchEnabledCheckArray)
             {
-                if(A != string.Empty)
+                if(entry != string.Empty)
                 {
-                    int check = A.IndexOf("¥");
+                    int check = entry.IndexOf("¥");
                     if(check == -1)
                     {
-                        touchEnabledA += "/" + A;
+                        touchEnabledA += "/" + entry;
                     }
                     else
                     {
-                        string[] array = A.Split('¥');
-                        touchEnabledA += "/" + array[0].Substring(0,array[0].Length-8) + array[1];
+                        string[] entrySplit = entry.Split('¥');
+                        touchEnabledA += "/" + entrySplit[0].Substring(0,entrySplit[0].Length-8) + entrySplit[1];
                     }
                 }
             }
@@ -1978,11 +1970,11 @@ public class scenarioScript : MonoBehaviour
         string sequenceA = string.Empty;
         if(sequenceCheckArray != null)
         {
-            foreach(string A in sequenceCheckArray)
+            foreach(string entry in sequenceCheckArray)
             {
-                if(A != string.Empty)
+                if(entry != string.Empty)
                 {
-                    sequenceA += "/" + A;
+                    sequenceA += "/" + entry;
                 }
             }
         }
@@ -2108,26 +2100,26 @@ public class scenarioScript : MonoBehaviour
 
             if(animationCheckArray != null)
             {
-                foreach(string A in animationCheckArray)
+                foreach(string entry in animationCheckArray)
                 {
-                    if(A != string.Empty)
+                    if(entry != string.Empty)
                     {
-                        string[] array = A.Split(':');
+                        string[] entrySplit = entry.Split(':');
                         // The second field of each entry is the object name, so stopping removes
                         // the entry before the object is destroyed below.
-                        animationStopEnd(GameObject.Find(array[1]));
+                        animationStopEnd(GameObject.Find(entrySplit[1]));
                     }
                 }
             }
 
             if(touchEnabledCheckArray != null)
             {
-                foreach(string A in touchEnabledCheckArray)
+                foreach(string entry in touchEnabledCheckArray)
                 {
-                    if(A != string.Empty)
+                    if(entry != string.Empty)
                     {
-                        string[] array = A.Split(':');
-                        touchEnabledStop(array[0],GameObject.Find(array[1]).name);
+                        string[] entrySplit = entry.Split(':');
+                        touchEnabledStop(entrySplit[0],GameObject.Find(entrySplit[1]).name);
                     }
                 }
             }
@@ -2250,13 +2242,13 @@ public class scenarioScript : MonoBehaviour
                 {
                     if(addMask != string.Empty)
                     {
-                        string[] array = addMask.Split('/');
-                        string[] mask = array[0].Split('^');
+                        string[] maskParts = addMask.Split('/');
+                        string[] mask = maskParts[0].Split('^');
                         loadData = loadData + mask[0] + "/" + mask[1] + "/" + mask[2] + "/";
 
-                        for (int i = 1; i < array.Length; i++)
+                        for (int i = 1; i < maskParts.Length; i++)
                         {
-                            string[] maskChild = array[i].Split('^');
+                            string[] maskChild = maskParts[i].Split('^');
                             loadData = loadData + maskChild[0] + "/" + maskChild[1] + "/" + maskChild[2] + "/";
                         }
                     }
@@ -2267,11 +2259,11 @@ public class scenarioScript : MonoBehaviour
             {
                 string[] animationSplit = loadArray[13].Split('/');
 
-                foreach(string A in animationSplit)
+                foreach(string entry in animationSplit)
                 {
-                    if(A != string.Empty)
+                    if(entry != string.Empty)
                     {
-                        loadData = loadData + A + "/";
+                        loadData = loadData + entry + "/";
                     }
                 }
             }
@@ -2280,11 +2272,11 @@ public class scenarioScript : MonoBehaviour
             {
                 string[] touchEnabledSplit = loadArray[14].Split('/');
 
-                foreach(string A in touchEnabledSplit)
+                foreach(string entry in touchEnabledSplit)
                 {
-                    if(A != string.Empty)
+                    if(entry != string.Empty)
                     {
-                        loadData = loadData + A + "/";
+                        loadData = loadData + entry + "/";
                     }
                 }
             }
@@ -2293,11 +2285,11 @@ public class scenarioScript : MonoBehaviour
             {
                 string[] sequenceSplit = loadArray[15].Split('/');
 
-                foreach(string A in sequenceSplit)
+                foreach(string entry in sequenceSplit)
                 {
-                    if(A != string.Empty)
+                    if(entry != string.Empty)
                     {
-                        loadData = loadData + A + "/";
+                        loadData = loadData + entry + "/";
                     }
                 }
             }
@@ -2695,8 +2687,7 @@ public class scenarioScript : MonoBehaviour
         startTime = Time.time;
 
         // The appended '#' adds an empty last part, which actionSetup ignores.
-        string actionData = actionName + "#";
-        string[] actionArray = actionData.Split('#');
+        string[] actionArray = (actionName + "#").Split('#');
         int actionCount = 0;
 
         while(actionCount < actionArray.Length)
@@ -3191,8 +3182,7 @@ public class scenarioScript : MonoBehaviour
 
     GameObject findAddGameObject(string name)
     {
-        GameObject obj = GameObject.Find("addImage¥" + name);
-        return obj;
+        return GameObject.Find("addImage¥" + name);
     }
 
     /// <summary>
@@ -3558,49 +3548,46 @@ public class scenarioScript : MonoBehaviour
         {
             if(animationCheckArray != null)
             {
-                foreach(string A in animationCheckArray)
+                foreach(string entry in animationCheckArray)
                 {
-                    if(A != string.Empty)
+                    if(entry != string.Empty)
                     {
-                        data += "/" + A;
+                        data += "/" + entry;
                     }
                 }
             }
 
-            string updateData = data + "/" + addString;
-            animationCheckArray = updateData.Split('/');
+            animationCheckArray = (data + "/" + addString).Split('/');
         }
         else if(arrayName == "touchEnabledCheckArray")
         {
             if(touchEnabledCheckArray != null)
             {
-                foreach(string A in touchEnabledCheckArray)
+                foreach(string entry in touchEnabledCheckArray)
                 {
-                    if(A != string.Empty)
+                    if(entry != string.Empty)
                     {
-                        data += "/" + A;
+                        data += "/" + entry;
                     }
                 }
             }
 
-            string updateData = data + "/" + addString;
-            touchEnabledCheckArray = updateData.Split('/');
+            touchEnabledCheckArray = (data + "/" + addString).Split('/');
         }
         else if(arrayName == "sequenceCheckArray")
         {
             if(sequenceCheckArray != null)
             {
-                foreach(string A in sequenceCheckArray)
+                foreach(string entry in sequenceCheckArray)
                 {
-                    if(A != string.Empty)
+                    if(entry != string.Empty)
                     {
-                        data += "/" + A;
+                        data += "/" + entry;
                     }
                 }
             }
 
-            string updateData = data + "/" + addString;
-            sequenceCheckArray = updateData.Split('/');
+            sequenceCheckArray = (data + "/" + addString).Split('/');
         }
     }
 
@@ -3652,24 +3639,24 @@ public class scenarioScript : MonoBehaviour
     /// </summary>
     bool arrayCheckString(string[] stringArray, string checkAction, string checkString)
     {
-        bool boolean = false;
+        bool found = false;
 
         if(stringArray != null)
         {
-            foreach(string A in stringArray)
+            foreach(string entry in stringArray)
             {
-                if(A != string.Empty)
+                if(entry != string.Empty)
                 {
-                    string[] split = A.Split(':');
+                    string[] split = entry.Split(':');
                     if(split[0] == checkAction && split[1] == checkString)
                     {
-                        boolean = true;
+                        found = true;
                     }
                 }
             }
         }
 
-        return boolean;
+        return found;
     }
 
     void arrayRemoveSequence(string sequenceName)
@@ -3698,20 +3685,20 @@ public class scenarioScript : MonoBehaviour
     /// </summary>
     bool arrayCheckSequence(string sequenceName)
     {
-        bool boolean = false;
+        bool found = false;
 
         if(sequenceCheckArray != null)
         {
-            foreach(string A in sequenceCheckArray)
+            foreach(string entry in sequenceCheckArray)
             {
-                if(A != string.Empty)
+                if(entry != string.Empty)
                 {
-                    int check = A.IndexOf(sequenceName);
-                    boolean = (check == -1) ? boolean : true ;
+                    int check = entry.IndexOf(sequenceName);
+                    found = (check == -1) ? found : true ;
                 }
             }
         }
-        return boolean;
+        return found;
     }
 
     //------------------------------------------------------------------------------------------------------------------
@@ -3735,22 +3722,22 @@ public class scenarioScript : MonoBehaviour
         switch (actionNekko)
         {
             case "pyon":
-            char char1;
-            string text1 = actionNekko2;
-            for (int i = 0; i < text1.Length; i++)
+            char pyonNumber;
+            string pyonNumbers = actionNekko2;
+            for (int i = 0; i < pyonNumbers.Length; i++)
             {
-                char1 = text1[i];
-                StartCoroutine(pyon(int.Parse(char1.ToString()) - 1));
+                pyonNumber = pyonNumbers[i];
+                StartCoroutine(pyon(int.Parse(pyonNumber.ToString()) - 1));
             }
             break;
 
             case "buruburu":
-            char char2;
-            string text2 = actionNekko2;
-            for (int i = 0; i < text2.Length; i++)
+            char buruburuNumber;
+            string buruburuNumbers = actionNekko2;
+            for (int i = 0; i < buruburuNumbers.Length; i++)
             {
-                char2 = text2[i];
-                StartCoroutine(buruburu(int.Parse(char2.ToString()) - 1));
+                buruburuNumber = buruburuNumbers[i];
+                StartCoroutine(buruburu(int.Parse(buruburuNumber.ToString()) - 1));
             }
             break;
 
@@ -3789,22 +3776,22 @@ public class scenarioScript : MonoBehaviour
             break;
 
             case "zun":
-            char char3;
-            string text3 = actionNekko2;
-            for (int i = 0; i < text3.Length; i++)
+            char zunNumber;
+            string zunNumbers = actionNekko2;
+            for (int i = 0; i < zunNumbers.Length; i++)
             {
-                char3 = text3[i];
-                StartCoroutine(zun(int.Parse(char3.ToString()) - 1));
+                zunNumber = zunNumbers[i];
+                StartCoroutine(zun(int.Parse(zunNumber.ToString()) - 1));
             }
             break;
 
             case "sa":
-            char char4;
-            string text4 = actionNekko2;
-            for (int i = 0; i < text4.Length; i++)
+            char saNumber;
+            string saNumbers = actionNekko2;
+            for (int i = 0; i < saNumbers.Length; i++)
             {
-                char4 = text4[i];
-                StartCoroutine(sa(int.Parse(char4.ToString()) - 1));
+                saNumber = saNumbers[i];
+                StartCoroutine(sa(int.Parse(saNumber.ToString()) - 1));
             }
             break;
 
@@ -4412,17 +4399,17 @@ public class scenarioScript : MonoBehaviour
         Vector3 initScale = Back.transform.localScale;
         Vector3 moveScale = initScale * 0.02f;
 
-        float initPosition1 = Back.transform.localPosition.x;
-        float initPosition2 = Back.transform.localPosition.y;
-        float initPosition3 = Tachie1.transform.localPosition.x;
-        float initPosition4 = Tachie1.transform.localPosition.y;
-        float initPosition5 = Tachie2.transform.localPosition.x;
-        float initPosition6 = Tachie2.transform.localPosition.y;
-        float initPosition7 = Tachie3.transform.localPosition.x;
-        float initPosition8 = Tachie3.transform.localPosition.y;
+        float initBackX = Back.transform.localPosition.x;
+        float initBackY = Back.transform.localPosition.y;
+        float initTachie1X = Tachie1.transform.localPosition.x;
+        float initTachie1Y = Tachie1.transform.localPosition.y;
+        float initTachie2X = Tachie2.transform.localPosition.x;
+        float initTachie2Y = Tachie2.transform.localPosition.y;
+        float initTachie3X = Tachie3.transform.localPosition.x;
+        float initTachie3Y = Tachie3.transform.localPosition.y;
 
-        float movePosition1 = -20f;
-        float movePosition2 = 20f;
+        float moveX = -20f;
+        float moveY = 20f;
 
         Vector2 position = Back.transform.localPosition;
         Vector2 position1 = Tachie1.transform.localPosition;
@@ -4435,17 +4422,17 @@ public class scenarioScript : MonoBehaviour
 
             Back.transform.localScale = initScale + moveScale * guraCurve3.Evaluate((Time.time - startTime)/duration);
 
-            position.x = initPosition1 + movePosition1 * guraCurve1.Evaluate((Time.time - startTime)/duration);
-            position.y = initPosition2 + movePosition2 * guraCurve2.Evaluate((Time.time - startTime)/duration);
+            position.x = initBackX + moveX * guraCurve1.Evaluate((Time.time - startTime)/duration);
+            position.y = initBackY + moveY * guraCurve2.Evaluate((Time.time - startTime)/duration);
 
-            position1.x = initPosition3 + movePosition1 * guraCurve1.Evaluate((Time.time - startTime)/duration);
-            position1.y = initPosition4 + movePosition2 * guraCurve2.Evaluate((Time.time - startTime)/duration);
+            position1.x = initTachie1X + moveX * guraCurve1.Evaluate((Time.time - startTime)/duration);
+            position1.y = initTachie1Y + moveY * guraCurve2.Evaluate((Time.time - startTime)/duration);
 
-            position2.x = initPosition5 + movePosition1 * guraCurve1.Evaluate((Time.time - startTime)/duration);
-            position2.y = initPosition6 + movePosition2 * guraCurve2.Evaluate((Time.time - startTime)/duration);
+            position2.x = initTachie2X + moveX * guraCurve1.Evaluate((Time.time - startTime)/duration);
+            position2.y = initTachie2Y + moveY * guraCurve2.Evaluate((Time.time - startTime)/duration);
 
-            position3.x = initPosition7 + movePosition1 * guraCurve1.Evaluate((Time.time - startTime)/duration);
-            position3.y = initPosition8 + movePosition2 * guraCurve2.Evaluate((Time.time - startTime)/duration);
+            position3.x = initTachie3X + moveX * guraCurve1.Evaluate((Time.time - startTime)/duration);
+            position3.y = initTachie3Y + moveY * guraCurve2.Evaluate((Time.time - startTime)/duration);
 
             Back.transform.localPosition = position;
             Tachie1.transform.localPosition = position1;
@@ -4455,14 +4442,14 @@ public class scenarioScript : MonoBehaviour
             yield return 0;
         }
 
-        position.x = initPosition1;
-        position.y = initPosition2;
-        position1.x = initPosition3;
-        position1.y = initPosition4;
-        position2.x = initPosition5;
-        position2.y = initPosition6;
-        position3.x = initPosition7;
-        position3.y = initPosition8;
+        position.x = initBackX;
+        position.y = initBackY;
+        position1.x = initTachie1X;
+        position1.y = initTachie1Y;
+        position2.x = initTachie2X;
+        position2.y = initTachie2Y;
+        position3.x = initTachie3X;
+        position3.y = initTachie3Y;
 
         Back.transform.localPosition = position;
         Tachie1.transform.localPosition = position1;
@@ -4484,17 +4471,17 @@ public class scenarioScript : MonoBehaviour
         Vector3 initScale = Back.transform.localScale;
         Vector3 moveScale = initScale * 0.01f;
 
-        float initPosition1 = Back.transform.localPosition.x;
-        float initPosition2 = Back.transform.localPosition.y;
-        float initPosition3 = Tachie1.transform.localPosition.x;
-        float initPosition4 = Tachie1.transform.localPosition.y;
-        float initPosition5 = Tachie2.transform.localPosition.x;
-        float initPosition6 = Tachie2.transform.localPosition.y;
-        float initPosition7 = Tachie3.transform.localPosition.x;
-        float initPosition8 = Tachie3.transform.localPosition.y;
+        float initBackX = Back.transform.localPosition.x;
+        float initBackY = Back.transform.localPosition.y;
+        float initTachie1X = Tachie1.transform.localPosition.x;
+        float initTachie1Y = Tachie1.transform.localPosition.y;
+        float initTachie2X = Tachie2.transform.localPosition.x;
+        float initTachie2Y = Tachie2.transform.localPosition.y;
+        float initTachie3X = Tachie3.transform.localPosition.x;
+        float initTachie3Y = Tachie3.transform.localPosition.y;
 
-        float movePosition1 = -5f;
-        float movePosition2 = 5f;
+        float moveX = -5f;
+        float moveY = 5f;
 
         Vector2 position = Back.transform.localPosition;
         Vector2 position1 = Tachie1.transform.localPosition;
@@ -4507,17 +4494,17 @@ public class scenarioScript : MonoBehaviour
 
             Back.transform.localScale = initScale + moveScale * guraCurve3.Evaluate((Time.time - startTime)/duration);
 
-            position.x = initPosition1 + movePosition1 * guraCurve1.Evaluate((Time.time - startTime)/duration);
-            position.y = initPosition2 + movePosition2 * guraCurve2.Evaluate((Time.time - startTime)/duration);
+            position.x = initBackX + moveX * guraCurve1.Evaluate((Time.time - startTime)/duration);
+            position.y = initBackY + moveY * guraCurve2.Evaluate((Time.time - startTime)/duration);
 
-            position1.x = initPosition3 + movePosition1 * guraCurve1.Evaluate((Time.time - startTime)/duration);
-            position1.y = initPosition4 + movePosition2 * guraCurve2.Evaluate((Time.time - startTime)/duration);
+            position1.x = initTachie1X + moveX * guraCurve1.Evaluate((Time.time - startTime)/duration);
+            position1.y = initTachie1Y + moveY * guraCurve2.Evaluate((Time.time - startTime)/duration);
 
-            position2.x = initPosition5 + movePosition1 * guraCurve1.Evaluate((Time.time - startTime)/duration);
-            position2.y = initPosition6 + movePosition2 * guraCurve2.Evaluate((Time.time - startTime)/duration);
+            position2.x = initTachie2X + moveX * guraCurve1.Evaluate((Time.time - startTime)/duration);
+            position2.y = initTachie2Y + moveY * guraCurve2.Evaluate((Time.time - startTime)/duration);
 
-            position3.x = initPosition7 + movePosition1 * guraCurve1.Evaluate((Time.time - startTime)/duration);
-            position3.y = initPosition8 + movePosition2 * guraCurve2.Evaluate((Time.time - startTime)/duration);
+            position3.x = initTachie3X + moveX * guraCurve1.Evaluate((Time.time - startTime)/duration);
+            position3.y = initTachie3Y + moveY * guraCurve2.Evaluate((Time.time - startTime)/duration);
 
             Back.transform.localPosition = position;
             Tachie1.transform.localPosition = position1;
@@ -4527,14 +4514,14 @@ public class scenarioScript : MonoBehaviour
             yield return 0;
         }
 
-        position.x = initPosition1;
-        position.y = initPosition2;
-        position1.x = initPosition3;
-        position1.y = initPosition4;
-        position2.x = initPosition5;
-        position2.y = initPosition6;
-        position3.x = initPosition7;
-        position3.y = initPosition8;
+        position.x = initBackX;
+        position.y = initBackY;
+        position1.x = initTachie1X;
+        position1.y = initTachie1Y;
+        position2.x = initTachie2X;
+        position2.y = initTachie2Y;
+        position3.x = initTachie3X;
+        position3.y = initTachie3Y;
 
         Back.transform.localPosition = position;
         Tachie1.transform.localPosition = position1;
@@ -4760,10 +4747,10 @@ public class scenarioScript : MonoBehaviour
         }
         else
         {
-            GameObject BackResets = Instantiate(LetterBox);
-            BackResets.GetComponent<RectTransform>().SetParent(BackRectTransform, false);
+            GameObject newLetterBox = Instantiate(LetterBox);
+            newLetterBox.GetComponent<RectTransform>().SetParent(BackRectTransform, false);
 
-            fade(BackResets,startAlpha:0,resultAlpha:1,duration:duration,touchEnabled:false);
+            fade(newLetterBox,startAlpha:0,resultAlpha:1,duration:duration,touchEnabled:false);
 
             LETTERBOX = "letterbox";
         }
