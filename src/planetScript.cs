@@ -373,18 +373,18 @@ public class planetScript : publicAction {
 	/// </summary>
 	void antennaSetup(){
 		for(int i = 0;i < 7;i++){
-			float condition = i < level ? 1 : 0;
-			fadeSprite(antennaParts[i],condition,condition,0,false);
+			float alpha = i < level ? 1 : 0;
+			fadeSprite(antennaParts[i],alpha,alpha,0,false);
 		}
 		if(wait){
 			antennaMeterLabal[0].text = string.Empty;
 			antennaMeterLabal[1].text = string.Empty;
 			StartCoroutine("receptionWait");
 		}else{
-			int condition = antennaConditionGrew ? 0 : 1;
+			int active = antennaConditionGrew ? 0 : 1;
 			int other = !antennaConditionGrew ? 0 : 1;
-			antennaMeterLabal[condition].text = (antennaNeedPoint[condition][level] - antennaPoint[condition]).ToString();
-			antennaMeterDisplay((float)antennaPoint[condition] / antennaNeedPoint[condition][level],antennaConditionGrew);
+			antennaMeterLabal[active].text = (antennaNeedPoint[active][level] - antennaPoint[active]).ToString();
+			antennaMeterDisplay((float)antennaPoint[active] / antennaNeedPoint[active][level],antennaConditionGrew);
 			antennaMeterDisplay(0,!antennaConditionGrew);
 			antennaMeterLabal[other].text = string.Empty;
 			waitTimeLabel.text = string.Empty;
@@ -577,23 +577,23 @@ public class planetScript : publicAction {
 	IEnumerator antennaGrew(bool grew){
 		float duration = 0.1f;
 		float maxDuration = 3.0f;
-		int num = grew ? 0 : 1;
-		int value = Mathf.CeilToInt((antennaNeedPoint[num][level] * (duration / maxDuration)) / 10);
+		int meter = grew ? 0 : 1;
+		int value = Mathf.CeilToInt((antennaNeedPoint[meter][level] * (duration / maxDuration)) / 10);
 		Debug.Log(value);
 		while(isAntennaButton){
 			if(money <= 0){
 				isAntennaButton = false;
 				break;
 			}
-			int difference = antennaNeedPoint[num][level] - antennaPoint[num];
+			int difference = antennaNeedPoint[meter][level] - antennaPoint[meter];
 			int thisValue = difference >= value ? value : difference;
 			thisValue = money >= thisValue ? thisValue : money;
-			antennaPoint[num] += thisValue;
+			antennaPoint[meter] += thisValue;
 			money -= thisValue;
-			difference = antennaNeedPoint[num][level] - antennaPoint[num];
-			antennaMeterLabal[num].text = difference.ToString();
+			difference = antennaNeedPoint[meter][level] - antennaPoint[meter];
+			antennaMeterLabal[meter].text = difference.ToString();
 			moneyLabel.text = money.ToString();
-			antennaMeterDisplay((float)antennaPoint[num] / antennaNeedPoint[num][level],grew);
+			antennaMeterDisplay((float)antennaPoint[meter] / antennaNeedPoint[meter][level],grew);
 			// When the meter fills, growth raises level, then the points reset and the fill event
 			// switches which meter is active.
 			if(difference <= 0){
@@ -602,14 +602,14 @@ public class planetScript : publicAction {
 					level ++;
 					PlayerPrefs.SetInt("LEVEL",level);
 				}
-				antennaPoint[num] = 0;
+				antennaPoint[meter] = 0;
 				antennaFillEvent(grew);
 			}
 			sePlay(true);
 			yield return new WaitForSeconds(duration / 10);
 		}
 		string path = grew ? "GREW_POINT" : "RECEPTION_POINT";
-		PlayerPrefs.SetInt(path,antennaPoint[num]);
+		PlayerPrefs.SetInt(path,antennaPoint[meter]);
 		moneySave();
 	}
 
@@ -618,15 +618,15 @@ public class planetScript : publicAction {
 		// indices are 0 grow, 1 reception, 2 radio wave and 3 send.
 		value = value < 0 ? 0 : value > 1 ? 1 : value;
 		float y = -351 + 221.7f * value;
-		int num = grew ? 0 : 1;
-		if(index != -1) num = index;
-		antennaMeterFill[num].transform.localPosition = new Vector2(0,y);
+		int meter = grew ? 0 : 1;
+		if(index != -1) meter = index;
+		antennaMeterFill[meter].transform.localPosition = new Vector2(0,y);
 	}
 
 	void antennaFillEvent(bool grew){
-		int num = grew ? 0 : 1;
+		int meter = grew ? 0 : 1;
 		if(grew){
-			moveTo(antennaMeterFill[num],0,-351,1,false);
+			moveTo(antennaMeterFill[meter],0,-351,1,false);
 			fadeSprite(antennaParts[level - 1],0,1,1,false);
 			if(level == 7) tutorialCreate(true);
 		}else moveTo(antennaMeterFill[0],0,-129.3f,1,false);
@@ -634,9 +634,7 @@ public class planetScript : publicAction {
 		// then on.
 		if(level < 7 || antennaConditionGrew){
 			antennaConditionGrew = !antennaConditionGrew;
-			string path = "ANTENNA_CONDITION";
-			int num2 = antennaConditionGrew ? 0 : 1;
-			PlayerPrefs.SetInt(path,num2);
+			PlayerPrefs.SetInt("ANTENNA_CONDITION",antennaConditionGrew ? 0 : 1);
 			PlayerPrefs.Save();
 		}
 		if(!grew) receptionCoroutine = StartCoroutine(receptionStart());
@@ -1076,7 +1074,7 @@ public class planetScript : publicAction {
 	IEnumerator sendAntennaGrew(){
 		float duration = 0.1f;
 		float maxDuration = 3.0f;
-		int num = 3;
+		int meter = 3;
 		// Same per-tick rate as antennaGrew, against the send requirement.
 		int value = Mathf.CeilToInt(sendAntennaNeedPoint[sendAntennaLevel] * (duration / maxDuration) / 10);
 		while(isAntennaButton){
@@ -1090,9 +1088,9 @@ public class planetScript : publicAction {
 			sendAntennaPoint += thisValue;
 			money -= thisValue;
 			difference = sendAntennaNeedPoint[sendAntennaLevel] - sendAntennaPoint;
-			antennaMeterLabal[num].text = difference.ToString();
+			antennaMeterLabal[meter].text = difference.ToString();
 			moneyLabel.text = money.ToString();
-			antennaMeterDisplay((float)sendAntennaPoint / sendAntennaNeedPoint[sendAntennaLevel],true,num);
+			antennaMeterDisplay((float)sendAntennaPoint / sendAntennaNeedPoint[sendAntennaLevel],true,meter);
 			if(difference <= 0){
 				isAntennaButton = false;
 				// The first fill unlocks the send antenna. Later fills open the writing screen,
