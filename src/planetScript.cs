@@ -672,15 +672,15 @@ public class planetScript : publicAction {
 		button.transform.localScale = Vector2.one;
 		button.transform.localPosition = Vector2.zero;
 		button.transform.localRotation = Quaternion.Euler(0,0,0 - 20 * index);
-		Button _button = button.GetComponentInChildren<Button>();
+		Button slotButton = button.GetComponentInChildren<Button>();
 		// Slots past the real voices are kept for spacing, with the button removed.
 		if(index < voiceLength){
-			Text _text = _button.GetComponentInChildren<Text>();
+			Text label = slotButton.GetComponentInChildren<Text>();
 			int textLength = voiceArray[index].Length >= 50 ? 50 : voiceArray[index].Length;
 			string text = voiceArray[index].Substring(0,textLength).Replace("@",string.Empty).Replace("|",string.Empty).Replace("　",string.Empty).Replace("\n",string.Empty);
-			_text.text = text;
-			_button.onClick.AddListener(()=>voiceDisplay(index));
-		}else Destroy(_button);
+			label.text = text;
+			slotButton.onClick.AddListener(()=>voiceDisplay(index));
+		}else Destroy(slotButton);
 		return button;
 	}
 
@@ -700,9 +700,9 @@ public class planetScript : publicAction {
 				float nowPosX = Camera.main.ScreenToWorldPoint(Input.mousePosition).x;
 				if(posX != nowPosX){
 					float angle = nowAngle - 8 * (nowPosX - posX);
-					int num2 = 6 < voiceLength ?  voiceLength - 1 : 6;
-					num2 = voiceSendBool ? voiceLength - 1 : num2;
-					if(angle >= 0 && angle <= 20 * num2){
+					int lastSlot = 6 < voiceLength ?  voiceLength - 1 : 6;
+					lastSlot = voiceSendBool ? voiceLength - 1 : lastSlot;
+					if(angle >= 0 && angle <= 20 * lastSlot){
 						voiceGroup.transform.localRotation = Quaternion.Euler(0,0,angle);
 					}
 					posX = nowPosX;
@@ -716,12 +716,12 @@ public class planetScript : publicAction {
 			}
 			if(inertia){
 				float angle = nowAngle + inertiaForce * Time.deltaTime;
-				int num2 = 6 < voiceLength ?  voiceLength - 1 : 6;
-				num2 = voiceSendBool ? voiceLength - 1 : num2;
-				if(angle >= 0 && angle <= 20 * num2){
+				int lastSlot = 6 < voiceLength ?  voiceLength - 1 : 6;
+				lastSlot = voiceSendBool ? voiceLength - 1 : lastSlot;
+				if(angle >= 0 && angle <= 20 * lastSlot){
 					voiceGroup.transform.localRotation = Quaternion.Euler(0,0,angle);
 				}else{
-					float endAngle = 0 <= angle ? 20 * num2 : 0;
+					float endAngle = 0 <= angle ? 20 * lastSlot : 0;
 					rotateTo(voiceGroup,endAngle,0.1f,null);
 					inertia = false;
 				}
@@ -744,16 +744,16 @@ public class planetScript : publicAction {
 	/// the window and creates the one entering it.
 	/// </summary>
 	void voiceMove(int distance){
-		int num = distance <= 0 ? 1 : -1;
+		int dropSide = distance <= 0 ? 1 : -1;
 		for(int i = 0;i < Mathf.Abs(distance);i ++){
-			int num2 = viewerCondition + (7 + i) * num;
-			int num3 = viewerCondition - (6 - i) * num;
-			if(0 <= num2 && num2 < voiceLength){
-				Destroy(voiceList[num2]);
-				voiceList[num2] = null;
+			int dropIndex = viewerCondition + (7 + i) * dropSide;
+			int createIndex = viewerCondition - (6 - i) * dropSide;
+			if(0 <= dropIndex && dropIndex < voiceLength){
+				Destroy(voiceList[dropIndex]);
+				voiceList[dropIndex] = null;
 			}
-			if(0 <= num3 && num3 < voiceLength){
-				voiceList[num3] = voiceButtonCreate(num3);
+			if(0 <= createIndex && createIndex < voiceLength){
+				voiceList[createIndex] = voiceButtonCreate(createIndex);
 			}
 		}
 	}
@@ -787,8 +787,8 @@ public class planetScript : publicAction {
 
 	void voiceButtonDestroy(){
 		if(viewerCoroutine != null) StopCoroutine(viewerCoroutine);
-		GameObject[] button = GameObject.FindGameObjectsWithTag("voice");
-		foreach(GameObject _button in button) Destroy(_button);
+		GameObject[] buttons = GameObject.FindGameObjectsWithTag("voice");
+		foreach(GameObject button in buttons) Destroy(button);
 		fade(voiceGroup,0,1,0,false);
 	}
 
