@@ -811,12 +811,12 @@ public class planetScript : publicAction {
 		}
 	}
 
-	IEnumerator robotCoroutine(int num){
+	IEnumerator robotCoroutine(int index){
 		while(true){
 			// Spawn interval is span - 1 to span + 1 seconds, or span / 5 while the radio-wave
 			// song is playing. No robots spawn in writing mode.
-			float duration = !song ? robotSpan[num] - 1 + random(2) : robotSpan[num] / 5;
-			if(!writing) robotCreate(num);
+			float duration = !song ? robotSpan[index] - 1 + random(2) : robotSpan[index] / 5;
+			if(!writing) robotCreate(index);
 			yield return new WaitForSeconds(duration);
 		}
 	}
@@ -1247,8 +1247,8 @@ public class planetScript : publicAction {
 
 	void itemSetup(){
 		for(int i = 0;i < 2;i ++){
-			int[] item = i == 0 ? enemyLevelPrice : radioWavePrice;
-			itemPrice[i] = item[itemLevel[i]];
+			int[] prices = i == 0 ? enemyLevelPrice : radioWavePrice;
+			itemPrice[i] = prices[itemLevel[i]];
 			itemPriceText[i].text = itemPrice[i] != -1 ? itemPrice[i].ToString() : "MAX";
 		}
 		if(adsless){
@@ -1288,18 +1288,18 @@ public class planetScript : publicAction {
 		}else buyItem(num);
 	}
 
-	void buyItem(int num){
-		if(itemPrice[num] == -1) return;
-		if(money < itemPrice[num]) return;
+	void buyItem(int item){
+		if(itemPrice[item] == -1) return;
+		if(money < itemPrice[item]) return;
 		GameObject.FindWithTag("Target").GetComponent<AudioSource>().Play();
-		itemLevel[num] ++;
-		money -= itemPrice[num];
+		itemLevel[item] ++;
+		money -= itemPrice[item];
 		moneyLabel.text = money.ToString();
 		moneySave();
-		string path = num == 0 ? "ENEMY_LEVEL" : "RADIOWAVE_LEVEL";
-		PlayerPrefs.SetInt(path,itemLevel[num]);
+		string path = item == 0 ? "ENEMY_LEVEL" : "RADIOWAVE_LEVEL";
+		PlayerPrefs.SetInt(path,itemLevel[item]);
 		PlayerPrefs.Save();
-		if(num == 0) StartCoroutine(robotCoroutine(itemLevel[0]));
+		if(item == 0) StartCoroutine(robotCoroutine(itemLevel[0]));
 		itemSetup();
 	}
 
@@ -1308,22 +1308,22 @@ public class planetScript : publicAction {
 		else GameObject.FindWithTag("purchaser").GetComponent<Purchaser>().BuyConsumable();
 	}
 
-	public void transit(int num){
-		StartCoroutine(transitSetup(num));
+	public void transit(int page){
+		StartCoroutine(transitSetup(page));
 	}
 
 	/// <summary>
 	/// Pages 0..3 sit at 90-degree steps. Leaving page 1 brings back the banner, the main music and
 	/// writing mode; entering page 1 turns writing off so the catch-up drops are granted.
 	/// </summary>
-	IEnumerator transitSetup(int num){
-		float angle = num == 0 ? 0 : num == 1 ? 90 : num == 2 ? 180 : 270;
+	IEnumerator transitSetup(int page){
+		float angle = page == 0 ? 0 : page == 1 ? 90 : page == 2 ? 180 : 270;
 		rotateTo(gameObject,angle,0.5f,curve);
 		rotateTo(planetUi,angle,0.5f,curve);
 		rotateTo(moneySource,-angle,1.2f,curve);
 		int beforeCondition = condition;
-		condition = num;
-		switch(num){
+		condition = page;
+		switch(page){
 			case 0:
 			if(beforeCondition == 1){
 				requestBanner();
@@ -1341,7 +1341,7 @@ public class planetScript : publicAction {
 			case 3:break;
 		}
 		yield return new WaitForSeconds(0.5f);
-		switch(num){
+		switch(page){
 			case 0:
 			StartCoroutine(randomInterstitial());
 			if(beforeCondition == 1) writingOn();break;
