@@ -415,8 +415,7 @@ public class planetScript : publicAction {
 			        } else {
 			            // 取得成功時の処理
 			            foreach (NCMBObject obj in objList) {
-							string l = obj["number"].ToString();
-							length = int.Parse(l);
+							length = int.Parse(obj["number"].ToString());
 			            }
 			        }
 			    });
@@ -523,12 +522,11 @@ public class planetScript : publicAction {
 			System.TimeSpan span = UnbiasedTime.Instance.Now() - waitStartTime;
 			if(span < waitSpan){
 				float totalSecond = (float)span.TotalSeconds;
-				float distance = (((float)(duration * 60)) - totalSecond) / (duration * 60);
-				antennaMeterDisplay(distance,true);
-				antennaMeterDisplay(distance,false);
+				float remaining = (duration * 60 - totalSecond) / (duration * 60);
+				antennaMeterDisplay(remaining,true);
+				antennaMeterDisplay(remaining,false);
 				System.TimeSpan displaySpan = waitSpan - span;
-				int _second = Mathf.FloorToInt((float)displaySpan.TotalSeconds % 60);
-				string second = _second.ToString();
+				string second = Mathf.FloorToInt((float)displaySpan.TotalSeconds % 60).ToString();
 				second = second.Length != 1 ? second : "0" + second;
 				string minute = Mathf.FloorToInt((float)displaySpan.TotalMinutes).ToString();
 				minute = minute.Length != 1 ? minute : "0" + minute;
@@ -827,8 +825,7 @@ public class planetScript : publicAction {
 		robot.transform.localScale = Vector2.one;
 		robot.transform.localPosition = Vector2.zero;
 		robot.transform.localRotation = Quaternion.Euler(0,0,-40 + random(80));
-		SpriteRenderer[] _sprite = robot.GetComponentsInChildren<SpriteRenderer>();
-		foreach(var child in _sprite) fadeSprite(child.gameObject,0,1,1,false);
+		foreach(var child in robot.GetComponentsInChildren<SpriteRenderer>()) fadeSprite(child.gameObject,0,1,1,false);
 		return robot;
 	}
 
@@ -958,11 +955,10 @@ public class planetScript : publicAction {
 			}
 			System.TimeSpan span = UnbiasedTime.Instance.Now() - chargeTime;
 			if(span < chargeSpan){
-				antennaMeterDisplay((float)span.TotalSeconds / (float)(duration * 60),true,2);
+				antennaMeterDisplay((float)span.TotalSeconds / (duration * 60),true,2);
 				chargeSecond = (duration * 60) - Mathf.RoundToInt((float)span.TotalSeconds);
 				System.TimeSpan displaySpan = chargeSpan - span;
-				int _second = Mathf.FloorToInt((float)displaySpan.TotalSeconds % 60);
-				string second = _second.ToString();
+				string second = Mathf.FloorToInt((float)displaySpan.TotalSeconds % 60).ToString();
 				second = second.Length != 1 ? second : "0" + second;
 				string minute = Mathf.FloorToInt((float)displaySpan.TotalMinutes).ToString();
 				minute = minute.Length != 1 ? minute : "0" + minute;
@@ -1170,8 +1166,7 @@ public class planetScript : publicAction {
 		        else {
 		            foreach (NCMBObject obj in objList) {
 						// 取得成功時の処理
-						string l = obj["number"].ToString();
-						length = int.Parse(l);
+						length = int.Parse(obj["number"].ToString());
 						NCMBObject _obj = new NCMBObject("Voice");
 						_obj.Add("voice",voice);
 						_obj.Add("number",length + 1);
@@ -1482,8 +1477,7 @@ public class planetScript : publicAction {
 			noise.volume = 0;
 			noise.Play();
 			float duration = 1 + random(10);
-			float value = random(0.7f);
-			fadeAudio(noise,noise.volume,value,duration,null);
+			fadeAudio(noise,noise.volume,random(0.7f),duration,null);
 			yield return new WaitForSeconds(duration);
 			duration = 3 + random(7);
 			bgmFade(noise,duration / 5,null,false);
@@ -1522,8 +1516,7 @@ public class planetScript : publicAction {
 	/// </summary>
 	void OnApplicationPause(bool pauseStatus){
 		if(pauseStatus){
-			System.DateTime time = UnbiasedTime.Instance.Now();
-			PlayerPrefs.SetString("PAUSE_TIME",time.ToString());
+			PlayerPrefs.SetString("PAUSE_TIME",UnbiasedTime.Instance.Now().ToString());
 			moneySave();
 			pause = true;
 			Time.timeScale = 0;
@@ -1582,8 +1575,7 @@ public class planetScript : publicAction {
 	}
 
 	void OnApplicationQuit(){
-		System.DateTime time = UnbiasedTime.Instance.Now();
-		PlayerPrefs.SetString("PAUSE_TIME",time.ToString());
+		PlayerPrefs.SetString("PAUSE_TIME",UnbiasedTime.Instance.Now().ToString());
 		moneySave();
 		adfurikun.disposeResource();
 	}
