@@ -193,13 +193,13 @@ public class planetScript : publicAction {
 		// Keeps dropped parts at or under dropPartsCapacity by removing random surplus parts.
 		// dropPartsLength is maintained by the parts themselves.
 		if(dropPartsLength > dropPartsCapacity){
-			GameObject[] obj = GameObject.FindGameObjectsWithTag("dropParts");
-			int left = obj.Length;
+			GameObject[] parts = GameObject.FindGameObjectsWithTag("dropParts");
+			int left = parts.Length;
 			for(int i = dropPartsLength - dropPartsCapacity;0 < i;i--){
 				// A picked part leaves the draw, so no part is removed and counted off twice.
 				int random = Random.Range(0,left--);
-				obj[random].GetComponentInParent<dropPartsScript>().removeParts();
-				obj[random] = obj[left];
+				parts[random].GetComponentInParent<dropPartsScript>().removeParts();
+				parts[random] = parts[left];
 			}
 		}
 		// isQuitAlert keeps the quit prompt from being created again while one is already open.
@@ -854,9 +854,9 @@ public class planetScript : publicAction {
 			antennaMeterDisplay(1 - (Time.time - startTime) / duration,true,2);
 			int second = Mathf.CeilToInt(duration - (Time.time - startTime));
 			if(saveSecond != second){
-				string Second = second.ToString();
-				Second = Second.Length != 1 ? Second : "0" + Second;
-				antennaMeterLabal[2].text = "00:" + Second;
+				string secondText = second.ToString();
+				secondText = secondText.Length != 1 ? secondText : "0" + secondText;
+				antennaMeterLabal[2].text = "00:" + secondText;
 				saveSecond = second;
 			}
 			effectTime += Time.deltaTime;
@@ -876,20 +876,20 @@ public class planetScript : publicAction {
 
 	IEnumerator radioWaveEffect(){
 		waveBool = random(2) > 1;
-		float value1 = 15f;
-		float value2 = 0.1f;
+		float endScale = 15f;
+		float startScale = 0.1f;
 		if(waveBool) wavePlayer.Play();
-		scaleTo(wave[0],value1,value1,0.6f,null);
+		scaleTo(wave[0],endScale,endScale,0.6f,null);
 		fadeSprite(wave[0],1,0,0.6f,false);
 		yield return new WaitForSeconds(0.6f);
-		scaleTo(wave[0],value2,value2,0,null);
+		scaleTo(wave[0],startScale,startScale,0,null);
 		fadeSprite(wave[0],0,1,0,false);
 		yield return 0;
-		scaleTo(wave[0],value1,value1,0.9f,null);
+		scaleTo(wave[0],endScale,endScale,0.9f,null);
 		fadeSprite(wave[0],1,0,0.9f,false);
 		if(!waveBool) wavePlayer.Play();
 		yield return new WaitForSeconds(0.9f);
-		scaleTo(wave[0],value2,value2,0,null);
+		scaleTo(wave[0],startScale,startScale,0,null);
 		fadeSprite(wave[0],0,1,0,false);
 	}
 
@@ -1167,11 +1167,11 @@ public class planetScript : publicAction {
 		            foreach (NCMBObject obj in objList) {
 						// 取得成功時の処理
 						length = int.Parse(obj["number"].ToString());
-						NCMBObject _obj = new NCMBObject("Voice");
-						_obj.Add("voice",voice);
-						_obj.Add("number",length + 1);
-						_obj.Add("id",PlayerPrefs.GetInt("ID"));
-						_obj.SaveAsync((NCMBException error) => {
+						NCMBObject newVoice = new NCMBObject("Voice");
+						newVoice.Add("voice",voice);
+						newVoice.Add("number",length + 1);
+						newVoice.Add("id",PlayerPrefs.GetInt("ID"));
+						newVoice.SaveAsync((NCMBException error) => {
 							if(error != null) StartCoroutine(sendError());
 							else{
 								waitNCMB = false;
@@ -1223,20 +1223,20 @@ public class planetScript : publicAction {
 	}
 
 	IEnumerator sendRadioWaveEffect(){
-		float value1 = 5.3f;
-		float value2 = 0.032f;
+		float endScale = 5.3f;
+		float startScale = 0.032f;
 		float duration1 = 1f;
 		float duration2 = 1.5f;
-		scaleTo(wave[1],value1,value1,duration1,null);
+		scaleTo(wave[1],endScale,endScale,duration1,null);
 		fadeSprite(wave[1],1,0,duration1,false);
 		yield return new WaitForSeconds(duration1);
-		scaleTo(wave[1],value2,value2,0,null);
+		scaleTo(wave[1],startScale,startScale,0,null);
 		fadeSprite(wave[1],0,1,0,false);
 		yield return 0;
-		scaleTo(wave[1],value1,value1,duration2,null);
+		scaleTo(wave[1],endScale,endScale,duration2,null);
 		fadeSprite(wave[1],1,0,duration2,false);
 		yield return new WaitForSeconds(duration2);
-		scaleTo(wave[1],value2,value2,0,null);
+		scaleTo(wave[1],startScale,startScale,0,null);
 		fadeSprite(wave[1],0,1,0,false);
 	}
 
@@ -1454,14 +1454,14 @@ public class planetScript : publicAction {
 			random = Random.Range(0,101) / 100f;
 			float size = 0.1f + 0.4f * random;
 			// Clouds placed higher than 18 get a negative y scale, which flips them.
-			float Size = 13 + 6 * random > 18 ? -size : size;
+			float sizeY = 13 + 6 * random > 18 ? -size : size;
 			float speed = 1 + 1 * random;
 			GameObject cloudobj = Instantiate(cloudPrefabs[Random.Range(0,cloudPrefabs.Length)]);
 			cloudobj.transform.SetParent(GameObject.FindWithTag("planet").transform);
 			cloudobj.transform.localPosition = Vector2.zero;
 			cloudobj.transform.localScale = Vector2.one;
 			GameObject cloud = cloudobj.transform.GetChild(0).gameObject;
-			cloud.transform.localScale = new Vector2(size,Size);
+			cloud.transform.localScale = new Vector2(size,sizeY);
 			cloud.transform.localPosition = new Vector2(0,13 + 6 * random);
 			cloud.GetComponent<SpriteRenderer>().color = new Color(0,0,0,(40 + 200 * random) / 255f);
 			cloudobj.GetComponent<cloudKeepMove>().defaultSpeed = speed;
@@ -1489,9 +1489,9 @@ public class planetScript : publicAction {
 		}
 	}
 
-	void tutorialCreate(bool reception,string Path = null){
+	void tutorialCreate(bool reception,string prefabName = null){
 		string path = reception ? "receptionTutorial" : "sendTutorial";
-		path = Path == null ? path : Path;
+		path = prefabName == null ? path : prefabName;
 		GameObject tutorial = Instantiate(Resources.Load<GameObject>("Prefabs/" + path));
 		tutorial.transform.SetParent(GameObject.FindWithTag("Canvas").transform);
 		tutorial.transform.localScale = Vector2.one;
@@ -1651,9 +1651,9 @@ public class planetScript : publicAction {
         yield return new WaitForEndOfFrame ();
         Texture2D tex = new Texture2D (Screen.width, Screen.height, TextureFormat.RGB24, false);
         tex.ReadPixels (new Rect (0, 0, tex.width, tex.height), 0, 0);
-		float value = 1;
-		while(Mathf.RoundToInt(Screen.width * value) > 1024) value -= 0.05f;
-        TextureScale.Bilinear(tex, Mathf.RoundToInt(Screen.width * value), Mathf.RoundToInt(Screen.height * value));
+		float scale = 1;
+		while(Mathf.RoundToInt(Screen.width * scale) > 1024) scale -= 0.05f;
+        TextureScale.Bilinear(tex, Mathf.RoundToInt(Screen.width * scale), Mathf.RoundToInt(Screen.height * scale));
 		tex.Apply();
         byte[] pngData = tex.EncodeToPNG ();
         System.IO.File.WriteAllBytes (imagePath, pngData);
