@@ -335,31 +335,31 @@ public class planetScript : publicAction {
 	/// <summary>
 	/// Both helper loops run until the tutorial flag clears, then destroy their object.
 	/// </summary>
-	IEnumerator flashing(GameObject obj){
+	IEnumerator flashing(GameObject target){
 		while(tutorial){
-			fade(obj,0,1,0.3f,false);
+			fade(target,0,1,0.3f,false);
 			yield return new WaitForSeconds(0.3f);
-			fade(obj,1,0,1.0f,false);
+			fade(target,1,0,1.0f,false);
 			yield return new WaitForSeconds(1);
 		}
-		Destroy(obj);
+		Destroy(target);
 	}
 
-	IEnumerator frip(GameObject obj,float posY){
+	IEnumerator frip(GameObject target,float posY){
 		yield return new WaitForSeconds(1);
 		while(tutorial){
-			moveTo(obj,-300,posY,0,false,null);
-			moveTo(obj,150,posY,0.6f,false,curve);
-			fade(obj,0,1,0.2f,false);
+			moveTo(target,-300,posY,0,false,null);
+			moveTo(target,150,posY,0.6f,false,curve);
+			fade(target,0,1,0.2f,false);
 			yield return new WaitForSeconds(0.9f);
-			moveTo(obj,-150,posY,0.4f,false,curve);
+			moveTo(target,-150,posY,0.4f,false,curve);
 			yield return new WaitForSeconds(0.7f);
-			moveTo(obj,300,posY,0.6f,false,curve);
+			moveTo(target,300,posY,0.6f,false,curve);
 			yield return new WaitForSeconds(0.4f);
-			fade(obj,1,0,0.2f,false);
+			fade(target,1,0,0.2f,false);
 			yield return new WaitForSeconds(1.3f);
 		}
-		Destroy(obj);
+		Destroy(target);
 	}
 
 	void titleDestoy(){
