@@ -156,7 +156,7 @@ public class planetScript : publicAction {
 		waitStartTime = System.DateTime.Parse(PlayerPrefs.GetString("WAIT_START_TIME","2016/05/26 00:00:00"));
 		cloudSetup();
 		StartCoroutine("keepNoise");
-		for(int i = 0;i < 7;i++){
+		for(int i = 0;i < dropPartsSprites.Length;i++){
 			dropPartsSprites[i] = Resources.LoadAll<Sprite>("dig_item/" + "dig_item" + (i + 1).ToString());
 		}
 		antennaSetup();
@@ -1241,7 +1241,7 @@ public class planetScript : publicAction {
 	}
 
 	void itemSetup(){
-		for(int i = 0;i < 2;i ++){
+		for(int i = 0;i < itemLevel.Length;i ++){
 			int[] prices = i == 0 ? enemyLevelPrice : radioWavePrice;
 			itemPrice[i] = prices[itemLevel[i]];
 			itemPriceText[i].text = itemPrice[i] != -1 ? itemPrice[i].ToString() : "MAX";
