@@ -156,7 +156,7 @@ public class planetScript : publicAction {
 		waitStartTime = System.DateTime.Parse(PlayerPrefs.GetString("WAIT_START_TIME","2016/05/26 00:00:00"));
 		cloudSetup();
 		StartCoroutine("keepNoise");
-		for(int i = 0;i < 7;i++){
+		for(int i = 0;i < dropPartsSprites.Length;i++){
 			dropPartsSprites[i] = Resources.LoadAll<Sprite>("dig_item/" + "dig_item" + (i + 1).ToString());
 		}
 		antennaSetup();
@@ -193,13 +193,13 @@ public class planetScript : publicAction {
 		// Keeps dropped parts at or under dropPartsCapacity by removing random surplus parts.
 		// dropPartsLength is maintained by the parts themselves.
 		if(dropPartsLength > dropPartsCapacity){
-			GameObject[] obj = GameObject.FindGameObjectsWithTag("dropParts");
-			int left = obj.Length;
+			GameObject[] parts = GameObject.FindGameObjectsWithTag("dropParts");
+			int left = parts.Length;
 			for(int i = dropPartsLength - dropPartsCapacity;0 < i;i--){
 				// A picked part leaves the draw, so no part is removed and counted off twice.
 				int random = Random.Range(0,left--);
-				obj[random].GetComponentInParent<dropPartsScript>().removeParts();
-				obj[random] = obj[left];
+				parts[random].GetComponentInParent<dropPartsScript>().removeParts();
+				parts[random] = parts[left];
 			}
 		}
 		// isQuitAlert keeps the quit prompt from being created again while one is already open.
@@ -335,31 +335,31 @@ public class planetScript : publicAction {
 	/// <summary>
 	/// Both helper loops run until the tutorial flag clears, then destroy their object.
 	/// </summary>
-	IEnumerator flashing(GameObject obj){
+	IEnumerator flashing(GameObject target){
 		while(tutorial){
-			fade(obj,0,1,0.3f,false);
+			fade(target,0,1,0.3f,false);
 			yield return new WaitForSeconds(0.3f);
-			fade(obj,1,0,1.0f,false);
+			fade(target,1,0,1.0f,false);
 			yield return new WaitForSeconds(1);
 		}
-		Destroy(obj);
+		Destroy(target);
 	}
 
-	IEnumerator frip(GameObject obj,float posY){
+	IEnumerator frip(GameObject target,float posY){
 		yield return new WaitForSeconds(1);
 		while(tutorial){
-			moveTo(obj,-300,posY,0,false,null);
-			moveTo(obj,150,posY,0.6f,false,curve);
-			fade(obj,0,1,0.2f,false);
+			moveTo(target,-300,posY,0,false,null);
+			moveTo(target,150,posY,0.6f,false,curve);
+			fade(target,0,1,0.2f,false);
 			yield return new WaitForSeconds(0.9f);
-			moveTo(obj,-150,posY,0.4f,false,curve);
+			moveTo(target,-150,posY,0.4f,false,curve);
 			yield return new WaitForSeconds(0.7f);
-			moveTo(obj,300,posY,0.6f,false,curve);
+			moveTo(target,300,posY,0.6f,false,curve);
 			yield return new WaitForSeconds(0.4f);
-			fade(obj,1,0,0.2f,false);
+			fade(target,1,0,0.2f,false);
 			yield return new WaitForSeconds(1.3f);
 		}
-		Destroy(obj);
+		Destroy(target);
 	}
 
 	void titleDestoy(){
@@ -373,18 +373,18 @@ public class planetScript : publicAction {
 	/// </summary>
 	void antennaSetup(){
 		for(int i = 0;i < 7;i++){
-			float condition = i < level ? 1 : 0;
-			fadeSprite(antennaParts[i],condition,condition,0,false);
+			float alpha = i < level ? 1 : 0;
+			fadeSprite(antennaParts[i],alpha,alpha,0,false);
 		}
 		if(wait){
 			antennaMeterLabal[0].text = string.Empty;
 			antennaMeterLabal[1].text = string.Empty;
 			StartCoroutine("receptionWait");
 		}else{
-			int condition = antennaConditionGrew ? 0 : 1;
+			int active = antennaConditionGrew ? 0 : 1;
 			int other = !antennaConditionGrew ? 0 : 1;
-			antennaMeterLabal[condition].text = (antennaNeedPoint[condition][level] - antennaPoint[condition]).ToString();
-			antennaMeterDisplay((float)antennaPoint[condition] / antennaNeedPoint[condition][level],antennaConditionGrew);
+			antennaMeterLabal[active].text = (antennaNeedPoint[active][level] - antennaPoint[active]).ToString();
+			antennaMeterDisplay((float)antennaPoint[active] / antennaNeedPoint[active][level],antennaConditionGrew);
 			antennaMeterDisplay(0,!antennaConditionGrew);
 			antennaMeterLabal[other].text = string.Empty;
 			waitTimeLabel.text = string.Empty;
@@ -415,8 +415,7 @@ public class planetScript : publicAction {
 			        } else {
 			            // 取得成功時の処理
 			            foreach (NCMBObject obj in objList) {
-							string l = obj["number"].ToString();
-							length = int.Parse(l);
+							length = int.Parse(obj["number"].ToString());
 			            }
 			        }
 			    });
@@ -523,12 +522,11 @@ public class planetScript : publicAction {
 			System.TimeSpan span = UnbiasedTime.Instance.Now() - waitStartTime;
 			if(span < waitSpan){
 				float totalSecond = (float)span.TotalSeconds;
-				float distance = (((float)(duration * 60)) - totalSecond) / (duration * 60);
-				antennaMeterDisplay(distance,true);
-				antennaMeterDisplay(distance,false);
+				float remaining = (duration * 60 - totalSecond) / (duration * 60);
+				antennaMeterDisplay(remaining,true);
+				antennaMeterDisplay(remaining,false);
 				System.TimeSpan displaySpan = waitSpan - span;
-				int _second = Mathf.FloorToInt((float)displaySpan.TotalSeconds % 60);
-				string second = _second.ToString();
+				string second = Mathf.FloorToInt((float)displaySpan.TotalSeconds % 60).ToString();
 				second = second.Length != 1 ? second : "0" + second;
 				string minute = Mathf.FloorToInt((float)displaySpan.TotalMinutes).ToString();
 				minute = minute.Length != 1 ? minute : "0" + minute;
@@ -577,23 +575,23 @@ public class planetScript : publicAction {
 	IEnumerator antennaGrew(bool grew){
 		float duration = 0.1f;
 		float maxDuration = 3.0f;
-		int num = grew ? 0 : 1;
-		int value = Mathf.CeilToInt((antennaNeedPoint[num][level] * (duration / maxDuration)) / 10);
+		int meter = grew ? 0 : 1;
+		int value = Mathf.CeilToInt((antennaNeedPoint[meter][level] * (duration / maxDuration)) / 10);
 		Debug.Log(value);
 		while(isAntennaButton){
 			if(money <= 0){
 				isAntennaButton = false;
 				break;
 			}
-			int difference = antennaNeedPoint[num][level] - antennaPoint[num];
+			int difference = antennaNeedPoint[meter][level] - antennaPoint[meter];
 			int thisValue = difference >= value ? value : difference;
 			thisValue = money >= thisValue ? thisValue : money;
-			antennaPoint[num] += thisValue;
+			antennaPoint[meter] += thisValue;
 			money -= thisValue;
-			difference = antennaNeedPoint[num][level] - antennaPoint[num];
-			antennaMeterLabal[num].text = difference.ToString();
+			difference = antennaNeedPoint[meter][level] - antennaPoint[meter];
+			antennaMeterLabal[meter].text = difference.ToString();
 			moneyLabel.text = money.ToString();
-			antennaMeterDisplay((float)antennaPoint[num] / antennaNeedPoint[num][level],grew);
+			antennaMeterDisplay((float)antennaPoint[meter] / antennaNeedPoint[meter][level],grew);
 			// When the meter fills, growth raises level, then the points reset and the fill event
 			// switches which meter is active.
 			if(difference <= 0){
@@ -602,14 +600,14 @@ public class planetScript : publicAction {
 					level ++;
 					PlayerPrefs.SetInt("LEVEL",level);
 				}
-				antennaPoint[num] = 0;
+				antennaPoint[meter] = 0;
 				antennaFillEvent(grew);
 			}
 			sePlay(true);
 			yield return new WaitForSeconds(duration / 10);
 		}
 		string path = grew ? "GREW_POINT" : "RECEPTION_POINT";
-		PlayerPrefs.SetInt(path,antennaPoint[num]);
+		PlayerPrefs.SetInt(path,antennaPoint[meter]);
 		moneySave();
 	}
 
@@ -618,15 +616,15 @@ public class planetScript : publicAction {
 		// indices are 0 grow, 1 reception, 2 radio wave and 3 send.
 		value = value < 0 ? 0 : value > 1 ? 1 : value;
 		float y = -351 + 221.7f * value;
-		int num = grew ? 0 : 1;
-		if(index != -1) num = index;
-		antennaMeterFill[num].transform.localPosition = new Vector2(0,y);
+		int meter = grew ? 0 : 1;
+		if(index != -1) meter = index;
+		antennaMeterFill[meter].transform.localPosition = new Vector2(0,y);
 	}
 
 	void antennaFillEvent(bool grew){
-		int num = grew ? 0 : 1;
+		int meter = grew ? 0 : 1;
 		if(grew){
-			moveTo(antennaMeterFill[num],0,-351,1,false);
+			moveTo(antennaMeterFill[meter],0,-351,1,false);
 			fadeSprite(antennaParts[level - 1],0,1,1,false);
 			if(level == 7) tutorialCreate(true);
 		}else moveTo(antennaMeterFill[0],0,-129.3f,1,false);
@@ -634,9 +632,7 @@ public class planetScript : publicAction {
 		// then on.
 		if(level < 7 || antennaConditionGrew){
 			antennaConditionGrew = !antennaConditionGrew;
-			string path = "ANTENNA_CONDITION";
-			int num2 = antennaConditionGrew ? 0 : 1;
-			PlayerPrefs.SetInt(path,num2);
+			PlayerPrefs.SetInt("ANTENNA_CONDITION",antennaConditionGrew ? 0 : 1);
 			PlayerPrefs.Save();
 		}
 		if(!grew) receptionCoroutine = StartCoroutine(receptionStart());
@@ -674,15 +670,15 @@ public class planetScript : publicAction {
 		button.transform.localScale = Vector2.one;
 		button.transform.localPosition = Vector2.zero;
 		button.transform.localRotation = Quaternion.Euler(0,0,0 - 20 * index);
-		Button _button = button.GetComponentInChildren<Button>();
+		Button slotButton = button.GetComponentInChildren<Button>();
 		// Slots past the real voices are kept for spacing, with the button removed.
 		if(index < voiceLength){
-			Text _text = _button.GetComponentInChildren<Text>();
+			Text label = slotButton.GetComponentInChildren<Text>();
 			int textLength = voiceArray[index].Length >= 50 ? 50 : voiceArray[index].Length;
 			string text = voiceArray[index].Substring(0,textLength).Replace("@",string.Empty).Replace("|",string.Empty).Replace("　",string.Empty).Replace("\n",string.Empty);
-			_text.text = text;
-			_button.onClick.AddListener(()=>voiceDisplay(index));
-		}else Destroy(_button);
+			label.text = text;
+			slotButton.onClick.AddListener(()=>voiceDisplay(index));
+		}else Destroy(slotButton);
 		return button;
 	}
 
@@ -702,9 +698,9 @@ public class planetScript : publicAction {
 				float nowPosX = Camera.main.ScreenToWorldPoint(Input.mousePosition).x;
 				if(posX != nowPosX){
 					float angle = nowAngle - 8 * (nowPosX - posX);
-					int num2 = 6 < voiceLength ?  voiceLength - 1 : 6;
-					num2 = voiceSendBool ? voiceLength - 1 : num2;
-					if(angle >= 0 && angle <= 20 * num2){
+					int lastSlot = 6 < voiceLength ?  voiceLength - 1 : 6;
+					lastSlot = voiceSendBool ? voiceLength - 1 : lastSlot;
+					if(angle >= 0 && angle <= 20 * lastSlot){
 						voiceGroup.transform.localRotation = Quaternion.Euler(0,0,angle);
 					}
 					posX = nowPosX;
@@ -718,12 +714,12 @@ public class planetScript : publicAction {
 			}
 			if(inertia){
 				float angle = nowAngle + inertiaForce * Time.deltaTime;
-				int num2 = 6 < voiceLength ?  voiceLength - 1 : 6;
-				num2 = voiceSendBool ? voiceLength - 1 : num2;
-				if(angle >= 0 && angle <= 20 * num2){
+				int lastSlot = 6 < voiceLength ?  voiceLength - 1 : 6;
+				lastSlot = voiceSendBool ? voiceLength - 1 : lastSlot;
+				if(angle >= 0 && angle <= 20 * lastSlot){
 					voiceGroup.transform.localRotation = Quaternion.Euler(0,0,angle);
 				}else{
-					float endAngle = 0 <= angle ? 20 * num2 : 0;
+					float endAngle = 0 <= angle ? 20 * lastSlot : 0;
 					rotateTo(voiceGroup,endAngle,0.1f,null);
 					inertia = false;
 				}
@@ -746,16 +742,16 @@ public class planetScript : publicAction {
 	/// the window and creates the one entering it.
 	/// </summary>
 	void voiceMove(int distance){
-		int num = distance <= 0 ? 1 : -1;
+		int dropSide = distance <= 0 ? 1 : -1;
 		for(int i = 0;i < Mathf.Abs(distance);i ++){
-			int num2 = viewerCondition + (7 + i) * num;
-			int num3 = viewerCondition - (6 - i) * num;
-			if(0 <= num2 && num2 < voiceLength){
-				Destroy(voiceList[num2]);
-				voiceList[num2] = null;
+			int dropIndex = viewerCondition + (7 + i) * dropSide;
+			int createIndex = viewerCondition - (6 - i) * dropSide;
+			if(0 <= dropIndex && dropIndex < voiceLength){
+				Destroy(voiceList[dropIndex]);
+				voiceList[dropIndex] = null;
 			}
-			if(0 <= num3 && num3 < voiceLength){
-				voiceList[num3] = voiceButtonCreate(num3);
+			if(0 <= createIndex && createIndex < voiceLength){
+				voiceList[createIndex] = voiceButtonCreate(createIndex);
 			}
 		}
 	}
@@ -789,8 +785,8 @@ public class planetScript : publicAction {
 
 	void voiceButtonDestroy(){
 		if(viewerCoroutine != null) StopCoroutine(viewerCoroutine);
-		GameObject[] button = GameObject.FindGameObjectsWithTag("voice");
-		foreach(GameObject _button in button) Destroy(_button);
+		GameObject[] buttons = GameObject.FindGameObjectsWithTag("voice");
+		foreach(GameObject button in buttons) Destroy(button);
 		fade(voiceGroup,0,1,0,false);
 	}
 
@@ -813,12 +809,12 @@ public class planetScript : publicAction {
 		}
 	}
 
-	IEnumerator robotCoroutine(int num){
+	IEnumerator robotCoroutine(int index){
 		while(true){
 			// Spawn interval is span - 1 to span + 1 seconds, or span / 5 while the radio-wave
 			// song is playing. No robots spawn in writing mode.
-			float duration = !song ? robotSpan[num] - 1 + random(2) : robotSpan[num] / 5;
-			if(!writing) robotCreate(num);
+			float duration = !song ? robotSpan[index] - 1 + random(2) : robotSpan[index] / 5;
+			if(!writing) robotCreate(index);
 			yield return new WaitForSeconds(duration);
 		}
 	}
@@ -829,8 +825,7 @@ public class planetScript : publicAction {
 		robot.transform.localScale = Vector2.one;
 		robot.transform.localPosition = Vector2.zero;
 		robot.transform.localRotation = Quaternion.Euler(0,0,-40 + random(80));
-		SpriteRenderer[] _sprite = robot.GetComponentsInChildren<SpriteRenderer>();
-		foreach(var child in _sprite) fadeSprite(child.gameObject,0,1,1,false);
+		foreach(var child in robot.GetComponentsInChildren<SpriteRenderer>()) fadeSprite(child.gameObject,0,1,1,false);
 		return robot;
 	}
 
@@ -859,9 +854,9 @@ public class planetScript : publicAction {
 			antennaMeterDisplay(1 - (Time.time - startTime) / duration,true,2);
 			int second = Mathf.CeilToInt(duration - (Time.time - startTime));
 			if(saveSecond != second){
-				string Second = second.ToString();
-				Second = Second.Length != 1 ? Second : "0" + Second;
-				antennaMeterLabal[2].text = "00:" + Second;
+				string secondText = second.ToString();
+				secondText = secondText.Length != 1 ? secondText : "0" + secondText;
+				antennaMeterLabal[2].text = "00:" + secondText;
 				saveSecond = second;
 			}
 			effectTime += Time.deltaTime;
@@ -881,20 +876,20 @@ public class planetScript : publicAction {
 
 	IEnumerator radioWaveEffect(){
 		waveBool = random(2) > 1;
-		float value1 = 15f;
-		float value2 = 0.1f;
+		float endScale = 15f;
+		float startScale = 0.1f;
 		if(waveBool) wavePlayer.Play();
-		scaleTo(wave[0],value1,value1,0.6f,null);
+		scaleTo(wave[0],endScale,endScale,0.6f,null);
 		fadeSprite(wave[0],1,0,0.6f,false);
 		yield return new WaitForSeconds(0.6f);
-		scaleTo(wave[0],value2,value2,0,null);
+		scaleTo(wave[0],startScale,startScale,0,null);
 		fadeSprite(wave[0],0,1,0,false);
 		yield return 0;
-		scaleTo(wave[0],value1,value1,0.9f,null);
+		scaleTo(wave[0],endScale,endScale,0.9f,null);
 		fadeSprite(wave[0],1,0,0.9f,false);
 		if(!waveBool) wavePlayer.Play();
 		yield return new WaitForSeconds(0.9f);
-		scaleTo(wave[0],value2,value2,0,null);
+		scaleTo(wave[0],startScale,startScale,0,null);
 		fadeSprite(wave[0],0,1,0,false);
 	}
 
@@ -960,11 +955,10 @@ public class planetScript : publicAction {
 			}
 			System.TimeSpan span = UnbiasedTime.Instance.Now() - chargeTime;
 			if(span < chargeSpan){
-				antennaMeterDisplay((float)span.TotalSeconds / (float)(duration * 60),true,2);
+				antennaMeterDisplay((float)span.TotalSeconds / (duration * 60),true,2);
 				chargeSecond = (duration * 60) - Mathf.RoundToInt((float)span.TotalSeconds);
 				System.TimeSpan displaySpan = chargeSpan - span;
-				int _second = Mathf.FloorToInt((float)displaySpan.TotalSeconds % 60);
-				string second = _second.ToString();
+				string second = Mathf.FloorToInt((float)displaySpan.TotalSeconds % 60).ToString();
 				second = second.Length != 1 ? second : "0" + second;
 				string minute = Mathf.FloorToInt((float)displaySpan.TotalMinutes).ToString();
 				minute = minute.Length != 1 ? minute : "0" + minute;
@@ -1076,7 +1070,7 @@ public class planetScript : publicAction {
 	IEnumerator sendAntennaGrew(){
 		float duration = 0.1f;
 		float maxDuration = 3.0f;
-		int num = 3;
+		int meter = 3;
 		// Same per-tick rate as antennaGrew, against the send requirement.
 		int value = Mathf.CeilToInt(sendAntennaNeedPoint[sendAntennaLevel] * (duration / maxDuration) / 10);
 		while(isAntennaButton){
@@ -1090,9 +1084,9 @@ public class planetScript : publicAction {
 			sendAntennaPoint += thisValue;
 			money -= thisValue;
 			difference = sendAntennaNeedPoint[sendAntennaLevel] - sendAntennaPoint;
-			antennaMeterLabal[num].text = difference.ToString();
+			antennaMeterLabal[meter].text = difference.ToString();
 			moneyLabel.text = money.ToString();
-			antennaMeterDisplay((float)sendAntennaPoint / sendAntennaNeedPoint[sendAntennaLevel],true,num);
+			antennaMeterDisplay((float)sendAntennaPoint / sendAntennaNeedPoint[sendAntennaLevel],true,meter);
 			if(difference <= 0){
 				isAntennaButton = false;
 				// The first fill unlocks the send antenna. Later fills open the writing screen,
@@ -1172,13 +1166,12 @@ public class planetScript : publicAction {
 		        else {
 		            foreach (NCMBObject obj in objList) {
 						// 取得成功時の処理
-						string l = obj["number"].ToString();
-						length = int.Parse(l);
-						NCMBObject _obj = new NCMBObject("Voice");
-						_obj.Add("voice",voice);
-						_obj.Add("number",length + 1);
-						_obj.Add("id",PlayerPrefs.GetInt("ID"));
-						_obj.SaveAsync((NCMBException error) => {
+						length = int.Parse(obj["number"].ToString());
+						NCMBObject newVoice = new NCMBObject("Voice");
+						newVoice.Add("voice",voice);
+						newVoice.Add("number",length + 1);
+						newVoice.Add("id",PlayerPrefs.GetInt("ID"));
+						newVoice.SaveAsync((NCMBException error) => {
 							if(error != null) StartCoroutine(sendError());
 							else{
 								waitNCMB = false;
@@ -1230,27 +1223,27 @@ public class planetScript : publicAction {
 	}
 
 	IEnumerator sendRadioWaveEffect(){
-		float value1 = 5.3f;
-		float value2 = 0.032f;
+		float endScale = 5.3f;
+		float startScale = 0.032f;
 		float duration1 = 1f;
 		float duration2 = 1.5f;
-		scaleTo(wave[1],value1,value1,duration1,null);
+		scaleTo(wave[1],endScale,endScale,duration1,null);
 		fadeSprite(wave[1],1,0,duration1,false);
 		yield return new WaitForSeconds(duration1);
-		scaleTo(wave[1],value2,value2,0,null);
+		scaleTo(wave[1],startScale,startScale,0,null);
 		fadeSprite(wave[1],0,1,0,false);
 		yield return 0;
-		scaleTo(wave[1],value1,value1,duration2,null);
+		scaleTo(wave[1],endScale,endScale,duration2,null);
 		fadeSprite(wave[1],1,0,duration2,false);
 		yield return new WaitForSeconds(duration2);
-		scaleTo(wave[1],value2,value2,0,null);
+		scaleTo(wave[1],startScale,startScale,0,null);
 		fadeSprite(wave[1],0,1,0,false);
 	}
 
 	void itemSetup(){
-		for(int i = 0;i < 2;i ++){
-			int[] item = i == 0 ? enemyLevelPrice : radioWavePrice;
-			itemPrice[i] = item[itemLevel[i]];
+		for(int i = 0;i < itemLevel.Length;i ++){
+			int[] prices = i == 0 ? enemyLevelPrice : radioWavePrice;
+			itemPrice[i] = prices[itemLevel[i]];
 			itemPriceText[i].text = itemPrice[i] != -1 ? itemPrice[i].ToString() : "MAX";
 		}
 		if(adsless){
@@ -1290,18 +1283,18 @@ public class planetScript : publicAction {
 		}else buyItem(num);
 	}
 
-	void buyItem(int num){
-		if(itemPrice[num] == -1) return;
-		if(money < itemPrice[num]) return;
+	void buyItem(int item){
+		if(itemPrice[item] == -1) return;
+		if(money < itemPrice[item]) return;
 		GameObject.FindWithTag("Target").GetComponent<AudioSource>().Play();
-		itemLevel[num] ++;
-		money -= itemPrice[num];
+		itemLevel[item] ++;
+		money -= itemPrice[item];
 		moneyLabel.text = money.ToString();
 		moneySave();
-		string path = num == 0 ? "ENEMY_LEVEL" : "RADIOWAVE_LEVEL";
-		PlayerPrefs.SetInt(path,itemLevel[num]);
+		string path = item == 0 ? "ENEMY_LEVEL" : "RADIOWAVE_LEVEL";
+		PlayerPrefs.SetInt(path,itemLevel[item]);
 		PlayerPrefs.Save();
-		if(num == 0) StartCoroutine(robotCoroutine(itemLevel[0]));
+		if(item == 0) StartCoroutine(robotCoroutine(itemLevel[0]));
 		itemSetup();
 	}
 
@@ -1310,22 +1303,22 @@ public class planetScript : publicAction {
 		else GameObject.FindWithTag("purchaser").GetComponent<Purchaser>().BuyConsumable();
 	}
 
-	public void transit(int num){
-		StartCoroutine(transitSetup(num));
+	public void transit(int page){
+		StartCoroutine(transitSetup(page));
 	}
 
 	/// <summary>
 	/// Pages 0..3 sit at 90-degree steps. Leaving page 1 brings back the banner, the main music and
 	/// writing mode; entering page 1 turns writing off so the catch-up drops are granted.
 	/// </summary>
-	IEnumerator transitSetup(int num){
-		float angle = num == 0 ? 0 : num == 1 ? 90 : num == 2 ? 180 : 270;
+	IEnumerator transitSetup(int page){
+		float angle = page == 0 ? 0 : page == 1 ? 90 : page == 2 ? 180 : 270;
 		rotateTo(gameObject,angle,0.5f,curve);
 		rotateTo(planetUi,angle,0.5f,curve);
 		rotateTo(moneySource,-angle,1.2f,curve);
 		int beforeCondition = condition;
-		condition = num;
-		switch(num){
+		condition = page;
+		switch(page){
 			case 0:
 			if(beforeCondition == 1){
 				requestBanner();
@@ -1343,7 +1336,7 @@ public class planetScript : publicAction {
 			case 3:break;
 		}
 		yield return new WaitForSeconds(0.5f);
-		switch(num){
+		switch(page){
 			case 0:
 			StartCoroutine(randomInterstitial());
 			if(beforeCondition == 1) writingOn();break;
@@ -1461,14 +1454,14 @@ public class planetScript : publicAction {
 			random = Random.Range(0,101) / 100f;
 			float size = 0.1f + 0.4f * random;
 			// Clouds placed higher than 18 get a negative y scale, which flips them.
-			float Size = 13 + 6 * random > 18 ? -size : size;
+			float sizeY = 13 + 6 * random > 18 ? -size : size;
 			float speed = 1 + 1 * random;
 			GameObject cloudobj = Instantiate(cloudPrefabs[Random.Range(0,cloudPrefabs.Length)]);
 			cloudobj.transform.SetParent(GameObject.FindWithTag("planet").transform);
 			cloudobj.transform.localPosition = Vector2.zero;
 			cloudobj.transform.localScale = Vector2.one;
 			GameObject cloud = cloudobj.transform.GetChild(0).gameObject;
-			cloud.transform.localScale = new Vector2(size,Size);
+			cloud.transform.localScale = new Vector2(size,sizeY);
 			cloud.transform.localPosition = new Vector2(0,13 + 6 * random);
 			cloud.GetComponent<SpriteRenderer>().color = new Color(0,0,0,(40 + 200 * random) / 255f);
 			cloudobj.GetComponent<cloudKeepMove>().defaultSpeed = speed;
@@ -1484,8 +1477,7 @@ public class planetScript : publicAction {
 			noise.volume = 0;
 			noise.Play();
 			float duration = 1 + random(10);
-			float value = random(0.7f);
-			fadeAudio(noise,noise.volume,value,duration,null);
+			fadeAudio(noise,noise.volume,random(0.7f),duration,null);
 			yield return new WaitForSeconds(duration);
 			duration = 3 + random(7);
 			bgmFade(noise,duration / 5,null,false);
@@ -1497,9 +1489,9 @@ public class planetScript : publicAction {
 		}
 	}
 
-	void tutorialCreate(bool reception,string Path = null){
+	void tutorialCreate(bool reception,string prefabName = null){
 		string path = reception ? "receptionTutorial" : "sendTutorial";
-		path = Path == null ? path : Path;
+		path = prefabName == null ? path : prefabName;
 		GameObject tutorial = Instantiate(Resources.Load<GameObject>("Prefabs/" + path));
 		tutorial.transform.SetParent(GameObject.FindWithTag("Canvas").transform);
 		tutorial.transform.localScale = Vector2.one;
@@ -1524,8 +1516,7 @@ public class planetScript : publicAction {
 	/// </summary>
 	void OnApplicationPause(bool pauseStatus){
 		if(pauseStatus){
-			System.DateTime time = UnbiasedTime.Instance.Now();
-			PlayerPrefs.SetString("PAUSE_TIME",time.ToString());
+			PlayerPrefs.SetString("PAUSE_TIME",UnbiasedTime.Instance.Now().ToString());
 			moneySave();
 			pause = true;
 			Time.timeScale = 0;
@@ -1584,8 +1575,7 @@ public class planetScript : publicAction {
 	}
 
 	void OnApplicationQuit(){
-		System.DateTime time = UnbiasedTime.Instance.Now();
-		PlayerPrefs.SetString("PAUSE_TIME",time.ToString());
+		PlayerPrefs.SetString("PAUSE_TIME",UnbiasedTime.Instance.Now().ToString());
 		moneySave();
 		adfurikun.disposeResource();
 	}
@@ -1661,9 +1651,9 @@ public class planetScript : publicAction {
         yield return new WaitForEndOfFrame ();
         Texture2D tex = new Texture2D (Screen.width, Screen.height, TextureFormat.RGB24, false);
         tex.ReadPixels (new Rect (0, 0, tex.width, tex.height), 0, 0);
-		float value = 1;
-		while(Mathf.RoundToInt(Screen.width * value) > 1024) value -= 0.05f;
-        TextureScale.Bilinear(tex, Mathf.RoundToInt(Screen.width * value), Mathf.RoundToInt(Screen.height * value));
+		float scale = 1;
+		while(Mathf.RoundToInt(Screen.width * scale) > 1024) scale -= 0.05f;
+        TextureScale.Bilinear(tex, Mathf.RoundToInt(Screen.width * scale), Mathf.RoundToInt(Screen.height * scale));
 		tex.Apply();
         byte[] pngData = tex.EncodeToPNG ();
         System.IO.File.WriteAllBytes (imagePath, pngData);
