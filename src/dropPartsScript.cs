@@ -139,6 +139,6 @@ public class dropPartsScript : MonoBehaviour
 
     private float random(float value)
     {
-        return value * ((float)(Random.Range(0, 10001)) / 10000f);
+        return value * (Random.Range(0, 10001) / 10000f);
     }
 }

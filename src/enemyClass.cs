@@ -290,6 +290,6 @@ public class enemyClass : publicAction
 
     protected float random(float value)
     {
-        return value * ((float)(Random.Range(0, 10001)) / 10000f);
+        return value * (Random.Range(0, 10001) / 10000f);
     }
 }
