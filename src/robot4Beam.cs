@@ -19,10 +19,10 @@ public class robot4Beam : enemyClass {
 		if (col.gameObject != me && col.tag == "robot") {
 			
 			// Returns -1 when all 10 slots are full. An eleventh robot takes no damage.
-			int count = targetRegister (col.gameObject);
-			if (count != -1) {
+			int index = targetRegister (col.gameObject);
+			if (index != -1) {
 				
-				StartCoroutine (attack (count));
+				StartCoroutine (attack (index));
 			}
 		}
 	}
@@ -56,38 +56,38 @@ public class robot4Beam : enemyClass {
 	/// </summary>
 	int targetRegister (GameObject obj) {
 
-		int count = 0;
+		int index = 0;
 		
-		while (count < 10) {
+		while (index < targets.Length) {
 
-			if (targets [count] == null) {
+			if (targets [index] == null) {
 			
-				targets [count] = obj;
+				targets [index] = obj;
 				break;
 			}
 
-			count++;
+			index++;
 		}
 		
-		if (count < 10)
-			return count;
+		if (index < targets.Length)
+			return index;
 		
 		return -1;
 	}
 	
 	void targetDelete (GameObject obj) {
 
-		int count = 0;
+		int index = 0;
 		
-		while (count < 10) {
+		while (index < targets.Length) {
 			
-			if (targets [count] == obj) {
+			if (targets [index] == obj) {
 				
-				targets [count] = null;
+				targets [index] = null;
 				break;
 			}
 			
-			count++;
+			index++;
 		}
 	}
 }
