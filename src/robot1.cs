@@ -171,18 +171,18 @@ public class robot1 : enemyClass {
         // Each candidate scores its angular gap plus its rimitRange, and the lowest score wins. If
         // no candidate is found, the current target is kept.
         float choiceRotateGap = 360;
-        foreach(int num in targetNumber) {
-            GameObject[] robotGroup = GameObject.FindGameObjectsWithTag("robot" + num);
-            foreach (GameObject obj in robotGroup) {
-                if (obj == gameObject) {
+        foreach(int number in targetNumber) {
+            GameObject[] robotGroup = GameObject.FindGameObjectsWithTag("robot" + number);
+            foreach (GameObject candidate in robotGroup) {
+                if (candidate == gameObject) {
                     continue;
                 }
-                float rotateGetGap = Mathf.DeltaAngle(transform.localEulerAngles.z, obj.transform.localEulerAngles.z);//shortestRotationAngle
-                rotateGetGap = Mathf.Abs(rotateGetGap)+obj.GetComponent<enemyClass>().rimitRange;
+                float rotateGetGap = Mathf.DeltaAngle(transform.localEulerAngles.z, candidate.transform.localEulerAngles.z);//shortestRotationAngle
+                rotateGetGap = Mathf.Abs(rotateGetGap)+candidate.GetComponent<enemyClass>().rimitRange;
                 if (rotateGetGap < choiceRotateGap) {
                     
                     choiceRotateGap = rotateGetGap;
-                    tempRobot = obj;
+                    tempRobot = candidate;
                 }
             }
         }
@@ -224,7 +224,7 @@ public class robot1 : enemyClass {
         int dropCount = Random.Range(1,5);
         int maxPowerCount = 1;
         for(;dropCount > 0;dropCount--) {
-            int random = Random.Range(0,(3 * maxPowerCount));
+            int spriteIndex = Random.Range(0,(3 * maxPowerCount));
 
             GameObject Parent = Instantiate(dropPartsPrefab);
             GameObject body = Parent.transform.GetChild(0).gameObject;
@@ -235,9 +235,9 @@ public class robot1 : enemyClass {
             // Parts start at the robot's height and share its angle around the planet.
             body.transform.localPosition = new Vector2(0,robot.transform.localPosition.y);
             Parent.transform.localRotation = Quaternion.Euler(0, 0, transform.localEulerAngles.z);
-            // random / 3 picks the row and random % 3 the column. With maxPowerCount 1 that is row
-            // 0, e.g. 2 gives [0][2].
-            body.GetComponent<SpriteRenderer>().sprite = planet.dropPartsSprites[random / 3][random % 3];
+            // spriteIndex / 3 picks the row and spriteIndex % 3 the column. With maxPowerCount 1 that
+            // is row 0, e.g. 2 gives [0][2].
+            body.GetComponent<SpriteRenderer>().sprite = planet.dropPartsSprites[spriteIndex / 3][spriteIndex % 3];
         }
     }
     /// <summary>
@@ -245,7 +245,7 @@ public class robot1 : enemyClass {
     /// while planet.writing is set.
     /// </summary>
     IEnumerator vibration() {//微振動
-        int ran = 0;
+        int direction = 0;
         float moveLevel = 0.008f;
         float duration = 0.05f;
         while (true) {
@@ -253,13 +253,13 @@ public class robot1 : enemyClass {
                 yield return 0;
                 continue;
             }
-            ran = Random.Range(0, 4);
-            Vector2 vec = (ran == 0) ? new Vector2(moveLevel, 0) : 
-                            (ran == 1) ? new Vector2(-moveLevel, 0) : 
-                            (ran == 2) ? new Vector2(0, moveLevel) : new Vector2(0, -moveLevel);
-            moveBy(robot, vec.x,vec.y,duration);
+            direction = Random.Range(0, 4);
+            Vector2 offset = (direction == 0) ? new Vector2(moveLevel, 0) : 
+                            (direction == 1) ? new Vector2(-moveLevel, 0) : 
+                            (direction == 2) ? new Vector2(0, moveLevel) : new Vector2(0, -moveLevel);
+            moveBy(robot, offset.x,offset.y,duration);
             yield return new WaitForSeconds(duration);
-            moveBy(robot,-vec.x,-vec.y,duration);
+            moveBy(robot,-offset.x,-offset.y,duration);
             yield return new WaitForSeconds(duration);
         }
     }
