@@ -62,8 +62,6 @@ public class robot2 : enemyClass {
 	/// </summary>
 	IEnumerator attack () {
 
-		int lr = isRight ? -1 : 1;
-
 		moveTo (hed, 1.33f, hedPosition.y, 1f);
 		yield return new WaitForSeconds (1.2f);
 		moveTo (hed, hedPosition.x, hedPosition.y, 0.02f);
@@ -283,8 +281,8 @@ public class robot2 : enemyClass {
 		GameObject parts = Resources.Load <GameObject> ("Prefabs/enemy/dropParts");
 		Transform group = GameObject.FindWithTag ("robotGroup").transform;
 
-		// 4 to 6 parts, because the upper bound of Random.Range on ints is exclusive. ran picks a
-		// row ran/3 among partsCount rows and a column ran%3.
+		// 4 to 6 parts, because the upper bound of Random.Range on ints is exclusive. spriteIndex
+		// picks a row spriteIndex/3 among partsCount rows and a column spriteIndex%3.
 		int count = Random.Range (4, 7);
 		int partsCount = 2;
 		float[] heightRange = new float[] {0f, 2f};
@@ -292,18 +290,18 @@ public class robot2 : enemyClass {
 
 		while (count > 0) {
 
-			int ran = Random.Range (0, 3 * partsCount);
-			GameObject obj = (GameObject)Instantiate (parts);
-			GameObject img = obj.transform.GetChild (0).gameObject;
+			int spriteIndex = Random.Range (0, 3 * partsCount);
+			GameObject instance = Instantiate (parts);
+			GameObject img = instance.transform.GetChild (0).gameObject;
 
-			obj.transform.SetParent (group);
-			obj.transform.localPosition = Vector2.zero;
-			obj.transform.localScale = Vector2.one;
+			instance.transform.SetParent (group);
+			instance.transform.localPosition = Vector2.zero;
+			instance.transform.localScale = Vector2.one;
 
 			img.transform.localPosition = new Vector2 (0f, robot.transform.localPosition.y + heightRange [0] + random (heightRange [1] - heightRange [0]));
 			// Spread from z-1.5 to z+1.5 degrees, assuming random(x) spans 0 to x.
-			obj.transform.localRotation = Quaternion.Euler (0f, 0f, this.transform.localEulerAngles.z - angleRange + random (angleRange * 3 - angleRange));
-			img.GetComponent <SpriteRenderer> ().sprite = planet.dropPartsSprites [ran / 3] [ran % 3];
+			instance.transform.localRotation = Quaternion.Euler (0f, 0f, this.transform.localEulerAngles.z - angleRange + random (angleRange * 3 - angleRange));
+			img.GetComponent <SpriteRenderer> ().sprite = planet.dropPartsSprites [spriteIndex / 3] [spriteIndex % 3];
 
 			count--;
 		}
@@ -311,7 +309,7 @@ public class robot2 : enemyClass {
 
 	IEnumerator vibration () {
 	
-		int ran = 0;
+		int direction = 0;
 
 		float moveLevel = 0.008f;
 		float duration = 0.05f;
@@ -322,15 +320,15 @@ public class robot2 : enemyClass {
 				yield return 0;
 			else {
 
-				ran = Random.Range (0, 4);
+				direction = Random.Range (0, 4);
 
 				// One of four directions, each undone after 0.05 s.
-				Vector2 vec = ran == 0 ? new Vector2 (moveLevel, 0f) : ran == 1 ? new Vector2 (-moveLevel, 0f) : ran == 2 ? new Vector2 (0f, moveLevel) : new Vector2 (0f, -moveLevel);
+				Vector2 offset = direction == 0 ? new Vector2 (moveLevel, 0f) : direction == 1 ? new Vector2 (-moveLevel, 0f) : direction == 2 ? new Vector2 (0f, moveLevel) : new Vector2 (0f, -moveLevel);
 
-				moveBy (robot, vec.x, vec.y, duration);
+				moveBy (robot, offset.x, offset.y, duration);
 				yield return new WaitForSeconds (duration);
 
-				moveBy (robot, -vec.x, -vec.y, duration);
+				moveBy (robot, -offset.x, -offset.y, duration);
 				yield return new WaitForSeconds (duration);
 			}
 		}

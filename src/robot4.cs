@@ -267,17 +267,17 @@ public class robot4 : enemyClass {
 		
 		while (count > 0) {
 			
-			int ran = Random.Range (0, 3 * partsCount);
-			GameObject obj = (GameObject)Instantiate (parts);
-			GameObject img = obj.transform.GetChild (0).gameObject;
+			int spriteIndex = Random.Range (0, 3 * partsCount);
+			GameObject instance = Instantiate (parts);
+			GameObject img = instance.transform.GetChild (0).gameObject;
 			
-			obj.transform.SetParent (group);
-			obj.transform.localPosition = Vector2.zero;
-			obj.transform.localScale = Vector2.one;
+			instance.transform.SetParent (group);
+			instance.transform.localPosition = Vector2.zero;
+			instance.transform.localScale = Vector2.one;
 			
 			img.transform.localPosition = new Vector2 (0f, robot.transform.localPosition.y + heightRange [0] + random (heightRange [1] - heightRange [0]));
-			obj.transform.localRotation = Quaternion.Euler (0f, 0f, this.transform.localEulerAngles.z - angleRange + random (angleRange * 3 - angleRange));
-			img.GetComponent <SpriteRenderer> ().sprite = planet.dropPartsSprites [ran / 3] [ran % 3];
+			instance.transform.localRotation = Quaternion.Euler (0f, 0f, this.transform.localEulerAngles.z - angleRange + random (angleRange * 3 - angleRange));
+			img.GetComponent <SpriteRenderer> ().sprite = planet.dropPartsSprites [spriteIndex / 3] [spriteIndex % 3];
 			
 			count--;
 		}
