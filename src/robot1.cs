@@ -235,8 +235,8 @@ public class robot1 : enemyClass {
             // Parts start at the robot's height and share its angle around the planet.
             body.transform.localPosition = new Vector2(0,robot.transform.localPosition.y);
             Parent.transform.localRotation = Quaternion.Euler(0, 0, transform.localEulerAngles.z);
-            // spriteIndex / 3 picks the row and spriteIndex % 3 the column. With maxPowerCount 1 that
-            // is row 0, e.g. 2 gives [0][2].
+            // spriteIndex / 3 picks the row and spriteIndex % 3 the column. With maxPowerCount 1
+            // that is row 0, e.g. 2 gives [0][2].
             body.GetComponent<SpriteRenderer>().sprite = planet.dropPartsSprites[spriteIndex / 3][spriteIndex % 3];
         }
     }
