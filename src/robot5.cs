@@ -247,17 +247,17 @@ public class robot5 : enemyClass {
 		float angle = 360f;
 		
 		foreach(int i in targetNumber){
-			GameObject[] obj = GameObject.FindGameObjectsWithTag("robot" + i);
-			foreach(GameObject o in obj){
-				if(o == gameObject){
+			GameObject[] targets = GameObject.FindGameObjectsWithTag("robot" + i);
+			foreach(GameObject candidate in targets){
+				if(candidate == gameObject){
 					continue;
 				}
 				
-				float rotate = Mathf.DeltaAngle(transform.localEulerAngles.z, o.transform.localEulerAngles.z);
-				rotate = Mathf.Abs(rotate) + o.GetComponent<enemyClass>().rimitRange;
+				float rotate = Mathf.DeltaAngle(transform.localEulerAngles.z, candidate.transform.localEulerAngles.z);
+				rotate = Mathf.Abs(rotate) + candidate.GetComponent<enemyClass>().rimitRange;
 				if(rotate < angle){
 					angle = rotate;
-					target = o;
+					target = candidate;
 				}
 			}
 		}
@@ -317,7 +317,7 @@ public class robot5 : enemyClass {
 		Transform parent = GameObject.FindWithTag("robotGroup").transform;
 		
 		// Integer Random.Range excludes the upper bound, so this gives 20 to 29 parts.
-		int num = Random.Range(20, 30);
+		int count = Random.Range(20, 30);
 		
 		//ドロップするゆにっとの個数
 		int uniqueValue = 5;
@@ -331,11 +331,11 @@ public class robot5 : enemyClass {
 		//降る幅 (z軸)
 		float angleMod = 4;
 		
-		while(num > 0){
-			// ran covers uniqueValue kinds times 3 colours. ran / 3 picks the kind and ran % 3 the
-			// colour, e.g. 13 gives kind 4, colour 1, so dropPartsSprites needs at least 5 rows of
-			// 3.
-			int ran = Random.Range(0, 3 * uniqueValue);
+		while(count > 0){
+			// spriteIndex covers uniqueValue kinds times 3 colours. spriteIndex / 3 picks the kind
+			// and spriteIndex % 3 the colour, e.g. 13 gives kind 4, colour 1, so dropPartsSprites
+			// needs at least 5 rows of 3.
+			int spriteIndex = Random.Range(0, 3 * uniqueValue);
 			
 			//生成
 			GameObject instance = Instantiate(partsPrefab);
@@ -354,9 +354,9 @@ public class robot5 : enemyClass {
 			
 				
 			//スプライト指定
-			tori.GetComponent<SpriteRenderer>().sprite = planet.dropPartsSprites[ran / 3][ran % 3];
+			tori.GetComponent<SpriteRenderer>().sprite = planet.dropPartsSprites[spriteIndex / 3][spriteIndex % 3];
 			
-			num --;
+			count --;
 		}
 		
 	}
@@ -366,7 +366,7 @@ public class robot5 : enemyClass {
 		
 		// Each step nudges the body by 0.008 and then moves it back by the same vector, so the
 		// body always returns to its rest position.
-		int ran = 0;
+		int direction = 0;
 		float moveLevel = 0.008f;
 		
 		float duration = 0.05f;
@@ -379,18 +379,18 @@ public class robot5 : enemyClass {
 			}
 			
 			//ランダムに上下左右に移動
-			ran = Random.Range(0, 4);
+			direction = Random.Range(0, 4);
 			
-			Vector2 vec = (ran == 0) ? new Vector2(moveLevel, 0):
-						  (ran == 1) ? new Vector2(-moveLevel, 0):
-						  (ran == 2) ? new Vector2(0, moveLevel):
+			Vector2 offset = (direction == 0) ? new Vector2(moveLevel, 0):
+						  (direction == 1) ? new Vector2(-moveLevel, 0):
+						  (direction == 2) ? new Vector2(0, moveLevel):
 						  new Vector2(0, -moveLevel);
 			
-			moveBy(robot, vec.x, vec.y, duration);
+			moveBy(robot, offset.x, offset.y, duration);
 			
 			yield return new WaitForSeconds(duration);
 			
-			moveBy(robot, -vec.x, -vec.y, duration);
+			moveBy(robot, -offset.x, -offset.y, duration);
 			
 			yield return new WaitForSeconds(duration);
 		}

@@ -170,35 +170,36 @@ public class robot6 : enemyClass {
 	/// <summary>
 	/// Four sides: i = 0 is the top (y 1.7, rotation 90), 1 the right (x 1.7, rotation 0), 2 the
 	/// bottom, 3 the left. Each side spreads 15 missiles evenly from -1.3 to 1.3, a step of 2.6 /
-	/// 14, about 0.186. Because num - 1 is the divisor, num must stay above 1.
+	/// 14, about 0.186. Because missilesPerSide - 1 is the divisor, missilesPerSide must stay
+	/// above 1.
 	/// </summary>
 	void missileRun(){
 		int i = 0;
 		float add = 1.7f;
 		float width = 1.3f;
-		int num = 15;
+		int missilesPerSide = 15;
 		while(i < 4){
 			float angle = 90 - 90 * i;
 			
 			float addY = (i == 0)? add: (i == 2)? -add: 0f;
 			float addX = (i == 1)? add: (i == 3)? -add: 0f;
 			
-			for(int x = 0; x < num; x ++){
+			for(int x = 0; x < missilesPerSide; x ++){
 				GameObject obj = Instantiate(missile);
 				obj.transform.SetParent(source.transform);
 				
 				obj.transform.localRotation = Quaternion.Euler(0, 0, angle);
 
-				float wid = (addX != 0)? 
+				float posX = (addX != 0)? 
 					addX : 
-					-width + width * 2 * (x/(float)(num - 1));
+					-width + width * 2 * (x/(float)(missilesPerSide - 1));
 
-				float ad = (addY != 0)? 
+				float posY = (addY != 0)? 
 					addY :
-					-width + width * 2 * (x/(float)(num - 1));
+					-width + width * 2 * (x/(float)(missilesPerSide - 1));
 					
 					
-				obj.transform.localPosition = new Vector2(wid, ad);
+				obj.transform.localPosition = new Vector2(posX, posY);
 				
 				missileScript script = obj.GetComponent<missileScript>();
 				script.damageValueSetup(damageValue);
@@ -212,9 +213,9 @@ public class robot6 : enemyClass {
 	bool targetCheck(){
 		
 		
-		GameObject[] obj = GameObject.FindGameObjectsWithTag("robot");
-		foreach(GameObject o in obj){
-			if(o != robot){
+		GameObject[] robots = GameObject.FindGameObjectsWithTag("robot");
+		foreach(GameObject other in robots){
+			if(other != robot){
 				return true;
 			}
 		}
@@ -245,7 +246,7 @@ public class robot6 : enemyClass {
 		Transform parent = GameObject.FindWithTag("robotGroup").transform;
 		
 		// Gives 50 to 71 parts. With uniqueValue 6, dropPartsSprites needs 6 rows of 3.
-		int num = Random.Range(50, 72);
+		int count = Random.Range(50, 72);
 		
 		//ドロップするゆにっとの個数
 		int uniqueValue = 6;
@@ -259,8 +260,8 @@ public class robot6 : enemyClass {
 		//降る幅 (z軸)
 		float angleMod = 3.9f;
 		
-		while(num > 0){
-			int ran = Random.Range(0, 3 * uniqueValue);
+		while(count > 0){
+			int spriteIndex = Random.Range(0, 3 * uniqueValue);
 			
 			//生成
 			GameObject instance = Instantiate(partsPrefab);
@@ -279,9 +280,9 @@ public class robot6 : enemyClass {
 			
 				
 			//スプライト指定
-			tori.GetComponent<SpriteRenderer>().sprite = planet.dropPartsSprites[ran / 3][ran % 3];
+			tori.GetComponent<SpriteRenderer>().sprite = planet.dropPartsSprites[spriteIndex / 3][spriteIndex % 3];
 			
-			num --;
+			count --;
 		}
 		
 	}

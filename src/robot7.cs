@@ -204,8 +204,8 @@ public class robot7 : enemyClass {
 	IEnumerator breakRobot(){
 		isBreak = true;
 		coloration(robot, 206, 206, 206, 255, 0.2f);
-		foreach(GameObject he in hed){
-			coloration(he, 206, 206, 206, 255, 0.2f);
+		foreach(GameObject head in hed){
+			coloration(head, 206, 206, 206, 255, 0.2f);
 		}
 		yield return new WaitForSeconds(0.2f);
 		
@@ -214,8 +214,8 @@ public class robot7 : enemyClass {
 		
 		coloration(robot, 206, 206, 206, 0, 1f);
 		scaleTo(robot, 1.5f, 1.5f, 0f);
-		foreach(GameObject he in hed){
-			fadeSprite(he, 1f, 0f, 0f, false);
+		foreach(GameObject head in hed){
+			fadeSprite(head, 1f, 0f, 0f, false);
 		}
 		dropParts();
 		
@@ -232,7 +232,7 @@ public class robot7 : enemyClass {
 		
 		Transform parent = GameObject.FindWithTag("robotGroup").transform;
 		
-		int num = 100;
+		int count = 100;
 		
 		//ドロップするゆにっとの個数
 		int uniqueValue = 7;
@@ -249,8 +249,8 @@ public class robot7 : enemyClass {
 		// Pays 25000 to 34999. The upper bound is excluded.
 		planet.money += Random.Range(25000, 35000);
 		
-		while(num > 0){
-			int ran = Random.Range(0, 3 * uniqueValue);
+		while(count > 0){
+			int spriteIndex = Random.Range(0, 3 * uniqueValue);
 			
 			//生成
 			GameObject instance = Instantiate(partsPrefab);
@@ -269,9 +269,9 @@ public class robot7 : enemyClass {
 			
 				
 			//スプライト指定
-			tori.GetComponent<SpriteRenderer>().sprite = planet.dropPartsSprites[ran / 3][ran % 3];
+			tori.GetComponent<SpriteRenderer>().sprite = planet.dropPartsSprites[spriteIndex / 3][spriteIndex % 3];
 			
-			num --;
+			count --;
 		}
 		
 	}
