@@ -87,9 +87,9 @@ public class meScript : enemyClass
             }
         }
 
-        int pow = !isRight ? 1 : -1;
+        int direction = !isRight ? 1 : -1;
 
-        transform.localRotation = Quaternion.Euler(0, 0, transform.localEulerAngles.z + speed * pow * Time.deltaTime);
+        transform.localRotation = Quaternion.Euler(0, 0, transform.localEulerAngles.z + speed * direction * Time.deltaTime);
 
         speed += addSpeed * Time.deltaTime;
         speed = speed > maxSpeed ? maxSpeed : speed;
