@@ -114,7 +114,7 @@ public class enemyClass : publicAction
 
         foreach (SpriteRenderer robotSpr in removeRobotParts)
         {
-            Coroutine fadeCoroutine = fadeSprite(robotSpr.gameObject, 1, 0, 1f);
+            fadeSprite(robotSpr.gameObject, 1, 0, 1f);
         }
 
         yield return new WaitForSeconds(1f);
