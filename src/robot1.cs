@@ -226,15 +226,15 @@ public class robot1 : enemyClass {
         for(;dropCount > 0;dropCount--) {
             int spriteIndex = Random.Range(0,(3 * maxPowerCount));
 
-            GameObject Parent = Instantiate(dropPartsPrefab);
-            GameObject body = Parent.transform.GetChild(0).gameObject;
+            GameObject instance = Instantiate(dropPartsPrefab);
+            GameObject body = instance.transform.GetChild(0).gameObject;
 
-            Parent.transform.SetParent(robotGroup);
-            Parent.transform.localPosition = Vector2.zero;
-            Parent.transform.localScale = Vector2.one;
+            instance.transform.SetParent(robotGroup);
+            instance.transform.localPosition = Vector2.zero;
+            instance.transform.localScale = Vector2.one;
             // Parts start at the robot's height and share its angle around the planet.
             body.transform.localPosition = new Vector2(0,robot.transform.localPosition.y);
-            Parent.transform.localRotation = Quaternion.Euler(0, 0, transform.localEulerAngles.z);
+            instance.transform.localRotation = Quaternion.Euler(0, 0, transform.localEulerAngles.z);
             // spriteIndex / 3 picks the row and spriteIndex % 3 the column. With maxPowerCount 1
             // that is row 0, e.g. 2 gives [0][2].
             body.GetComponent<SpriteRenderer>().sprite = planet.dropPartsSprites[spriteIndex / 3][spriteIndex % 3];

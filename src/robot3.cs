@@ -64,18 +64,18 @@ public class robot3 : enemyClass {
 			int missileCount = 0;
 
 			while (missileCount < 2) {
-				GameObject obj = Instantiate (missile);
-				obj.transform.SetParent (robot.transform);
+				GameObject missileObject = Instantiate (missile);
+				missileObject.transform.SetParent (robot.transform);
 
 				// Missile 0 points +90 from above the body, and missile 1 points -90 from below
 				// it.
-				obj.transform.localRotation = missileCount == 0 ? Quaternion.Euler (0f, 0f, 90f) : Quaternion.Euler (0f, 0f, -90f);
+				missileObject.transform.localRotation = missileCount == 0 ? Quaternion.Euler (0f, 0f, 90f) : Quaternion.Euler (0f, 0f, -90f);
 
 				float posX = robot.transform.localPosition.x;
 				float posY = missileCount == 0 ? 3.5f : -3.7f;
-				obj.transform.localPosition = new Vector2 (posX, posY);
+				missileObject.transform.localPosition = new Vector2 (posX, posY);
 
-				missileScript script = obj.GetComponent <missileScript> ();
+				missileScript script = missileObject.GetComponent <missileScript> ();
 				script.damageValueSetup (damageValue);
 				script.me = robot;
 

@@ -220,13 +220,13 @@ public class robot5 : enemyClass {
 	IEnumerator attack2(){
 		int count = 0;
 		while(count < 20){
-			GameObject obj = Instantiate(missile);
-			obj.transform.parent = transform;
+			GameObject missileObject = Instantiate(missile);
+			missileObject.transform.parent = transform;
 			
-			obj.transform.localRotation = Quaternion.Euler(0, 0, 27.38f);
-			obj.transform.localPosition = new Vector2(0.43f, 14.5f);
+			missileObject.transform.localRotation = Quaternion.Euler(0, 0, 27.38f);
+			missileObject.transform.localPosition = new Vector2(0.43f, 14.5f);
 			
-			missileScript script = obj.GetComponent<missileScript>();
+			missileScript script = missileObject.GetComponent<missileScript>();
 			script.damageValueSetup(damageValue * 3);
 			script.me = robot;
 			script.randomTarget = true;

@@ -185,10 +185,10 @@ public class robot6 : enemyClass {
 			float addX = (i == 1)? add: (i == 3)? -add: 0f;
 			
 			for(int x = 0; x < missilesPerSide; x ++){
-				GameObject obj = Instantiate(missile);
-				obj.transform.SetParent(source.transform);
+				GameObject missileObject = Instantiate(missile);
+				missileObject.transform.SetParent(source.transform);
 				
-				obj.transform.localRotation = Quaternion.Euler(0, 0, angle);
+				missileObject.transform.localRotation = Quaternion.Euler(0, 0, angle);
 
 				float posX = (addX != 0)? 
 					addX : 
@@ -199,9 +199,9 @@ public class robot6 : enemyClass {
 					-width + width * 2 * (x/(float)(missilesPerSide - 1));
 					
 					
-				obj.transform.localPosition = new Vector2(posX, posY);
+				missileObject.transform.localPosition = new Vector2(posX, posY);
 				
-				missileScript script = obj.GetComponent<missileScript>();
+				missileScript script = missileObject.GetComponent<missileScript>();
 				script.damageValueSetup(damageValue);
 				script.me = robot;
 				script.randomTarget = true;
