@@ -114,7 +114,7 @@ public class enemyClass : publicAction
 
         foreach (SpriteRenderer robotSpr in removeRobotParts)
         {
-            Coroutine fadeCoroutine = fadeSprite(robotSpr.gameObject, 1, 0, 1f);
+            fadeSprite(robotSpr.gameObject, 1, 0, 1f);
         }
 
         yield return new WaitForSeconds(1f);
@@ -290,6 +290,6 @@ public class enemyClass : publicAction
 
     protected float random(float value)
     {
-        return value * ((float)(Random.Range(0, 10001)) / 10000f);
+        return value * (Random.Range(0, 10001) / 10000f);
     }
 }
