@@ -60,16 +60,16 @@ public class keybordScript : publicAction
                 if (writeEditor[editorNumber] == null)
                     break;
 
-                int del = writeEditor[editorNumber].Length - 1;
+                int lastIndex = writeEditor[editorNumber].Length - 1;
 
-                if (del < 0)
+                if (lastIndex < 0)
                     break;
 
                 // A trailing "!" is deleted along with the character before it.
-                del = writeEditor[editorNumber].Substring(del, 1) == "!" ? del - 1 : del;
+                lastIndex = writeEditor[editorNumber].Substring(lastIndex, 1) == "!" ? lastIndex - 1 : lastIndex;
 
 
-                writeEditor[editorNumber] = writeEditor[editorNumber].Substring(0, del);
+                writeEditor[editorNumber] = writeEditor[editorNumber].Substring(0, lastIndex);
                 break;
             case "next":
                 int next = editorNumber + 1;
@@ -92,8 +92,7 @@ public class keybordScript : publicAction
                 if (length > 0)
                 {
                     string lastString = writeEditor[editorNumber].Substring(length - 1, 1);
-                    string afterString = writeEditor[editorNumber];
-                    afterString = afterString.Substring(0, length - 1);
+                    string afterString = writeEditor[editorNumber].Substring(0, length - 1);
 
                     writeEditor[editorNumber] = afterString + tensho(lastString);
                 }
@@ -117,18 +116,18 @@ public class keybordScript : publicAction
         // written.
         sendButtonEnabled = false;
         string send = string.Empty;
-        bool IsSend = false;
+        bool isSend = false;
 
         foreach (string editor in writeEditor)
         {
             if (editor != null)
             {
                 send += editor + "@";
-                IsSend = true;
+                isSend = true;
             }
         }
 
-        if (IsSend)
+        if (isSend)
         {
             // Removes the trailing "@" separator, e.g. pages "a" and "b" send "a@b".
             send = send.Substring(0, send.Length - 1);
@@ -189,15 +188,15 @@ public class keybordScript : publicAction
 
     private IEnumerator editorLighting()
     {
-        bool trigger = true;
+        bool cursorShown = true;
         string stringReplace;
 
         // Runs until stopped; blinks the cursor by switching between "|" and a space every 0.7 s.
         while (true) {
-            stringReplace = trigger ? "|" : " ";
+            stringReplace = cursorShown ? "|" : " ";
 
             writeSpace.text = writeEditor[editorNumber] + stringReplace;
-            trigger = !trigger;
+            cursorShown = !cursorShown;
 
             yield return new WaitForSeconds(0.7f);
         }
