@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The viewer's menus (job 10): option, backlog, config, save slots, skip, auto, title.</summary>
+/// <summary>The viewer's menus: option, backlog, config, save slots, skip, auto, title.</summary>
 public class MenuTests
 {
 	static int at(string name) { return Host.find(name).transform.GetSiblingIndex(); }
