@@ -144,6 +144,10 @@ public class publicAction : MonoBehaviour {
             }
         }
         aud.volume = resultVolume;
+        if(next) {
+            aud.clip = next;
+            aud.Play();
+        }
     }
 	
     public void bgmFade(AudioSource aud, float duration, AudioClip nextClip = null, bool reVolume = true) {
