@@ -8,6 +8,7 @@ public class robot4Beam : enemyClass {
 
 	public GameObject me;
 	private GameObject[] targets = new GameObject[10];
+	private Coroutine[] attacks = new Coroutine[10];
 
 	void Start () {
 
@@ -22,7 +23,7 @@ public class robot4Beam : enemyClass {
 			int index = targetRegister (col.gameObject);
 			if (index != -1) {
 				
-				StartCoroutine (attack (index));
+				attacks [index] = StartCoroutine (attack (index));
 			}
 		}
 	}
@@ -84,6 +85,7 @@ public class robot4Beam : enemyClass {
 			if (targets [index] == obj) {
 				
 				targets [index] = null;
+				StopCoroutine (attacks [index]);
 				break;
 			}
 			

@@ -37,6 +37,7 @@ public class robot7 : enemyClass {
 	
 	//近距離のロボットを格納する
 	private GameObject[] targets = new GameObject[20];
+	private Coroutine[] attacks = new Coroutine[20];
 	
 	// Use this for initialization
 	void Start () {
@@ -152,7 +153,7 @@ public class robot7 : enemyClass {
 		if(col.gameObject != robot && col.tag == "robot"){
 			int i = targetRegister(col.gameObject);
 			if(i != -1){
-				StartCoroutine(attack(i));
+				attacks[i] = StartCoroutine(attack(i));
 			}
 		}
 	}
@@ -196,6 +197,7 @@ public class robot7 : enemyClass {
 		for(int i = 0; i < targets.Length; i ++){
 			if(targets[i] == obj){
 				targets[i] = null;
+				StopCoroutine(attacks[i]);
 				break;
 			}
 		}

@@ -156,8 +156,8 @@ public class RobotTests
 		return target;
 	}
 
-	/// <summary>Life a target loses in the second after it leaves the attacker's trigger, just after a hit, while another takes its slot the next frame.</summary>
-	static float lostAfterLeaving(Transform attacker, Vector3 inside)
+	/// <summary>Life a target loses in the second after it leaves the attacker's trigger, just after a hit, while another takes its slot the next frame (with back set, it comes back itself instead).</summary>
+	static float lostAfterLeaving(Transform attacker, Vector3 inside, bool back = false)
 	{
 		Vector3 away = new Vector3(0, 100, 0);
 		enemyClass left = bare(attacker, inside), next = bare(attacker, inside);
@@ -168,16 +168,16 @@ public class RobotTests
 		Assert.True(left.life < life);
 		left.transform.localPosition = away;
 		PlayerLoop.Frame();
-		next.transform.localPosition = Vector3.zero;
+		(back ? left : next).transform.localPosition = Vector3.zero;
 		PlayerLoop.Frame();
 		life = left.life;
 		PlayerLoop.Run(1);
-		Assert.True(next.life < 300);
+		Assert.True(back || next.life < 300);
 		return life - left.life;
 	}
 
 	[Fact]
-	public void beamAndRobot7AreaStopHittingARobotThatLeftWhenAnotherTakesItsSlot()
+	public void beamAndRobot7AreaStopHittingARobotThatLeft()
 	{
 		// fixed draws here and below: the game's Random is shared with the tests that follow
 		UnityEngine.Random.InitState(7);
@@ -189,11 +189,14 @@ public class RobotTests
 		c.isTrigger = true;
 		beam.AddComponent<robot4Beam>().me = beam;
 		Assert.Equal(0f, lostAfterLeaving(beam.transform, Vector3.zero));
+		// one loop of 3 every 0.1 s, not a second one beside it
+		Assert.InRange(lostAfterLeaving(beam.transform, Vector3.zero, true), 27f, 33f);
 
 		// robot 7 kept away from the fight
 		GameObject big = create(host.planet.GetComponent<planetScript>(), 6);
 		big.transform.localPosition = new Vector3(-500, 0, 0);
 		Assert.Equal(0f, lostAfterLeaving(big.transform, new Vector3(0, 12.8f, 0)));
+		Assert.InRange(lostAfterLeaving(big.transform, new Vector3(0, 12.8f, 0), true), 120f, 150f);
 	}
 
 	[Fact]
