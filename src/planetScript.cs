@@ -239,7 +239,7 @@ public class planetScript : publicAction {
 		moveTo(planetUi,0,-1390,duration,false,curve);
 		// Delays line up with the 0.5 s slide, so the banner and the title removal happen after
 		// the camera move.
-		Invoke("requestBanner",0.5f);
+		Invoke("requestBanner",duration);
 		Invoke("titleDestoy",0.6f);
 		if(tutorial) StartCoroutine("tutorialSetup");
 	}
@@ -313,7 +313,7 @@ public class planetScript : publicAction {
 		frame.GetComponent<Image>().rectTransform.sizeDelta = new Vector2(1280.0f,520.0f);
 		moveTo(frame,0,100,0,false);
 		fade(frame,1,0,0,false);
-		Coroutine flashingCroutine2 = StartCoroutine("flashing",frame);
+		StartCoroutine("flashing",frame);
 		frame.transform.SetAsFirstSibling();
 		circle.transform.SetAsLastSibling();
 		Coroutine fripCoroutine = StartCoroutine(frip(circle,100));
@@ -606,8 +606,8 @@ public class planetScript : publicAction {
 			sePlay(true);
 			yield return new WaitForSeconds(duration / 10);
 		}
-		string path = grew ? "GREW_POINT" : "RECEPTION_POINT";
-		PlayerPrefs.SetInt(path,antennaPoint[meter]);
+		string key = grew ? "GREW_POINT" : "RECEPTION_POINT";
+		PlayerPrefs.SetInt(key,antennaPoint[meter]);
 		moneySave();
 	}
 
@@ -1256,15 +1256,15 @@ public class planetScript : publicAction {
 	IEnumerator itemCheck(){
 		while(true){
 			yield return new WaitForSeconds(0.5f);
-			for(int count = 0;count < 2;count ++){
+			for(int item = 0;item < 2;item ++){
 				bool itemEnabled = false;
 				// An item button is full brightness only when it is affordable and not at max
 				// level, shown by a price of -1.
-				if(itemPrice[count] != -1 && itemPrice[count] <= money) itemEnabled = true;
-				if(itemAlphaCondition[count] != itemEnabled){
+				if(itemPrice[item] != -1 && itemPrice[item] <= money) itemEnabled = true;
+				if(itemAlphaCondition[item] != itemEnabled){
 					float alpha = itemEnabled ? 1 : 0.7f;
-					fade(itemButtonObject[count],0,alpha,0,false);
-					itemAlphaCondition[count] = itemEnabled;
+					fade(itemButtonObject[item],0,alpha,0,false);
+					itemAlphaCondition[item] = itemEnabled;
 				}
 			}
 			if(itemAlphaCondition[2] != adsless){
@@ -1291,8 +1291,8 @@ public class planetScript : publicAction {
 		money -= itemPrice[item];
 		moneyLabel.text = money.ToString();
 		moneySave();
-		string path = item == 0 ? "ENEMY_LEVEL" : "RADIOWAVE_LEVEL";
-		PlayerPrefs.SetInt(path,itemLevel[item]);
+		string key = item == 0 ? "ENEMY_LEVEL" : "RADIOWAVE_LEVEL";
+		PlayerPrefs.SetInt(key,itemLevel[item]);
 		PlayerPrefs.Save();
 		if(item == 0) StartCoroutine(robotCoroutine(itemLevel[0]));
 		itemSetup();
