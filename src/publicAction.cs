@@ -27,7 +27,7 @@ public class publicAction : MonoBehaviour {
     /// </summary>
     public RectTransform newImage() {
         RectTransform img = new GameObject().AddComponent<RectTransform>();
-        CanvasGroup imgCanvasGroup = img.gameObject.AddComponent<CanvasGroup>();
+        img.gameObject.AddComponent<CanvasGroup>();
         img.localScale = Vector2.one;
         img.sizeDelta = new Vector2(1920f, 1080f);
         img.localPosition = Vector2.zero;
@@ -110,7 +110,7 @@ public class publicAction : MonoBehaviour {
         // about 0.808.
         float[] resultArray = { r/255.0f, g/255.0f, b/255.0f, a/255.0f };
         float[] moveArray = new float[4];
-        for(int i = 0; i < 4; i++) {
+        for(int i = 0; i < moveArray.Length; i++) {
             moveArray[i] = resultArray[i] - initArray[i];
         }
         if (duration != 0) {
@@ -119,7 +119,7 @@ public class publicAction : MonoBehaviour {
                     break;
                 }
                 float[] currentArray = new float[4];
-                for(int j = 0; j < 4; j++) {
+                for(int j = 0; j < currentArray.Length; j++) {
                     currentArray[j] = initArray[j] + moveArray[j] * nomalAnimationCurve.Evaluate((Time.time - colorationStartTime) / duration);
                 }
                 spr.color = new Color(currentArray[0],currentArray[1],currentArray[2],currentArray[3]);
