@@ -189,13 +189,13 @@ public class keybordScript : publicAction
     private IEnumerator editorLighting()
     {
         bool cursorShown = true;
-        string stringReplace;
+        string cursor;
 
         // Runs until stopped; blinks the cursor by switching between "|" and a space every 0.7 s.
         while (true) {
-            stringReplace = cursorShown ? "|" : " ";
+            cursor = cursorShown ? "|" : " ";
 
-            writeSpace.text = writeEditor[editorNumber] + stringReplace;
+            writeSpace.text = writeEditor[editorNumber] + cursor;
             cursorShown = !cursorShown;
 
             yield return new WaitForSeconds(0.7f);
