@@ -163,7 +163,7 @@ public class enemyClass : publicAction
         float initPositionY = obj.transform.localPosition.y;
         float movePositionX = resultPositionX - initPositionX;
         float movePositionY = resultPositionY - initPositionY;
-        Vector2 position = (Vector2)obj.transform.localPosition;
+        Vector2 position = obj.transform.localPosition;
 
         if (duration != 0)
         {

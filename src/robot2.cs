@@ -95,19 +95,19 @@ public class robot2 : enemyClass {
 			string tagName = "robot" + number;
 			GameObject[] targets = GameObject.FindGameObjectsWithTag (tagName);
 
-			foreach (GameObject robot in targets) {
+			foreach (GameObject candidate in targets) {
 
-				if (robot == this.gameObject)
+				if (candidate == this.gameObject)
 					continue;
 
 				float value;
-				value = Mathf.DeltaAngle (this.transform.localEulerAngles.z, robot.transform.localEulerAngles.z);
-				value = Mathf.Abs (value) + robot.GetComponent <enemyClass> ().rimitRange;
+				value = Mathf.DeltaAngle (this.transform.localEulerAngles.z, candidate.transform.localEulerAngles.z);
+				value = Mathf.Abs (value) + candidate.GetComponent <enemyClass> ().rimitRange;
 				
 				if (value < minValue) {
 					
 					minValue = value;
-					target = robot;
+					target = candidate;
 				}
 			}
 		}

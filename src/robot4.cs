@@ -66,9 +66,9 @@ public class robot4 : enemyClass {
 		for (int count = 0; count < 10; count++) {
 			
 			float duration = 0.8f + random (0.4f);
-			float value = 2f + random (0.5f);
+			float scale = 2f + random (0.5f);
 
-			scaleTo (beam, value, value, duration);
+			scaleTo (beam, scale, scale, duration);
 			yield return new WaitForSeconds (duration);
 		}
 
@@ -107,19 +107,19 @@ public class robot4 : enemyClass {
 			string tagName = "robot" + number;
 			GameObject[] targets = GameObject.FindGameObjectsWithTag (tagName);
 			
-			foreach (GameObject robot in targets) {
+			foreach (GameObject candidate in targets) {
 				
-				if (robot == this.gameObject)
+				if (candidate == this.gameObject)
 					continue;
 				
 				float value;
-				value = Mathf.DeltaAngle (this.transform.localEulerAngles.z, robot.transform.localEulerAngles.z);
-				value = Mathf.Abs (value) + robot.GetComponent <enemyClass> ().rimitRange;
+				value = Mathf.DeltaAngle (this.transform.localEulerAngles.z, candidate.transform.localEulerAngles.z);
+				value = Mathf.Abs (value) + candidate.GetComponent <enemyClass> ().rimitRange;
 				
 				if (value < minValue) {
 					
 					minValue = value;
-					target = robot;
+					target = candidate;
 				}
 			}
 		}
