@@ -41,10 +41,10 @@ public class robot4Beam : enemyClass {
 	/// </summary>
 	IEnumerator attack (int index) {
 
-		GameObject obj = targets [index];
-		enemyClass target = obj.GetComponentInParent <enemyClass> ();
+		GameObject targetObject = targets [index];
+		enemyClass target = targetObject.GetComponentInParent <enemyClass> ();
 		
-		while (targets [index] != null && targets [index] == obj) {
+		while (targets [index] != null && targets [index] == targetObject) {
 			
 			target.life -= damageValue;
 			yield return new WaitForSeconds (0.1f);

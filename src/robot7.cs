@@ -70,15 +70,15 @@ public class robot7 : enemyClass {
 		
 		lifeMeterSetup(1.1f);
 		
-		int value;
+		int savedLife;
 		
 		// A missing key or a saved 0 means starting at maxLife. breakRobot writes 0, so the next
 		// spawn after a kill starts full.
-		value = PlayerPrefs.GetInt("ROBOT7_LIFE", 0);
+		savedLife = PlayerPrefs.GetInt("ROBOT7_LIFE", 0);
 		
 		
-		if(value > 0){
-			life = value;
+		if(savedLife > 0){
+			life = savedLife;
 		}
 	}
 	
@@ -167,10 +167,10 @@ public class robot7 : enemyClass {
 	IEnumerator attack(int index){
 		// The enemyClass is looked up in parents because the collider can sit on a child. The loop
 		// hits every 0.2 s until the slot is cleared on exit, refilled, or the object is destroyed.
-		GameObject obj = targets[index];
-		enemyClass target = obj.GetComponentInParent<enemyClass>();
+		GameObject targetObject = targets[index];
+		enemyClass target = targetObject.GetComponentInParent<enemyClass>();
 		
-		while(targets[index] != null && targets[index] == obj){
+		while(targets[index] != null && targets[index] == targetObject){
 			target.life -= damageValue;
 			yield return new WaitForSeconds(0.2f);
 			
