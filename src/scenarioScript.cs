@@ -1166,10 +1166,8 @@ public class scenarioScript : MonoBehaviour
             return;
         }
 
-        int check = name.IndexOf("^");
-
         //設定されてない（例：通常のtachie1）
-        if(check == -1)
+        if(checkBar == -1)
         {
             tachie.sprite = Resources.Load<Sprite>("Tachie/"+ name);
             //Setting
@@ -1859,11 +1857,11 @@ public class scenarioScript : MonoBehaviour
         string textHideCondition = this.textHideCondition == false ? "false" : "true" ;
         // The saved background includes its live scale and position, and always reloads with a 5 s
         // black transition. For example: "name^1^1^0^0:black^5:false".
-        string backA = BACK + "^" + Back.transform.localScale.x + "^" + Back.transform.localScale.y + "^" + Back.transform.localPosition.x + "^" + Back.transform.localPosition.y + ":black^5:" + textHideCondition;
+        string backField = BACK + "^" + Back.transform.localScale.x + "^" + Back.transform.localScale.y + "^" + Back.transform.localPosition.x + "^" + Back.transform.localPosition.y + ":black^5:" + textHideCondition;
 
         // The portrait field is "count/p1/p2/p3", each "name^x^y^sx^sy^alpha^rot". load() rebuilds
         // the tachie command from the first count entries.
-        string tachieA = TACHIELENGTH + "/" + TACHIE1 + "^" + Tachie1.transform.localPosition.x + "^" + Tachie1.transform.localPosition.y + "^" + Tachie1.transform.localScale.x + "^" + Tachie1.transform.localScale.y + "^" + Tachie1.GetComponent<CanvasGroup>().alpha + "^" + Tachie1.transform.localEulerAngles.z
+        string tachieField = TACHIELENGTH + "/" + TACHIE1 + "^" + Tachie1.transform.localPosition.x + "^" + Tachie1.transform.localPosition.y + "^" + Tachie1.transform.localScale.x + "^" + Tachie1.transform.localScale.y + "^" + Tachie1.GetComponent<CanvasGroup>().alpha + "^" + Tachie1.transform.localEulerAngles.z
                 + "/" + TACHIE2 + "^" + Tachie2.transform.localPosition.x + "^" + Tachie2.transform.localPosition.y + "^" + Tachie2.transform.localScale.x + "^" + Tachie2.transform.localScale.y + "^" + Tachie2.GetComponent<CanvasGroup>().alpha + "^" + Tachie2.transform.localEulerAngles.z
                 + "/" + TACHIE3 + "^" + Tachie3.transform.localPosition.x + "^" + Tachie3.transform.localPosition.y + "^" + Tachie3.transform.localScale.x + "^" + Tachie3.transform.localScale.y + "^" + Tachie3.GetComponent<CanvasGroup>().alpha + "^" + Tachie3.transform.localEulerAngles.z;
 
@@ -1873,48 +1871,48 @@ public class scenarioScript : MonoBehaviour
         GameObject[] addImageArrayFront = GameObject.FindGameObjectsWithTag("AddImageFront");
         GameObject[] addImageArrayBack = GameObject.FindGameObjectsWithTag("AddImageBack");
 
-        string addImageA = string.Empty;
+        string addImageField = string.Empty;
         bool noAddImage = true;
 
         if(addImageArrayForemost.Length > 0)
         {
-            addImageA += "|foremost" + addImageData(addImageArrayForemost);
+            addImageField += "|foremost" + addImageData(addImageArrayForemost);
             noAddImage = false;
         }
         if(addImageArrayFront.Length > 0)
         {
-            addImageA += "|front" + addImageData(addImageArrayFront);
+            addImageField += "|front" + addImageData(addImageArrayFront);
             noAddImage = false;
         }
         if(addImageArrayBack.Length > 0)
         {
-            addImageA += "|back" + addImageData(addImageArrayBack);
+            addImageField += "|back" + addImageData(addImageArrayBack);
             noAddImage = false;
         }
 
         if(noAddImage)
         {
-            addImageA = "00";
+            addImageField = "00";
         }
         else
         {
             // Drops the leading '|' so that splitting on load yields no empty group.
-            addImageA = addImageA.Substring(1,addImageA.Length-1);
+            addImageField = addImageField.Substring(1,addImageField.Length-1);
         }
 
-        string addMaskA = string.Empty;
+        string addMaskField = string.Empty;
         GameObject[] addMaskArray = GameObject.FindGameObjectsWithTag("AddMask");
 
         if(addMaskArray.Length > 0)
         {
-            addMaskA = addMaskData(addMaskArray);
+            addMaskField = addMaskData(addMaskArray);
         }
         else
         {
-            addMaskA = "00";
+            addMaskField = "00";
         }
 
-        string animationA = string.Empty;
+        string animationField = string.Empty;
         if(animationCheckArray != null)
         {
             foreach(string entry in animationCheckArray)
@@ -1924,7 +1922,7 @@ public class scenarioScript : MonoBehaviour
                     int check = entry.IndexOf("¥");
                     if(check == -1)
                     {
-                        animationA += "/" + entry;
+                        animationField += "/" + entry;
                     }
                     else
                     {
@@ -1932,17 +1930,17 @@ public class scenarioScript : MonoBehaviour
                         // An entry "animation:addImage¥name:..." loses the 8-character "addImage"
                         // before '¥', so it is saved as "animation:name:...". That is the script
                         // syntax findAddGameObject expects.
-                        animationA += "/" + entrySplit[0].Substring(0,entrySplit[0].Length-8) + entrySplit[1];
+                        animationField += "/" + entrySplit[0].Substring(0,entrySplit[0].Length-8) + entrySplit[1];
                     }
                 }
             }
         }
-        if(animationA == string.Empty)
+        if(animationField == string.Empty)
         {
-            animationA = "00";
+            animationField = "00";
         }
 
-        string touchEnabledA = string.Empty;
+        string touchEnabledField = string.Empty;
         if(touchEnabledCheckArray != null)
         {
             foreach(string entry in touchEnabledCheckArray)
@@ -1952,38 +1950,38 @@ public class scenarioScript : MonoBehaviour
                     int check = entry.IndexOf("¥");
                     if(check == -1)
                     {
-                        touchEnabledA += "/" + entry;
+                        touchEnabledField += "/" + entry;
                     }
                     else
                     {
                         string[] entrySplit = entry.Split('¥');
-                        touchEnabledA += "/" + entrySplit[0].Substring(0,entrySplit[0].Length-8) + entrySplit[1];
+                        touchEnabledField += "/" + entrySplit[0].Substring(0,entrySplit[0].Length-8) + entrySplit[1];
                     }
                 }
             }
         }
-        if(touchEnabledA == string.Empty)
+        if(touchEnabledField == string.Empty)
         {
-            touchEnabledA = "00";
+            touchEnabledField = "00";
         }
 
-        string sequenceA = string.Empty;
+        string sequenceField = string.Empty;
         if(sequenceCheckArray != null)
         {
             foreach(string entry in sequenceCheckArray)
             {
                 if(entry != string.Empty)
                 {
-                    sequenceA += "/" + entry;
+                    sequenceField += "/" + entry;
                 }
             }
         }
-        if(sequenceA == string.Empty)
+        if(sequenceField == string.Empty)
         {
-            sequenceA = "00";
+            sequenceField = "00";
         }
 
-        string saveData = time + "@" + novelName + "@" + textNumber + "@" + backA +  "@" + tachieA + "@" + BGM + "@" + NAME + "@" + flg + "@" + WEATHER + "@" + CONDITION +  "@" + LETTERBOX + "@" + addImageA + "@" + addMaskA + "@" + animationA + "@" + touchEnabledA + "@" + sequenceA + "@" + textStopCount;
+        string saveData = time + "@" + novelName + "@" + textNumber + "@" + backField +  "@" + tachieField + "@" + BGM + "@" + NAME + "@" + flg + "@" + WEATHER + "@" + CONDITION +  "@" + LETTERBOX + "@" + addImageField + "@" + addMaskField + "@" + animationField + "@" + touchEnabledField + "@" + sequenceField + "@" + textStopCount;
         PlayerPrefs.SetString("SAVEDATA" + saveLoadNumber,saveData);
         PlayerPrefs.SetString("READDATA",readData);
         PlayerPrefs.Save();
@@ -2035,16 +2033,16 @@ public class scenarioScript : MonoBehaviour
 
             returnData += "|addMask:" + rect.sizeDelta.x + ":" + rect.sizeDelta.y + ":" + mask.transform.localPosition.x + ":" + mask.transform.localPosition.y + ":" + position + ":" + mask.GetComponent<CanvasGroup>().alpha + ":" + maskName + "^" + "scaleTo:" + maskName + ":" + mask.transform.localScale.x + ":" + mask.transform.localScale.y + ":0" + "^" + "rotateTo:" + maskName + ":" + mask.transform.localEulerAngles.z + ":0/";
 
-            foreach(Transform t in mask.transform)
+            foreach(Transform child in mask.transform)
             {
-                string[] nameSplit = t.GetComponent<Image>().sprite.ToString().Split(' ');
-                RectTransform rectChild = t.GetComponent<RectTransform>();
+                string[] nameSplit = child.GetComponent<Image>().sprite.ToString().Split(' ');
+                RectTransform rectChild = child.GetComponent<RectTransform>();
 
-                string layerType = t.gameObject.layer == 12 ? "Back" : t.gameObject.layer == 13 ? "Tachie" : "AddImage";
+                string layerType = child.gameObject.layer == 12 ? "Back" : child.gameObject.layer == 13 ? "Tachie" : "AddImage";
 
-                string childName = t.gameObject.name.Substring(9,t.name.Length-9);
+                string childName = child.gameObject.name.Substring(9,child.name.Length-9);
 
-                returnData += "addMaskChild:" + maskName + ":" + layerType + ":" + nameSplit[0] + ":" + rectChild.sizeDelta.x + ":" + rectChild.sizeDelta.y + ":" + t.localPosition.x + ":" + t.localPosition.y + ":" + childName + "^" + "scaleTo:" + childName + ":" + t.localScale.x + ":" + t.localScale.y + ":0" + "^" + "rotateTo:" + childName + ":" + t.localEulerAngles.z + ":0" + "/";
+                returnData += "addMaskChild:" + maskName + ":" + layerType + ":" + nameSplit[0] + ":" + rectChild.sizeDelta.x + ":" + rectChild.sizeDelta.y + ":" + child.localPosition.x + ":" + child.localPosition.y + ":" + childName + "^" + "scaleTo:" + childName + ":" + child.localScale.x + ":" + child.localScale.y + ":0" + "^" + "rotateTo:" + childName + ":" + child.localEulerAngles.z + ":0" + "/";
             }
             returnData = returnData.Substring(0,returnData.Length-1);
         }
@@ -2164,9 +2162,9 @@ public class scenarioScript : MonoBehaviour
 
             backNekko = loadArray[3];
 
-            string[] Tachie = loadArray[4].Split('/');
+            string[] tachieSplit = loadArray[4].Split('/');
 
-            switch (Tachie[0])
+            switch (tachieSplit[0])
             {
                 case "0":
                 case "00":
@@ -2174,15 +2172,15 @@ public class scenarioScript : MonoBehaviour
                 break;
 
                 case "1"://一人
-                tachieNekko = Tachie[1];
+                tachieNekko = tachieSplit[1];
                 break;
 
                 case "2"://二人
-                tachieNekko = Tachie[1] + ":" + Tachie[2];
+                tachieNekko = tachieSplit[1] + ":" + tachieSplit[2];
                 break;
 
                 case "3"://三人
-                tachieNekko = Tachie[1] + ":" + Tachie[2] + ":" + Tachie[3];
+                tachieNekko = tachieSplit[1] + ":" + tachieSplit[2] + ":" + tachieSplit[3];
                 break;
             }
             tachieSetup();
@@ -2575,7 +2573,7 @@ public class scenarioScript : MonoBehaviour
             optionRemove();
         }
         skip = true;
-        skipDuration = SkipDuration / 1f;
+        skipDuration = SkipDuration;
 
         optionButton.GetComponent<CanvasGroup>().alpha = 0f;
         optionButton.transform.localScale = new Vector2(20f,20f);
@@ -3493,7 +3491,7 @@ public class scenarioScript : MonoBehaviour
                 RectTransform maskRect = mask.GetComponent<RectTransform>();
 
                 Vector2 initScale = maskRect.sizeDelta;
-                Vector2 resultScale = new Vector3(resultWidth,resultHight);
+                Vector2 resultScale = new Vector2(resultWidth,resultHight);
                 Vector2 moveScale = resultScale - initScale;
 
                 //touchEnableStorage役
@@ -4708,8 +4706,8 @@ public class scenarioScript : MonoBehaviour
             backCount = 0;
 
             float slideStartTime = Time.time;
-            Vector3 initScale1 = Back.transform.localScale;
-            Back.transform.localScale = initScale1 * 1.5f;
+            Vector3 initBackScale = Back.transform.localScale;
+            Back.transform.localScale = initBackScale * 1.5f;
             Back.transform.localPosition = new Vector2(-450,0);
             InstantBack.GetComponent<CanvasGroup>().alpha = 0f;
             InstantBack.transform.localScale = new Vector3(1,1,1);
