@@ -246,8 +246,8 @@ public class robot5 : enemyClass {
 		GameObject target = null;
 		float angle = 360f;
 		
-		foreach(int i in targetNumber){
-			GameObject[] targets = GameObject.FindGameObjectsWithTag("robot" + i);
+		foreach(int number in targetNumber){
+			GameObject[] targets = GameObject.FindGameObjectsWithTag("robot" + number);
 			foreach(GameObject candidate in targets){
 				if(candidate == gameObject){
 					continue;
